@@ -1,0 +1,37 @@
+using UnityEngine;
+
+public class SplashManager : MonoBehaviour {
+	[SerializeField]
+	int showInterval;
+	int timeCount;
+	float frameCount;
+	// Use this for initialization
+	void Start () {
+		SingletonBehaviour<TerminalManager>.Instance.SetFps (30);
+        Input.multiTouchEnabled = false;
+    }
+
+    bool isTransition = false;
+	
+    /// <summary>
+    /// Time is counted in whole seconds: frameCount gathers deltaTime, and once it reaches 1 the
+    /// counter goes up by one.
+    /// </summary>
+    void FixedUpdate()
+    {
+		// This guard stops SceneTransition(1) from being called again on later physics steps.
+		if (isTransition) {return;}
+		
+		if (showInterval <= timeCount) {
+			isTransition = true;
+			SingletonBehaviour<TransitionManager>.Instance.SceneTransition(1);
+		}
+		if (1f <= frameCount) {
+			timeCount++;
+			frameCount = 0f;
+		} else {
+			frameCount += Time.deltaTime;
+		}
+
+    }
+}
