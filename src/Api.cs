@@ -20,6 +20,12 @@ public class Api
     /// the server by GetMaster.
     /// </summary>
     public const string VERSIONKEY = "version";
+
+    /// <summary>Batteries bought along with items: a normal purchase buys none.</summary>
+    public class BOOK_TYPE
+    {
+        public const int NOMALBUY = 0;
+    }
     public Api()
     {
     }

@@ -107,7 +107,7 @@ public class Clear : MonoBehaviour
                         SingletonBehaviour<TransitionManager>.Instance.mode = TransitionManager.Mode.Stage;
                         SingletonBehaviour<TransitionManager>.Instance.SceneTransition(2, false, () =>
                         {
-                            SingletonBehaviour<GameManager>.Instance.OnDelete();
+                            SingletonBehaviour<GameManager>.Instance.DicClear();
                         });
                     });
                 }

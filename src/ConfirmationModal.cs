@@ -21,6 +21,12 @@ public class ConfirmationModal : ModalController
         cancelButton.GetComponent<Animator>().updateMode = AnimatorUpdateMode.UnscaledTime;
 	}
 
+	/// <summary>A message only: the yes and cancel buttons are hidden.</summary>
+	public void SetData(string text)
+	{
+		SetData(text, null, null, false);
+	}
+
 	public void SetData(string text, System.Action okCallback, System.Action cancelCallback, bool useButton = true)
     {
         if(text != null)

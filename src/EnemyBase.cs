@@ -343,7 +343,7 @@ public abstract class EnemyBase : CharacterBase
             {
                 var position = new Vector3(transform.position.x, 0.01f, transform.position.z);
                 SingletonBehaviour<EffectManager>.Instance.Effect(EffectName.FootstampEffect, position: position,
-                    rotation: Quaternion.LookRotation(direction));
+                    quaternion: Quaternion.LookRotation(direction));
                 createCount = 0;
             }
             else

@@ -34,15 +34,14 @@ public class ModalController : MonoBehaviour {
 	/// <param name="endCallback">モーダル閉じる時を呼ぶコールバック</param>
 	/// <param name="useButton">OKボタンの表示</param>
 	/// <param name="scrollType">スクロールの種類</param>
-	public virtual void OpenModal(string name, Action<Transform> callback, Action endCallback, bool useButton, ScrollType scrollType = ScrollType.Vertical) {
+	public virtual void OpenModal(string name, Action<Transform> callback = null, Action endCallback = null, bool useButton = true, ScrollType scrollType = ScrollType.Vertical) {
 		this.gameObject.transform.localPosition = Vector3.zero;
 
 		if (null != this.modalName) { this.modalName.text = name; }
 		this.gameObject.SetActive(true);
-		// The open callback receives the content only after the 0.2s scale-in tween ends, and it
-		// is invoked without a null check, so callers must pass a callback.
+		// The open callback receives the content only after the 0.2s scale-in tween ends.
 		this.scrollView.transform.DOScale(new Vector3(1f, 1f, 1f), 0.2f).OnComplete(() => {
-			callback(this.content);
+			callback?.Invoke(this.content);
 		});
 
 		if (!useButton) {

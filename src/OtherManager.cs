@@ -96,7 +96,7 @@ public class OtherManager : MonoBehaviour
                 // text to show.
                 ResourceContainer.GetContract((string s) =>
                 {
-                    var modalObj = Resources.Load<ContractOtherModal>(ResourceList.Ui.Modal.CONTRACT_OTHER_MODAL);
+                    var modalObj = Resources.Load<ContractOtherModal>(ResourceList.Ui.Modal.CONTRACTOTHER_MODAL);
                     if(null != modalObj)
                     {
                         var modal = Instantiate(modalObj, uiHowToPlayModalParent);

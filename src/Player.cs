@@ -389,7 +389,7 @@ public class Player : CharacterBase {
 
         // A Becamed enemy is placed only in the box whose holder has the same enemy_id; otherwise
         // one matching element is split out of the combined enemy.
-        if (carriedEnemy.Grade == EnemyGrade.Becamed) {
+        if (carriedEnemy.Grade == EnemyBase.EnemyGrade.Basic) {
             if (carriedEnemy.Data.enemy_id != box.MyHolder.Data.enemy_id) {
                 placeCoroutine = null;
                 yield break;

@@ -299,7 +299,7 @@ public class ResultManager : SingletonBehaviour<ResultManager>
         var dataDic = SingletonBehaviour<DataInfoManager>.Instance.EnemyList;
         if (null != dataDic)
         {
-            var elementObj = Resources.Load<ResultAlbumElement>(ResourceList.Result.ALBUM_ELEMENT);
+            var elementObj = Resources.Load<ResultAlbumElement>(ResourceList.Item.Result.RESUT_ALBUM_ELEMENT);
             if(null != elementObj)
             {
                 foreach (var id in dataDic.Keys)

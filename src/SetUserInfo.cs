@@ -1,6 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using System;
+using Mode = TransitionManager.Mode;
 
 /// <summary> ショップでのユーザー情報表示クラス </summary>
 public class SetUserInfo : MonoBehaviour {

@@ -125,7 +125,7 @@ public class TitleManager : SingletonBehaviour<TitleManager>
 						ResourceContainer.AllResourceCacheDelete();
 						PlayerPrefs.DeleteKey("version");
 						var modal2 = Instantiate (confirmationModalPrefab, this.uiParent);
-						modal2.OpenModal ("キャッシュ削除",null,null,isCloseButton:true);
+						modal2.OpenModal ("キャッシュ削除",null,null,useButton:true);
 						modal2.SetData("キャッシュを削除しました",()=>{
 							// The OK button on the notice closes the first confirmation modal.
 							modal.OnPushOK();
@@ -172,7 +172,7 @@ public class TitleManager : SingletonBehaviour<TitleManager>
 							{
 								obj.gameObject.SetActive(true);
 								obj.transform.localPosition = Vector3.zero;
-							}, isScrollable: ScrollType.Vertical);
+							}, scrollType: ScrollType.Vertical);
 							transitionManager.Connect(false);
 
 						});

@@ -27,7 +27,21 @@ public class TransitionManager : SingletonBehaviour<TransitionManager>
     {
         Stage,
         Marathon,
-        Tutorial
+        Tutorial,
+        Room = Stage,
+        Story = Stage,
+    }
+
+    /// <summary>SceneData's build indexes under the names the screens use.</summary>
+    public enum Scene
+    {
+        TITLE = SceneData.Title,
+        HOME = SceneData.Home,
+        SELECT = SceneData.Album,
+        SHOP = SceneData.Shop,
+        STAGE = SceneData.Home,
+        INGAME = SceneData.Main,
+        MARATHON = SceneData.Marathon,
     }
 
     int nextSceneNum;
@@ -279,7 +293,7 @@ public class TransitionManager : SingletonBehaviour<TransitionManager>
         endCallback = endcall;
     }
 
-    public void Connect(bool active)
+    public void Connect(bool active = true)
     {
         connectBg.SetActive(active);
     }

@@ -1,0 +1,9 @@
+// Stand-in for the SimpleAnimation plug-in: it records the state asked for and plays nothing.
+using UnityEngine;
+
+public class SimpleAnimation : MonoBehaviour
+{
+    internal string state;
+
+    public void Play(string stateName) => state = stateName;
+}

@@ -1,0 +1,95 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// A clean engine with a fresh persistentDataPath and master tables, the host's scenes, and a
+/// server stand-in on a free loopback port that GAME_SERVER_URL points at.
+/// </summary>
+public sealed class GameFixture : IDisposable
+{
+	public GameServer.Server Server { get; private set; }
+	public string DataPath { get; }
+
+	public GameFixture(bool withServer = true, string dataPath = null)
+	{
+		DataPath = dataPath ?? Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
+		if (withServer) { StartServer(); }
+		else { Environment.SetEnvironmentVariable("GAME_SERVER_URL", null); }
+		Restart();
+	}
+
+	/// <summary>A new start of the game on the same device: objects and memory go, files stay.</summary>
+	public void Restart()
+	{
+		Engine.Reset(DataPath);
+		foreach (var type in typeof(Api).Assembly.GetTypes().Where(t => !t.IsAbstract && IsMaster(t)))
+		{
+			type.BaseType.GetMethod("Reset").Invoke(Activator.CreateInstance(type), null);
+		}
+		Scenes.Register();
+	}
+
+	static bool IsMaster(Type type)
+	{
+		return type.BaseType != null && type.BaseType.IsGenericType && type.BaseType.GetGenericTypeDefinition() == typeof(SavableSingletonBase<>);
+	}
+
+	public void StartServer()
+	{
+		Server = GameServer.Server.Start();
+		Environment.SetEnvironmentVariable("GAME_SERVER_URL", Server.Url);
+	}
+
+	public void StopServer()
+	{
+		Server?.Dispose();
+		Environment.SetEnvironmentVariable("GAME_SERVER_URL", "http://127.0.0.1:1");
+	}
+
+	public void Frames(int count)
+	{
+		for (int i = 0; i < count; i++) { Engine.Step(Program.FrameTime); }
+	}
+
+	/// <summary>Runs frames (letting requests finish) until the condition holds; fails after 30 s.</summary>
+	public void RunUntil(Func<bool> condition, string what)
+	{
+		var deadline = DateTime.UtcNow.AddSeconds(30);
+		while (!condition())
+		{
+			Assert.True(DateTime.UtcNow < deadline, "timed out waiting for " + what);
+			Engine.Step(Program.FrameTime);
+			Thread.Sleep(1);
+		}
+	}
+
+	public void Run(float seconds)
+	{
+		Frames((int)(seconds / Program.FrameTime));
+	}
+
+	public string Do(string command)
+	{
+		return Commands.Run(command, out _);
+	}
+
+	public static GameObject Find(string path)
+	{
+		var found = GameObject.Find(path);
+		return found != null && Commands.ActiveInHierarchy(found) ? found : null;
+	}
+
+	public void Dispose()
+	{
+		Engine.Reset(Path.GetTempPath());
+		Server?.Dispose();
+		Environment.SetEnvironmentVariable("GAME_SERVER_URL", null);
+		try { Directory.Delete(DataPath, true); } catch (IOException) { }
+	}
+}
