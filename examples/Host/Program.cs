@@ -63,7 +63,7 @@ public static class Program
 }
 
 /// <summary>
-/// The touch screen: tap, type, call, wait, screen and quit.
+/// The touch screen: tap, type (an InputField's text or a Slider's value), call, wait, screen and quit.
 /// </summary>
 public static class Commands
 {
@@ -118,6 +118,12 @@ public static class Commands
 	public static string Type(string path, string text)
 	{
 		var target = GameObject.Find(path);
+		var slider = target != null ? target.GetComponent<Slider>() : null;
+		if (slider != null)
+		{
+			slider.value = float.Parse(text, System.Globalization.CultureInfo.InvariantCulture);
+			return "typed " + path;
+		}
 		var field = target != null ? target.GetComponent<InputField>() : null;
 		if (field == null) { return "no input field " + path; }
 		field.text = text;

@@ -156,12 +156,13 @@ namespace UnityEngine.UI
     public class Slider : Selectable
     {
         float m_Value;
+        // The range starts at the engine's default, 0 to 1; a scene or prefab may set the maximum.
+        [SerializeField] float m_MaxValue = 1f;
 
-        // The range is the engine's default, 0 to 1.
         public float value
         {
             get => m_Value;
-            set => m_Value = Mathf.Clamp01(value);
+            set => m_Value = Math.Clamp(value, 0f, m_MaxValue);
         }
     }
 
