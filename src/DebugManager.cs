@@ -88,6 +88,7 @@ public class DebugManager : SingletonBehaviour<DebugManager>
 
     public float GetPlayerSpeed()
     {
+        if (!player) { player = SingletonBehaviour<PlayerManager>.Instance.GetPlayer(); }
         return player.Speed;
     }
 }
