@@ -66,6 +66,7 @@ public class Timer : MonoBehaviour
     public void SetTimer(int time)
     {
         limitTime = time;
+        elapsedTime = 0;
         // A reciprocal is stored so the per-second update multiplies instead of divides. A limit
         // of 0 gives infinity here.
         optimizedLimitTime = 1f / limitTime; //最適化用
