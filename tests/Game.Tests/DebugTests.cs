@@ -1,0 +1,138 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>The debug menu: log viewer, stage and album debug, system debug in the game.</summary>
+public class DebugTests
+{
+	/// <summary>A returning player, tutorial done, starts the game and reaches home.</summary>
+	static GameServer.User LogIn(GameFixture game)
+	{
+		var user = new GameServer.User { uuid = "debug-device", username = "夜警", open_stage = GameServer.Server.FirstOpenStage };
+		user.tutorial[(int)Tutorial_Type.MAIN] = true;
+		lock (game.Server.Users) { game.Server.Users[user.uuid] = user; }
+		PlayerPrefs.SetString(NetManager.UUID_KEY, Aes.Encryption(user.uuid));
+		Engine.LoadScene(SceneData.Splash);
+		game.RunUntil(() => Engine.ActiveSceneIndex == SceneData.Title, "the title scene");
+		game.RunUntil(() => TransitionManager.Instance.GetState() == TransitionManager.TransitionState.None, "the title fade");
+		game.Do("call TitleManager SkipAnimation");
+		game.Do("tap TitleManager/startButton");
+		game.RunUntil(() => Engine.ActiveSceneIndex == SceneData.Home, "the home scene");
+		return user;
+	}
+
+	static Text Confirmation(GameFixture game)
+	{
+		game.RunUntil(() => GameFixture.Find("DebugMenuModal/parent/ConfirmationModal(Clone)") != null, "the confirmation");
+		return GameFixture.Find("DebugMenuModal/parent/ConfirmationModal(Clone)/confirmationText").GetComponent<Text>();
+	}
+
+	[Fact]
+	public void LogViewerListsEveryLogWithItsTypeAndOpensItsStackTrace()
+	{
+		using var game = new GameFixture(withServer: false);
+		Scenes.AddDebug();
+		game.Frames(1);
+		Debug.LogWarning("debug warning");
+		Assert.StartsWith("called", game.Do("call DebugMenuModal OnPushDebug02"));
+		game.Run(0.5f);
+		Debug.LogError("debug error");
+
+		var viewer = GameFixture.Find("DebugMenuModal/parent/ModalController(Clone)/content/DebugLogModal(Clone)").transform;
+		var rows = viewer.Cast<Transform>().Select(row => row.GetComponent<LogText>()).Where(row => row != null).ToList();
+		var warning = rows.First(row => Row(row).text == "debug warning");
+		var error = rows.First(row => Row(row).text == "debug error");
+		Assert.Equal(LogType.Warning, warning.GetLogType());
+		Assert.Equal(new Color(1, 1, 0, 1), Row(warning).color);
+		Assert.Equal(LogType.Error, error.GetLogType());
+		Assert.True(error.gameObject.activeSelf);
+
+		warning.OnClick();
+		game.Run(0.5f);
+		// The detail opens in a second wrapper beside the viewer's.
+		var wrapper = GameFixture.Find("DebugMenuModal/parent").transform.Cast<Transform>().Last();
+		var detail = wrapper.GetComponent<ModalController>().Content.Cast<Transform>().Single().GetComponent<DebugLogDetailModal>();
+		var text = detail.transform.Cast<Transform>().Single(t => t.name == "text").GetComponent<Text>().text;
+		Assert.StartsWith("debug warning", text);
+		Assert.Contains(nameof(LogViewerListsEveryLogWithItsTypeAndOpensItsStackTrace), text);
+	}
+
+	static Text Row(LogText row) => row.transform.Cast<Transform>().Single(t => t.name == "log").GetComponent<Text>();
+
+	[Fact]
+	public void StageDebugOpensAndLocksEveryStageAndReloadsHome()
+	{
+		using var game = new GameFixture();
+		var user = LogIn(game);
+		var menu = Scenes.AddDebug();
+		game.Do("call DebugMenuModal StageOpen");
+		Assert.Equal("ステージ全開放", Confirmation(game).text);
+		Assert.Equal(GameServer.Server.StageMax, user.open_stage);
+		Assert.Equal(GameServer.Server.StageMax, NetManager.Instance.userdata.open_stage);
+
+		game.Run(0.5f);
+		game.Do("call DebugMenuModal/parent/ConfirmationModal(Clone) OnPushOK");
+		game.RunUntil(() => menu == null, "the home scene to reload");
+		Assert.Equal(SceneData.Home, Engine.ActiveSceneIndex);
+
+		Scenes.AddDebug();
+		game.Do("call DebugMenuModal StageClose");
+		Assert.Equal("ステージロック", Confirmation(game).text);
+		Assert.Equal(GameServer.Server.FirstOpenStage, user.open_stage);
+		Assert.Equal(GameServer.Server.FirstOpenStage, NetManager.Instance.userdata.open_stage);
+	}
+
+	[Fact]
+	public void AlbumDebugFindsEveryAlbumEntry()
+	{
+		using var game = new GameFixture();
+		LogIn(game);
+		Scenes.AddDebug();
+		game.Do("call DebugMenuModal AlbumAllOpen");
+		Assert.Equal("図鑑全開放", Confirmation(game).text);
+
+		List<UserAlbumData> album = null;
+		Api.GetUserAlbum((exhibits, unions, _) => album = exhibits.Values.Concat(unions.Values).SelectMany(page => page).ToList());
+		game.RunUntil(() => album != null, "the album");
+		Assert.NotEmpty(album);
+		Assert.All(album, entry => Assert.True(entry.is_open));
+	}
+
+	[Fact]
+	public void SystemDebugChargesBatteryResetsTimerSetsSpeedAndSwitchesTheLight()
+	{
+		using var game = new GameFixture(withServer: false);
+		// The game scene's pieces as they stand before play: their play-time messages need the
+		// rest of the game scene (GameManager, MapManager, the joystick), so they are off.
+		var timer = Scenes.Add<Timer>("Timer", t => { t.enabled = false; Scenes.Set(t, "elapsedTime", 30); });
+		var toggle = Scenes.Add<ToggleButton>("BatteryToggle");
+		var battery = Scenes.Add<Battery>("BatteryGage", b =>
+		{
+			b.enabled = false;
+			Scenes.Set(b, "toggleButton", toggle);
+			Scenes.Set(b, "batteryColors", new Color[4]);
+			Scenes.Set(b, "batteryBgColors", new Color[4]);
+		});
+		Scenes.Add<PlayerManager>("PlayerManager", m => m.enabled = false);
+		var player = Scenes.Add<Player>("Player", p => p.enabled = false);
+		var fieldLight = Scenes.Add<Light>("FieldLight").gameObject;
+		Scenes.AddDebug(timer, battery, fieldLight);
+
+		game.Do("call DebugMenuModal OnPushDebug01");
+		game.Run(0.5f);
+		const string modal = "DebugMenuModal/parent/ModalController(Clone)/content/DebugOtherModal(Clone)";
+		Assert.Equal(player.Speed.ToString(), GameFixture.Find(modal + "/nowSpeed").GetComponent<Text>().text);
+		Assert.StartsWith("tapped", game.Do("tap " + modal + "/batteryButton"));
+		Assert.StartsWith("tapped", game.Do("tap " + modal + "/timeButton"));
+		Assert.StartsWith("tapped", game.Do("tap " + modal + "/lightButton"));
+		GameFixture.Find(modal + "/sliderSpeed").GetComponent<Slider>().value = 0.5f;
+		Assert.StartsWith("called", game.Do("call " + modal + " ChangeSpeed"));
+
+		Assert.Equal(battery.maxBatteryPower, battery.GetRemainPowerValue());
+		Assert.Equal(180, timer.GetRemainingTime());
+		Assert.Equal(0.5f, player.Speed);
+		Assert.False(fieldLight.activeSelf);
+	}
+}
