@@ -14,7 +14,7 @@ namespace GameServer
         public int coin;
         public int battery;
         public int album_ticket;
-        /// <summary>Highest stage open (stages 1..Server.StageMax).</summary>
+        /// <summary>Stages cleared (0..Server.StageMax): stages 1..open_stage + 1 are open, as the client's stage list reads it.</summary>
         public int open_stage;
         public bool open_marathon;
 
