@@ -51,6 +51,11 @@ public static partial class Scenes
 		Set(item, "isOnImageList", new[] { Resources.Load<Sprite>("Texture/Home/have"), Resources.Load<Sprite>("Texture/Home/buy") });
 		foreach (Transform part in item.transform) { if (part.name.EndsWith("Label") || part.name == "isLock" || part.name == "notHave") { part.gameObject.SetActive(false); } }
 		WithButtonAnimators(Resources.Load<MarathonSaveCheckModal>(ResourceList.Ui.Modal.MARATHON_SAVE_CHECK_MODAL));
+		// The item pop-ups show their tap button after a second.
+		foreach (var popUp in new[] { ResourceList.Ui.Modal.OPEN_ITEM_MODAL, ResourceList.Ui.Modal.LOGIN_ITEM_MODAL }.Select(Resources.Load<OpenItemModal>))
+		{
+			popUp.transform.Cast<Transform>().First(child => child.name == "tapButton").gameObject.SetActive(false);
+		}
 	}
 
 	/// <summary>A child object holding T under parent.</summary>
