@@ -42,11 +42,4 @@ public static partial class Scenes
 		Set(config, "graphicImageList", new[] { Child<Image>(config, "graphicLow"), Child<Image>(config, "graphicMidium"), Child<Image>(config, "graphicHigh") });
 		Set(config, "fpsImageList", new[] { Child<Image>(config, "fps30"), Child<Image>(config, "fps60") });
 	}
-
-	static T Child<T>(Component parent, string name) where T : Component
-	{
-		var child = new GameObject(name).AddComponent<T>();
-		child.transform.SetParent(parent.transform);
-		return child;
-	}
 }

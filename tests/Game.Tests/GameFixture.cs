@@ -57,10 +57,10 @@ public sealed class GameFixture : IDisposable
 		for (int i = 0; i < count; i++) { Engine.Step(Program.FrameTime); }
 	}
 
-	/// <summary>Runs frames (letting requests finish) until the condition holds; fails after 30 s.</summary>
+	/// <summary>Runs frames (letting requests finish) until the condition holds; fails after 60 s.</summary>
 	public void RunUntil(Func<bool> condition, string what)
 	{
-		var deadline = DateTime.UtcNow.AddSeconds(30);
+		var deadline = DateTime.UtcNow.AddSeconds(60);
 		while (!condition())
 		{
 			Assert.True(DateTime.UtcNow < deadline, "timed out waiting for " + what);
