@@ -99,7 +99,8 @@ namespace UnityEngine
             if (typeof(Object).IsAssignableFrom(t))
             {
                 var ct = t.Assembly == engineAssembly ? Concrete(t) : null;
-                if (ct == null) return null;
+                // A scene cannot hold an asset bundle: such a field stays None until the code sets it.
+                if (ct == null || ct == typeof(AssetBundle)) return null;
                 if (!typeof(Component).IsAssignableFrom(ct) && ct != typeof(GameObject)) return Asset(ct, name);
                 if (owner is null || depth > 4) return null;
                 bool isTransform = typeof(Transform).IsAssignableFrom(ct);
