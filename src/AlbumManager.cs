@@ -53,7 +53,7 @@ public class AlbumManager : SingletonBehaviour<AlbumManager>
         backButton.onClick.AddListener(() =>
         {
             SingletonBehaviour<AudioManager>.Instance.PlaySE("se_button_8");
-            if (SingletonBehaviour<TransitionManager>.Instance.mode == TransitionManager.Mode.Tutorial)
+            if (SingletonBehaviour<TransitionManager>.Instance.mode == TransitionManager.Mode.Stage)
             {
                 SingletonBehaviour<TransitionManager>.Instance.SceneTransition(
                 (int)Define.SceneNameToInt.Home, false, () =>
