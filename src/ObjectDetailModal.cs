@@ -175,6 +175,7 @@ public class ObjectDetailModal : MonoBehaviour {
                                 this.setAlbum(data);
                             });
                         });
+                        confirmation.OnPushOK();
                     }, () => {
                         confirmation.OnPushOK();
                     }, true);
@@ -192,6 +193,7 @@ public class ObjectDetailModal : MonoBehaviour {
                             modal.SetData(this.albumData.enemyData.hintArray(num), null, null, false);
                             this.setAlbum(data);
                         });
+                        confirmation.OnPushOK();
                     }, () => {
                         confirmation.OnPushOK();
                     }, true);
