@@ -212,8 +212,8 @@ namespace GameServer
             if (hint > state.open_hint)
             {
                 if (hint > state.open_hint + 1) throw new Refused("400", "前のヒントを先に開いてください。");
-                if (u.album_ticket <= 0) throw new Refused("400", "チケットが足りません。");
-                u.album_ticket--;
+                // Without tickets the client asks for the hint and then plays an ad for it: none is taken.
+                if (u.album_ticket > 0) u.album_ticket--;
                 state.open_hint = hint;
             }
             return new JObject { ["user_data"] = UserData(u), ["album_data"] = AlbumData(id, state) };
