@@ -1,0 +1,51 @@
+using System.Linq;
+using UnityEngine;
+
+public static partial class Scenes
+{
+	/// <summary>Exhibit slots on an album page: the union pages hold ten (UserAlbumList).</summary>
+	const int AlbumSlots = 10;
+
+	/// <summary>
+	/// The album: the exhibition pages (area_id 2 to 6) and the union page, each a row of exhibit
+	/// slots, the ticket count, the detail modal (its hidden panel, the area icons from area_id 2 and
+	/// the locks of hints 1 to 3) and the tutorial's parent.
+	/// </summary>
+	static partial void Album()
+	{
+		Add<TutorialManager>("TutorialManager");
+		var detail = Add<ObjectDetailModal>("ObjectDetailModal", modal =>
+		{
+			foreach (Transform child in modal.transform) { if (child.name == "parent") { child.gameObject.SetActive(false); } }
+			Set(modal, "areaIconList", Enumerable.Range(2, 6).Select(id => Resources.Load<Sprite>("Texture/Area/" + id)).ToArray());
+			Set(modal, "openTipsList", Enumerable.Range(1, 3).Select(i => Child<Transform>(modal, "hintLock" + i).gameObject).ToArray());
+		});
+		Add<AlbumManager>("AlbumManager", album =>
+		{
+			var lists = new[] { AlbumPages(album, "exhibition", 5), AlbumPages(album, "union", 1) };
+			Set(album, "albumLists", lists.Select(list => list.gameObject).ToList());
+			Set(album, "pageLists", lists.ToList());
+			Set(album, "detailModal", detail);
+			Set(album, "ticket", Child<Ticket>(album, "ticket"));
+		});
+	}
+
+	static PageList AlbumPages(Component album, string name, int pages)
+	{
+		var list = Child<PageList>(album, name);
+		Set(list, "pageList", Enumerable.Range(0, pages).Select(i =>
+		{
+			var page = Child<Page>(list, "page" + i);
+			Set(page, "charaDataList", Enumerable.Range(0, AlbumSlots).Select(j => Child<AlbumCharaData>(page, "exhibit" + j)).ToList());
+			return page;
+		}).ToList());
+		return list;
+	}
+
+	static T Child<T>(Component parent, string name) where T : Component
+	{
+		var child = new GameObject(name);
+		child.transform.SetParent(parent.transform);
+		return child.AddComponent<T>();
+	}
+}
