@@ -3,13 +3,11 @@ using UnityEngine;
 
 public static partial class Scenes
 {
-	/// <summary>Exhibit slots on an album page: the union pages hold ten (UserAlbumList).</summary>
-	const int AlbumSlots = 10;
-
 	/// <summary>
-	/// The album: the exhibition pages (area_id 2 to 6) and the union page, each a row of exhibit
-	/// slots, the ticket count, the detail modal (its hidden panel, the area icons from area_id 2 and
-	/// the locks of hints 1 to 3) and the tutorial's parent.
+	/// The album: the exhibition pages (area_id 2 to 6) and the union page, each a row of ten
+	/// exhibit slots (a union page holds ten, UserAlbumList), the ticket count, the detail modal
+	/// (its hidden panel, the area icons from area_id 2 and the locks of hints 1 to 3) and the
+	/// tutorial's parent.
 	/// </summary>
 	static partial void Album()
 	{
@@ -22,30 +20,30 @@ public static partial class Scenes
 		});
 		Add<AlbumManager>("AlbumManager", album =>
 		{
-			var lists = new[] { AlbumPages(album, "exhibition", 5), AlbumPages(album, "union", 1) };
+			var lists = new[] { Pages(album, "exhibition", 5), Pages(album, "union", 1) };
 			Set(album, "albumLists", lists.Select(list => list.gameObject).ToList());
 			Set(album, "pageLists", lists.ToList());
 			Set(album, "detailModal", detail);
 			Set(album, "ticket", Child<Ticket>(album, "ticket"));
 		});
-	}
 
-	static PageList AlbumPages(Component album, string name, int pages)
-	{
-		var list = Child<PageList>(album, name);
-		Set(list, "pageList", Enumerable.Range(0, pages).Select(i =>
+		static PageList Pages(Component album, string name, int count)
 		{
-			var page = Child<Page>(list, "page" + i);
-			Set(page, "charaDataList", Enumerable.Range(0, AlbumSlots).Select(j => Child<AlbumCharaData>(page, "exhibit" + j)).ToList());
-			return page;
-		}).ToList());
-		return list;
-	}
+			var list = Child<PageList>(album, name);
+			Set(list, "pageList", Enumerable.Range(0, count).Select(i =>
+			{
+				var page = Child<Page>(list, "page" + i);
+				Set(page, "charaDataList", Enumerable.Range(0, 10).Select(j => Child<AlbumCharaData>(page, "exhibit" + j)).ToList());
+				return page;
+			}).ToList());
+			return list;
+		}
 
-	static T Child<T>(Component parent, string name) where T : Component
-	{
-		var child = new GameObject(name);
-		child.transform.SetParent(parent.transform);
-		return child.AddComponent<T>();
+		static T Child<T>(Component parent, string name) where T : Component
+		{
+			var child = new GameObject(name);
+			child.transform.SetParent(parent.transform);
+			return child.AddComponent<T>();
+		}
 	}
 }

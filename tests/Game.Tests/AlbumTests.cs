@@ -18,7 +18,8 @@ public class AlbumTests
 	static GameServer.User OpenAlbum(GameFixture game, System.Action<GameServer.User> setup = null)
 	{
 		Engine.LoadScene(SceneData.Splash);
-		game.RunUntil(() => Engine.ActiveSceneIndex == SceneData.Title && TitleManagerReady(), "the title");
+		game.RunUntil(() => Engine.ActiveSceneIndex == SceneData.Title
+			&& TransitionManager.Instance.GetState() == TransitionManager.TransitionState.None, "the title");
 		game.Do("call TitleManager SkipAnimation");
 		game.Do("tap TitleManager/startButton");
 		game.RunUntil(() => GameFixture.Find("TitleManager/uiParent/ContractModal(Clone)") != null, "the terms modal");
@@ -39,8 +40,6 @@ public class AlbumTests
 		game.RunUntil(() => Engine.ActiveSceneIndex == SceneData.Album && AlbumManager.Instance.exhibitionAlbum != null, "the album");
 		return user;
 	}
-
-	static bool TitleManagerReady() => TransitionManager.Instance.GetState() == TransitionManager.TransitionState.None;
 
 	static string Text(string path) => GameFixture.Find(path).GetComponent<Text>().text;
 
