@@ -36,7 +36,9 @@ public class TransitionManager : SingletonBehaviour<TransitionManager>
     public enum Scene
     {
         TITLE = SceneData.Title,
-        HOME = SceneData.Home,
+        // The lobby's first button: the home screen is reached through STAGE, which sets Stage
+        // mode; Other, like Shop and Album, returns to the lobby outside Stage mode.
+        HOME = SceneData.Other,
         SELECT = SceneData.Album,
         SHOP = SceneData.Shop,
         STAGE = SceneData.Home,
