@@ -1,0 +1,91 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+
+public static partial class Scenes
+{
+	/// <summary>
+	/// The result of a game: rank sprites (ranks 0 to 3), a background per mode, the detail modal,
+	/// and the album element's area sprites (areas 2 to 7).
+	/// </summary>
+	static partial void Result()
+	{
+		var detail = Add<ResultDetailModal>("ResultDetailModal", modal => Set(modal, "areaIconList", ResultSprites("Area/icon", 6)));
+		Add<ResultManager>("ResultManager", manager =>
+		{
+			Set(manager, "rankImageList", ResultSprites("Result/rank", 4).ToList());
+			Set(manager, "bgImageList", ResultSprites("Result/bg", 2).ToList());
+			Set(manager, "detailModal", detail);
+			ResultTapOff(manager, "tapButton");
+		});
+	}
+
+	/// <summary>
+	/// The marathon lobby: its five buttons (other, album, shop, stage mode, double score), the
+	/// ranking with its arrows (down, stay, up), the tutorial, and the item modal's pictures.
+	/// </summary>
+	static partial void Marathon()
+	{
+		Add<TutorialManager>("TutorialManager");
+		Add<MarathonManager>("MarathonManager", manager =>
+		{
+			var ranking = ResultChild<Ranking>(manager, "ranking");
+			Set(ranking, "rankingArrowImageList", ResultSprites("Marathon/arrow", 3));
+			Set(manager, "ranking", ranking);
+			Set(manager, "transitionButtonList", new[] { "otherButton", "albumButton", "shopButton", "stageButton", "doubleScoreButton" }
+				.Select(name => ResultChild<Button>(manager, name)).ToList());
+		});
+	}
+
+	/// <summary>The end of a marathon run, with the cheer's animation event.</summary>
+	static partial void MarathonResult()
+	{
+		var animation = Add<Animator>("MarathonResultAnimation").gameObject.AddComponent<AnimationEvent>();
+		Add<MarathonResultManager>("MarathonResultManager", manager =>
+		{
+			Set(manager, "marathonResultAnimEvent", animation);
+			ResultTapOff(manager, "tapButton");
+		});
+	}
+
+	/// <summary>
+	/// The prefabs of these screens: the album element's area sprites (areas 2 to 7), the item
+	/// tile's labels (have, buy, lock) and pictures, the item modal's character pictures, and the
+	/// modals' button Animators.
+	/// </summary>
+	static void ResultPrefabs()
+	{
+		var element = Resources.Load<ResultAlbumElement>(ResourceList.Item.Result.RESUT_ALBUM_ELEMENT);
+		Set(element, "areaIconList", ResultSprites("Area/icon", 6).ToList());
+		Set(element, "areaBgList", ResultSprites("Area/bg", 6).ToList());
+
+		var item = Resources.Load<StageItem>(ResourceList.Item.Home.STAGE_ITEM);
+		var labels = new[] { "haveLabel", "buyLabel", "lockLabel" }.Select(name => ResultChild<Transform>(item, name).gameObject).ToArray();
+		foreach (var label in labels) { label.SetActive(false); }
+		Set(item, "labelList", labels);
+		Set(item, "isOnImageList", ResultSprites("Item/isOn", 2));
+		var itemModal = Resources.Load<StageItemModal>(ResourceList.Ui.Modal.STAGEITEM_MODAL);
+		Set(itemModal, "charaImageList", ResultSprites("Item/chara", 12));
+		WithButtonAnimators(itemModal);
+		WithButtonAnimators(Resources.Load<MarathonSaveCheckModal>(ResourceList.Ui.Modal.MARATHON_SAVE_CHECK_MODAL));
+	}
+
+	/// <summary>The tap that leaves a result screen is off until the screen has finished.</summary>
+	static void ResultTapOff(Component manager, string button)
+	{
+		manager.transform.Cast<Transform>().Single(child => child.name == button).GetComponent<Button>().interactable = false;
+	}
+
+	static T ResultChild<T>(Component parent, string name) where T : Component
+	{
+		var child = new GameObject(name);
+		child.transform.SetParent(parent.transform);
+		return child.AddComponent<T>();
+	}
+
+	static Sprite[] ResultSprites(string path, int count)
+	{
+		return Enumerable.Range(0, count).Select(i => Resources.Load<Sprite>("Texture/" + path + i)).ToArray();
+	}
+}
