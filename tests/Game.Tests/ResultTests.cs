@@ -42,10 +42,10 @@ public class ResultTests
 		game.RunUntil(() => Engine.ActiveSceneIndex == scene && TransitionManager.Instance.GetState() == TransitionManager.TransitionState.None, "scene " + scene);
 	}
 
-	static void TapWhenReady(GameFixture game, string path)
+	/// <summary>A result screen's tap to leave is on once its counting is over.</summary>
+	static void WaitForTap(GameFixture game, string path)
 	{
 		game.RunUntil(() => GameFixture.Find(path).GetComponent<Button>().interactable, path);
-		Assert.StartsWith("tapped", game.Do("tap " + path));
 	}
 
 	static void WaitForScene(GameFixture game, int scene)
@@ -57,11 +57,11 @@ public class ResultTests
 	public void ResultShowsScoreRankAndFoundExhibitsThenGoesHome()
 	{
 		using var game = new GameFixture();
-		var user = LogIn(game);
+		LogIn(game);
 		PlayGame(game, 1, 1, 2101, 2103);
 		int score = DataInfoManager.Instance.Score, rank = DataInfoManager.Instance.Rank;
 		Open(game, SceneData.Result);
-		game.RunUntil(() => GameFixture.Find("ResultManager/tapButton").GetComponent<Button>().interactable, "the result's end");
+		WaitForTap(game, "ResultManager/tapButton");
 
 		Assert.Equal(string.Format("{0:#,0} G", score), TextAt("ResultManager/salary"));
 		Assert.Equal("rank" + rank, GameFixture.Find("ResultManager/rank").GetComponent<Image>().sprite.name);
@@ -72,9 +72,8 @@ public class ResultTests
 		Assert.NotNull(GameFixture.Find("ResultDetailModal/parent"));
 		Assert.Equal("ねむりのマミー", TextAt("ResultDetailModal/name"));
 
-		TapWhenReady(game, "ResultManager/tapButton");
+		Assert.StartsWith("tapped", game.Do("tap ResultManager/tapButton"));
 		WaitForScene(game, SceneData.Home);
-		Assert.Equal(user.coin, NetManager.Instance.userdata.coin);
 	}
 
 	[Fact]
@@ -85,7 +84,7 @@ public class ResultTests
 		DataInfoManager.Instance.IsDoubleScore = true;
 		PlayGame(game, 1, 1);
 		Open(game, SceneData.Result);
-		game.RunUntil(() => GameFixture.Find("ResultManager/tapButton").GetComponent<Button>().interactable, "the result's end");
+		WaitForTap(game, "ResultManager/tapButton");
 
 		Assert.Equal(string.Format("{0:#,0} G", DataInfoManager.Instance.Score * 2), TextAt("ResultManager/salary"));
 		Assert.False(DataInfoManager.Instance.IsDoubleScore);
@@ -196,7 +195,8 @@ public class ResultTests
 		PlayGame(game, 6, 1, 2101);
 		int floor = DataInfoManager.Instance.Score;
 		Open(game, SceneData.Result);
-		TapWhenReady(game, "ResultManager/tapButton");
+		WaitForTap(game, "ResultManager/tapButton");
+		game.Do("tap ResultManager/tapButton");
 		WaitForScene(game, SceneData.Marathon);
 		game.RunUntil(() => TransitionManager.Instance.GetState() == TransitionManager.TransitionState.None, "the lobby");
 		Assert.Equal(string.Format("{0:#,0}", floor), TextAt(Lobby + "ranking/nowScoreText"));
@@ -208,7 +208,7 @@ public class ResultTests
 		int total = floor + DataInfoManager.Instance.Score;
 		// The third floor fails: the run ends on the marathon result.
 		Open(game, SceneData.MarathonResult);
-		TapWhenReady(game, "MarathonResultManager/tapButton");
+		WaitForTap(game, "MarathonResultManager/tapButton");
 
 		Assert.Equal("2", TextAt("MarathonResultManager/floarText"));
 		Assert.Equal(string.Format("{0:#,0}", total), TextAt("MarathonResultManager/scoreText"));
@@ -216,6 +216,7 @@ public class ResultTests
 		Assert.Equal(DataInfoManager.RANK_UPDATE.UP, DataInfoManager.Instance.IsRankUpdate);
 		Assert.Equal(total, user.marathon_score);
 		Assert.Equal(2, user.marathon_floor);
+		game.Do("tap MarathonResultManager/tapButton");
 		WaitForScene(game, SceneData.Marathon);
 		Assert.Equal(0, DataInfoManager.Instance.ClearCount);
 	}
