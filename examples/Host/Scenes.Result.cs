@@ -30,11 +30,11 @@ public static partial class Scenes
 		Add<TutorialManager>("TutorialManager");
 		Add<MarathonManager>("MarathonManager", manager =>
 		{
-			var ranking = ResultChild<Ranking>(manager, "ranking");
+			var ranking = Child<Ranking>(manager, "ranking");
 			Set(ranking, "rankingArrowImageList", ResultSprites("Marathon/arrow", 3));
 			Set(manager, "ranking", ranking);
 			Set(manager, "transitionButtonList", new[] { "otherButton", "albumButton", "shopButton", "stageButton", "doubleScoreButton" }
-				.Select(name => ResultChild<Button>(manager, name)).ToList());
+				.Select(name => Child<Button>(manager, name)).ToList());
 		});
 	}
 
@@ -60,28 +60,12 @@ public static partial class Scenes
 		Set(element, "areaIconList", ResultSprites("Area/icon", 6).ToList());
 		Set(element, "areaBgList", ResultSprites("Area/bg", 6).ToList());
 
-		var item = Resources.Load<StageItem>(ResourceList.Item.Home.STAGE_ITEM);
-		var labels = new[] { "haveLabel", "buyLabel", "lockLabel" }.Select(name => ResultChild<Transform>(item, name).gameObject).ToArray();
-		foreach (var label in labels) { label.SetActive(false); }
-		Set(item, "labelList", labels);
-		Set(item, "isOnImageList", ResultSprites("Item/isOn", 2));
-		var itemModal = Resources.Load<StageItemModal>(ResourceList.Ui.Modal.STAGEITEM_MODAL);
-		Set(itemModal, "charaImageList", ResultSprites("Item/chara", 12));
-		WithButtonAnimators(itemModal);
-		WithButtonAnimators(Resources.Load<MarathonSaveCheckModal>(ResourceList.Ui.Modal.MARATHON_SAVE_CHECK_MODAL));
 	}
 
 	/// <summary>The tap that leaves a result screen is off until the screen has finished.</summary>
 	static void ResultTapOff(Component manager, string button)
 	{
 		manager.transform.Cast<Transform>().Single(child => child.name == button).GetComponent<Button>().interactable = false;
-	}
-
-	static T ResultChild<T>(Component parent, string name) where T : Component
-	{
-		var child = new GameObject(name);
-		child.transform.SetParent(parent.transform);
-		return child.AddComponent<T>();
 	}
 
 	static Sprite[] ResultSprites(string path, int count)

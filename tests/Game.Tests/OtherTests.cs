@@ -218,6 +218,7 @@ public class OtherTests
 		OpenOptions(game);
 		TransitionManager.Instance.mode = TransitionManager.Mode.Stage;
 		Assert.Equal(SceneData.Home, LoadAfter(game, "OtherManager/backButton"));
+		game.RunUntil(() => TransitionManager.Instance.GetState() == TransitionManager.TransitionState.None, "the home screen");
 
 		TransitionManager.Instance.SceneTransition(SceneData.Other, false);
 		game.RunUntil(() => Engine.ActiveSceneIndex == SceneData.Other && TransitionManager.Instance.GetState() == TransitionManager.TransitionState.None, "the options screen");
