@@ -20,6 +20,7 @@ public class DebugTests
 		game.Do("call TitleManager SkipAnimation");
 		game.Do("tap TitleManager/startButton");
 		game.RunUntil(() => Engine.ActiveSceneIndex == SceneData.Home, "the home scene");
+		game.RunUntil(() => TransitionManager.Instance.GetState() == TransitionManager.TransitionState.None, "the home fade");
 		return user;
 	}
 
