@@ -32,7 +32,9 @@ namespace DG.Tweening
 
         static Tween()
         {
-            Engine.FrameEnd += () => Tick(UnityEngine.Time.deltaTime);
+            // Independent of Time.timeScale, as the game's DOTween settings have it: its modals and
+            // its fail screen tween while the game is paused.
+            Engine.FrameEnd += () => Tick(UnityEngine.Time.unscaledDeltaTime);
             Engine.Resetting += () => { foreach (var t in tweens) t.killed = true; tweens.Clear(); };
         }
 

@@ -13,23 +13,30 @@ namespace UnityEngine
 
         // A component type gives a prefab template (an asset: no messages, not in the scene) holding
         // it; an asset type gives a blank asset. Both are named after the path's last part and kept.
+        // One path is one prefab, whether it is asked for as a GameObject or as a component of it.
         public static T Load<T>(string path) where T : Object
         {
             if (path == null) return null;
-            if (cache.TryGetValue((path, typeof(T)), out var found) && found) return (T)found;
-            string name = path.Substring(path.LastIndexOf('/') + 1);
             Type t = Engine.Concrete(typeof(T));
-            Object made;
             if (t == null) return null;
-            if (t == typeof(GameObject)) made = new GameObject(name, typeof(Transform), true);
-            else if (typeof(Component).IsAssignableFrom(t)) made = new GameObject(name, typeof(Transform), true).Add(t, 0);
-            else made = Engine.Asset(t, name);
-            cache[(path, typeof(T))] = made;
-            return (T)made;
+            bool prefab = t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t);
+            var key = (path, prefab ? typeof(GameObject) : typeof(T));
+            string name = path.Substring(path.LastIndexOf('/') + 1);
+            if (!cache.TryGetValue(key, out var found) || !found)
+                cache[key] = found = prefab ? new GameObject(name, typeof(Transform), true) : Engine.Asset(t, name);
+            if (!prefab || t == typeof(GameObject)) return (T)found;
+            var g = (GameObject)found;
+            return (T)(object)(g.Get(t) ?? g.Add(t, 0));
         }
 
         public static Object Load(string path) => null;
-        public static Object[] LoadAll(string path) => new Object[0];
+        // What the host has put in the folder (loaded from under it), as the build's folder holds it.
+        public static Object[] LoadAll(string path)
+        {
+            var all = new List<Object>();
+            foreach (var k in cache) if (k.Key.Item1.StartsWith(path + "/") && k.Value) all.Add(k.Value);
+            return all.ToArray();
+        }
         public static AsyncOperation UnloadUnusedAssets() => new AsyncOperation { done = true };
     }
 
