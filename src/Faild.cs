@@ -4,7 +4,7 @@ using UnityEngine.UI;
 
 /// <summary>
 /// Failure screen: hides the controls, fades in, drops text and dots one by one, tilts them, then
-/// shows the retry modal in tutorial mode or changes scene otherwise.
+/// shows the retry modal, or the marathon result in marathon mode.
 /// </summary>
 public class Faild : MonoBehaviour
 {
@@ -134,10 +134,10 @@ public class Faild : MonoBehaviour
                                             SingletonBehaviour<AudioManager>.Instance.PlayBGM("bgm_inGame_gameOver", 0.7f, () =>
                                             {
                                                 SingletonBehaviour<TransitionManager>.Instance.Connect(false);
-                                                // In tutorial mode the retry modal opens by scaling
-                                                // modalBg's Y to 1 after 1 s. Other modes clear the
-                                                // double score flag and change scene.
-                                                if (manager.mode == TransitionManager.Mode.Tutorial)
+                                                // Outside the marathon the retry modal opens by
+                                                // scaling modalBg's Y to 1 after 1 s. The marathon
+                                                // clears the double score flag and goes to its result.
+                                                if (manager.mode != TransitionManager.Mode.Marathon)
                                                 {
                                                     modalBg.transform.DOScaleY(1f, 0.4f).SetDelay(1f);
                                                 }

@@ -436,7 +436,7 @@ public class GameManager :SingletonBehaviour<GameManager>
     /// </summary>
     public void DicClear()
     {
-        enemySpriteDic.Clear();
+        enemySpriteDic?.Clear();
         enemySpriteDic = null;
     }
 
