@@ -51,16 +51,4 @@ public static partial class Scenes
 		}
 		return elements;
 	}
-
-	/// <summary>A child object holding T, set up before it wakes.</summary>
-	static T Child<T>(Component parent, string name, Action<T> setup = null) where T : Component
-	{
-		var gameObject = new GameObject(name);
-		gameObject.SetActive(false);
-		gameObject.transform.SetParent(parent.transform);
-		var component = gameObject.AddComponent<T>();
-		setup?.Invoke(component);
-		gameObject.SetActive(true);
-		return component;
-	}
 }
