@@ -12,16 +12,7 @@ public class DebugTests
 	{
 		var user = new GameServer.User { uuid = "debug-device", username = "夜警", open_stage = GameServer.Server.FirstOpenStage };
 		user.tutorial[(int)Tutorial_Type.MAIN] = true;
-		lock (game.Server.Users) { game.Server.Users[user.uuid] = user; }
-		PlayerPrefs.SetString(NetManager.UUID_KEY, Aes.Encryption(user.uuid));
-		Engine.LoadScene(SceneData.Splash);
-		game.RunUntil(() => Engine.ActiveSceneIndex == SceneData.Title, "the title scene");
-		game.RunUntil(() => TransitionManager.Instance.GetState() == TransitionManager.TransitionState.None, "the title fade");
-		game.Do("call TitleManager SkipAnimation");
-		game.Do("tap TitleManager/startButton");
-		game.RunUntil(() => Engine.ActiveSceneIndex == SceneData.Home, "the home scene");
-		game.RunUntil(() => TransitionManager.Instance.GetState() == TransitionManager.TransitionState.None, "the home fade");
-		return user;
+		return game.LogIn(user);
 	}
 
 	static Text Confirmation(GameFixture game)

@@ -52,6 +52,31 @@ public sealed class GameFixture : IDisposable
 		Environment.SetEnvironmentVariable("GAME_SERVER_URL", "http://127.0.0.1:1");
 	}
 
+	/// <summary>
+	/// A returning player: the server knows the user and the device holds its id; the title's start
+	/// logs in and the game goes home (or to the tutorial stage) and waits for the fade to end.
+	/// </summary>
+	public GameServer.User LogIn(GameServer.User user)
+	{
+		lock (Server.Users) { Server.Users[user.uuid] = user; }
+		PlayerPrefs.SetString(NetManager.UUID_KEY, Aes.Encryption(user.uuid));
+		Engine.LoadScene(SceneData.Splash);
+		RunUntil(() => Engine.ActiveSceneIndex == SceneData.Title && TransitionManager.Instance.GetState() == TransitionManager.TransitionState.None, "the title");
+		Do("call TitleManager SkipAnimation");
+		Do("tap TitleManager/startButton");
+		bool tutorialDone = user.tutorial.TryGetValue((int)Tutorial_Type.MAIN, out var done) && done;
+		int scene = tutorialDone ? SceneData.Home : SceneData.Tutorial;
+		RunUntil(() => Engine.ActiveSceneIndex == scene && TransitionManager.Instance.GetState() == TransitionManager.TransitionState.None, "scene " + scene);
+		return user;
+	}
+
+	/// <summary>Taps a button of the screen and waits for the scene it loads to finish its fade.</summary>
+	public void Open(string button, int scene)
+	{
+		Assert.StartsWith("tapped", Do("tap " + button));
+		RunUntil(() => Engine.ActiveSceneIndex == scene && TransitionManager.Instance.GetState() == TransitionManager.TransitionState.None, "scene " + scene);
+	}
+
 	public void Frames(int count)
 	{
 		for (int i = 0; i < count; i++) { Engine.Step(Program.FrameTime); }

@@ -18,14 +18,7 @@ public class HomeTests
 		var user = new User { uuid = Guid.NewGuid().ToString(), user_id = 1, username = "夜警", coin = 1000, battery = 3 };
 		user.tutorial[Server.TutMain] = user.tutorial[Server.TutHome] = true;
 		setup?.Invoke(user);
-		game.Server.Users[user.uuid] = user;
-		PlayerPrefs.SetString(NetManager.UUID_KEY, Aes.Encryption(user.uuid));
-		Engine.LoadScene(SceneData.Splash);
-		game.RunUntil(() => Engine.ActiveSceneIndex == SceneData.Title && TransitionManager.Instance.GetState() == TransitionManager.TransitionState.None, "the title");
-		game.Do("call TitleManager SkipAnimation");
-		game.Do("tap TitleManager/startButton");
-		WaitForHome(game);
-		return user;
+		return game.LogIn(user);
 	}
 
 	static void WaitForHome(GameFixture game)

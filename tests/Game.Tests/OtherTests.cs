@@ -19,15 +19,8 @@ public class OtherTests
 	{
 		var user = new GameServer.User { uuid = "options-player", user_id = 1, username = "夜警", coin = 1000, battery = 3, open_stage = 1, open_marathon = marathonOpen };
 		user.tutorial[(int)Tutorial_Type.MAIN] = true;
-		game.Server.Users[user.uuid] = user;
-		PlayerPrefs.SetString(NetManager.UUID_KEY, Aes.Encryption(user.uuid));
-		Engine.LoadScene(SceneData.Splash);
-		game.RunUntil(() => Engine.ActiveSceneIndex == SceneData.Title && TransitionManager.Instance.GetState() == TransitionManager.TransitionState.None, "the title");
-		game.Do("call TitleManager SkipAnimation");
-		Assert.StartsWith("tapped", game.Do("tap TitleManager/startButton"));
-		game.RunUntil(() => Engine.ActiveSceneIndex == SceneData.Home && TransitionManager.Instance.GetState() == TransitionManager.TransitionState.None, "the home screen");
-		TransitionManager.Instance.SceneTransition(SceneData.Other, false);
-		game.RunUntil(() => Engine.ActiveSceneIndex == SceneData.Other && TransitionManager.Instance.GetState() == TransitionManager.TransitionState.None, "the options screen");
+		game.LogIn(user);
+		game.Open("HomeManager/otherButton", SceneData.Other);
 		// The home music fades out before the options music starts at the stored volume.
 		game.Run(2f);
 		return user;

@@ -14,28 +14,16 @@ public class ShopTests
 	const string BackModal = "ShopManager/uiParent/ConfirmationModal(Clone)";
 
 	/// <summary>
-	/// A returning player logs in, the home screen fetches the items and its shop button opens the
-	/// shop; returns when the shop's data is shown and the fade is over.
+	/// A returning player logs in and home's shop button opens the shop; returns when the fade is
+	/// over.
 	/// </summary>
 	static GameServer.User OpenShop(GameFixture game, Action<GameServer.User> setup = null)
 	{
 		var user = new GameServer.User { uuid = Uuid, user_id = 1, username = "夜警", coin = 1000, battery = 3, open_stage = 1 };
 		user.tutorial[(int)Tutorial_Type.MAIN] = user.tutorial[(int)Tutorial_Type.HOME] = user.tutorial[(int)Tutorial_Type.SHOP] = true;
 		setup?.Invoke(user);
-		game.Server.Users[Uuid] = user;
-		PlayerPrefs.SetString(NetManager.UUID_KEY, Aes.Encryption(Uuid));
-
-		Engine.LoadScene(SceneData.Splash);
-		game.RunUntil(() => Engine.ActiveSceneIndex == SceneData.Title, "the title scene");
-		game.RunUntil(() => TransitionManager.Instance.GetState() == TransitionManager.TransitionState.None, "the title fade");
-		game.Do("call TitleManager SkipAnimation");
-		game.Do("tap TitleManager/startButton");
-		game.RunUntil(() => Engine.ActiveSceneIndex == SceneData.Home, "the home scene");
-		Api.GetUserItemList();
-		game.RunUntil(() => NetManager.Instance.userItem != null, "the user's items");
-
-		TransitionManager.Instance.SceneTransition(SceneData.Shop);
-		game.RunUntil(() => Engine.ActiveSceneIndex == SceneData.Shop && TransitionManager.Instance.GetState() == TransitionManager.TransitionState.None, "the shop");
+		game.LogIn(user);
+		game.Open("HomeManager/shopButton", SceneData.Shop);
 		return user;
 	}
 
