@@ -29,8 +29,11 @@ namespace UnityEngine.AI
 
     public class NavMeshAgent : Behaviour
     {
+        Vector3? m_Destination;
+
         public int agentTypeID { get; set; }
-        public Vector3 destination { get; set; }
+        // With no destination set, the agent's own position, as the engine gives it.
+        public Vector3 destination { get => m_Destination ?? transform.position; set => m_Destination = value; }
         public float height { get; set; } = 2;
         public float radius { get; set; } = 0.5f;
         public float speed { get; set; } = 3.5f;

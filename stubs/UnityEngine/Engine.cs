@@ -6,6 +6,7 @@ using System.Reflection;
 using System.Runtime.CompilerServices;
 
 [assembly: InternalsVisibleTo("Plugins")]
+[assembly: InternalsVisibleTo("Game.Tests")]
 
 namespace UnityEngine
 {
@@ -24,6 +25,8 @@ namespace UnityEngine
         public static event Action<int> SceneLoaded;
         public static event Action FrameEnd;
         public static event Action Resetting;
+        // The collider that rays hit, as the physics engine would find it under them; null: nothing.
+        public static Collider RayHit { get; set; }
 
         public static void RegisterScene(int buildIndex, Action build) => scenes[buildIndex] = build;
 
@@ -99,6 +102,7 @@ namespace UnityEngine
             Time.Reset();
             FrameCount = 0;
             ActiveSceneIndex = -1;
+            RayHit = null;
             Application.SetPath(persistentDataPath);
             PlayerPrefs.Load();
             Resetting?.Invoke();

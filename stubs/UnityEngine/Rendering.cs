@@ -172,15 +172,18 @@ namespace UnityEngine
         public Transform transform { get; internal set; }
     }
 
-    // There is no physics world: a ray hits nothing.
+    // There is no physics world: a ray hits nothing, or the collider that the host or a test says
+    // the physics engine would find (Engine.RayHit), at the ray's origin.
     public static class Physics
     {
         public static bool Raycast(Ray ray, out RaycastHit hitInfo) => Raycast(ray, out hitInfo, float.PositiveInfinity);
 
         public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
         {
-            hitInfo = default;
-            return false;
+            var c = Engine.RayHit;
+            bool hit = c && c.enabled && c.go.activeInHierarchy;
+            hitInfo = hit ? new RaycastHit { transform = c.transform, point = ray.origin } : default;
+            return hit;
         }
     }
 
