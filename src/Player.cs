@@ -51,7 +51,7 @@ public class Player : CharacterBase {
     float remainFaintTime;
 
     /* コルーチン */
-    Coroutine placeCoroutine;
+    IEnumerator placeCoroutine;
 
     Animator getBatteryAnim;
 
@@ -354,7 +354,7 @@ public class Player : CharacterBase {
             // Only one placing coroutine runs at a time; it clears placeCoroutine on every exit
             // path, which lets a later move start another one.
             if (placeCoroutine == null) {
-                placeCoroutine = StartCoroutine(PlaceCoroutine());
+                StartCoroutine(placeCoroutine = PlaceCoroutine());
             }
         }
         animator.enabled = true;
