@@ -82,6 +82,10 @@ public static class Commands
 				return string.Empty;
 			case "screen":
 				return Screen();
+			case "ray":
+				// The physics engine's answer to the game's rays: they hit the collider at PATH (none without one).
+				Engine.RayHit = parts.Length > 1 ? Find(parts[1])?.GetComponent<Collider>() : null;
+				return "rays hit " + (Engine.RayHit != null ? parts[1] : "nothing");
 			case "tap":
 				return parts.Length > 1 ? Tap(parts[1]) : "usage: tap PATH";
 			case "type":
@@ -91,13 +95,13 @@ public static class Commands
 				var rest = parts[2].Split(' ', StringSplitOptions.RemoveEmptyEntries);
 				return Call(parts[1], rest[0], rest.Skip(1).ToArray());
 			default:
-				return "commands: tap PATH, type PATH TEXT, call PATH METHOD [ARGS], wait SECONDS, screen, quit";
+				return "commands: tap PATH, type PATH TEXT, call PATH METHOD [ARGS], ray [PATH], wait SECONDS, screen, quit";
 		}
 	}
 
 	public static string Tap(string path)
 	{
-		var target = GameObject.Find(path);
+		var target = Find(path);
 		if (target == null || !ActiveInHierarchy(target)) { return "no active object " + path; }
 		var button = target.GetComponent<Button>();
 		if (button != null)
@@ -117,7 +121,7 @@ public static class Commands
 
 	public static string Type(string path, string text)
 	{
-		var target = GameObject.Find(path);
+		var target = Find(path);
 		var slider = target != null ? target.GetComponent<Slider>() : null;
 		if (slider != null)
 		{
@@ -130,27 +134,58 @@ public static class Commands
 		return "typed " + path;
 	}
 
+	/// <summary>
+	/// Runs the method on each component at PATH that has it, of any access, as the engine's messages
+	/// (a trigger: ARGS is the other object's PATH) and animation events reach them.
+	/// </summary>
 	public static string Call(string path, string method, string[] args)
 	{
-		var target = GameObject.Find(path);
+		var target = Find(path);
 		if (target == null) { return "no active object " + path; }
+		var called = new List<string>();
 		foreach (var component in target.GetComponents<MonoBehaviour>())
 		{
-			var info = component.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public)
+			var info = component.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
 				.FirstOrDefault(m => m.Name == method && m.GetParameters().Length == args.Length);
 			if (info == null) { continue; }
 			var values = info.GetParameters().Select((p, i) => Parse(args[i], p.ParameterType)).ToArray();
 			info.Invoke(component, values);
-			return "called " + component.GetType().Name + "." + method;
+			called.Add(component.GetType().Name + "." + method);
 		}
-		return "no method " + method + " at " + path;
+		return called.Count > 0 ? "called " + string.Join(", ", called) : "no method " + method + " at " + path;
 	}
 
 	static object Parse(string text, System.Type type)
 	{
 		if (type.IsEnum) { return Enum.Parse(type, text); }
+		if (type == typeof(Vector2))
+		{
+			var xy = text.Split(',').Select(v => float.Parse(v, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
+			return new Vector2(xy[0], xy[1]);
+		}
+		if (typeof(Component).IsAssignableFrom(type)) { return Find(text)?.GetComponents<Component>().FirstOrDefault(type.IsInstanceOfType); }
 		return Convert.ChangeType(text, type, System.Globalization.CultureInfo.InvariantCulture);
 	}
+
+	/// <summary>
+	/// The object at PATH; "NAME#N/REST" starts from the N-th active object named NAME (in the
+	/// order screen lists them), for the objects the game makes under one name.
+	/// </summary>
+	static GameObject Find(string path)
+	{
+		var mark = path.Split('#', 2);
+		if (mark.Length == 1) { return GameObject.Find(path); }
+		var rest = mark[1].Split('/');
+		var found = Engine.RootObjects().SelectMany(root => Tree(root.transform))
+			.Where(t => t.name == mark[0] && ActiveInHierarchy(t.gameObject)).ElementAtOrDefault(int.Parse(rest[0]) - 1);
+		foreach (var name in rest.Skip(1))
+		{
+			found = found?.Cast<Transform>().FirstOrDefault(t => t.name == name && t.gameObject.activeSelf);
+		}
+		return found?.gameObject;
+	}
+
+	static IEnumerable<Transform> Tree(Transform transform) => new[] { transform }.Concat(transform.Cast<Transform>().SelectMany(Tree));
 
 	/// <summary>The active scene and its active objects, each with its text if it shows one.</summary>
 	public static string Screen()

@@ -24,11 +24,19 @@ public static partial class Scenes
 		var battery = Add<Battery>("BatteryGage", gage =>
 		{
 			Set(gage, "toggleButton", toggle);
+			// The gage shows the charge and its colour through its image's material.
+			Set(gage, "material", gage.gameObject.AddComponent<Image>().material);
 			var colors = new[] { new Color(1, 1, 1), new Color(0, 1, 0), new Color(1, 0, 0), new Color(1, 1, 0) };
 			Set(gage, "batteryColors", colors);
 			Set(gage, "batteryBgColors", colors);
 		});
 		Add<Animator>("ReserveBattery");
+		if (tutorial)
+		{
+			// The player reaching these shows the battery and box steps of the tutorial.
+			Add<BoxCollider>("TutorialBatteryCollider").tag = Tags.Tutorial;
+			Add<BoxCollider>("TutorialEnemyCollider").tag = Tags.Tutorial;
+		}
 		var joystick = Add<Joystick>("Joystick");
 
 		Add<GameManager>("GameManager", game =>
@@ -100,6 +108,7 @@ public static partial class Scenes
 				Prefab<Player>("Prefabs/Player/" + glasses + ride + "Player", PlayerPrefab);
 			}
 		}
+		Prefab<BoxCollider>("Prefabs/Item/Map/ReserveBattery", battery => battery.tag = Tags.Battery);
 		Prefab<BoxAndEnemyHolder>("Prefabs/Item/Map/Box/BoxAndEnemyHolder", holder =>
 		{
 			Set(holder, "popIcon", Child<PopIconController>(holder, "popIcon"));
@@ -119,10 +128,15 @@ public static partial class Scenes
 		enemy.gameObject.AddComponent<SpriteRenderer>();
 		enemy.gameObject.AddComponent<BoxCollider>();
 		Set(enemy, "agent", enemy.GetComponent<UnityEngine.AI.NavMeshAgent>());
-		Set(enemy, "sensor", Child<EnemySensor>(Get<Transform>(enemy, "sensorPivot"), "sensor"));
+		// The sensor's target is left empty: it finds the player.
+		Set(enemy, "sensor", Child<EnemySensor>(Get<Transform>(enemy, "sensorPivot"), "sensor", sensor => Set(sensor, "target", null)));
 	}
 
-	/// <summary>The player with the parts its Start reads; the light finds the Switch and the battery.</summary>
+	/// <summary>
+	/// The player with the parts its Start reads; the light finds the Switch and the battery. The
+	/// compass and the faint stars are off until an item or a faint shows them; the tutorial's
+	/// triggers reach it through TutorialPlayer, which plays the surprise icon.
+	/// </summary>
 	static void PlayerPrefab(Player player)
 	{
 		player.tag = Tags.Player;
@@ -130,19 +144,25 @@ public static partial class Scenes
 		player.gameObject.AddComponent<SimpleAnimation>();
 		player.gameObject.AddComponent<BoxCollider>();
 		Set(player, "agent", player.GetComponent<UnityEngine.AI.NavMeshAgent>());
+		// A walking speed like the exhibits' (master speeds 20 to 35), and seconds fainted.
+		player.Speed = 30;
+		player.FaintTime = 2;
 		Set(player, "handLight", Child<HandLight>(player, "handLight", light =>
 		{
 			Set(light, "player", player);
-			Set(light, "lightCollider", Child<SquarePyramidCollider>(light, "lightCollider"));
+			Set(light, "lightCollider", Child<SquarePyramidCollider>(light, "lightCollider", collider => collider.tag = Tags.Light));
 		}));
 		Set(player, "rotateWarningLight", Child<Rigidbody>(player, "rotateWarningLight").gameObject.AddComponent<RotateWarningLight>());
 		Set(player, "compass", Child<Compass>(player, "compass", compass =>
 		{
 			Set(compass, "player", player);
 			Set(compass, "sprites", new[] { Child<SpriteRenderer>(compass, "needle"), Child<SpriteRenderer>(compass, "frame") });
+			compass.gameObject.SetActive(false);
 		}));
-		Set(player, "faintEffect", Child<FaintEffect>(player, "faintEffect"));
-		Set(player, "surpriseIcon", Child<Animator>(player, "surpriseIcon").gameObject.AddComponent<AnimationEvent>());
+		Set(player, "faintEffect", Child<FaintEffect>(player, "faintEffect", faint => faint.gameObject.SetActive(false)));
+		var surprise = Child<Animator>(player, "surpriseIcon");
+		Set(player, "surpriseIcon", surprise.gameObject.AddComponent<AnimationEvent>());
+		Set(player.gameObject.AddComponent<TutorialPlayer>(), "animator", surprise);
 	}
 
 	static Vector3Int[] Corners(int size)
