@@ -10,9 +10,9 @@ public class GameTests
 	const string Uuid = "night-guard";
 
 	/// <summary>A returning player taps start on the title and lands on home, or on the tutorial stage.</summary>
-	static GameServer.User Login(GameFixture game, bool tutorialDone)
+	internal static GameServer.User Login(GameFixture game, bool tutorialDone, int battery = 3)
 	{
-		var user = new GameServer.User { uuid = Uuid, username = "警備員", coin = 1000, battery = 3, album_ticket = 3, open_stage = 0 };
+		var user = new GameServer.User { uuid = Uuid, username = "警備員", coin = 1000, battery = battery, album_ticket = 3, open_stage = 0 };
 		for (int column = 1; column < (int)Tutorial_Type.Num; column++) { user.tutorial[column] = tutorialDone; }
 		game.Server.Users[Uuid] = user;
 		PlayerPrefs.SetString(NetManager.UUID_KEY, Aes.Encryption(Uuid));
@@ -41,7 +41,7 @@ public class GameTests
 	}
 
 	/// <summary>The start animation's clip ends: its event calls the game's handler.</summary>
-	static void EndStartAnimation(GameFixture game)
+	internal static void EndStartAnimation(GameFixture game)
 	{
 		game.RunUntil(() => GameFixture.Find("GameManager/startAnim")?.GetComponent<AnimationEvent>().EventAnimation.enabled == true, "the start animation");
 		Assert.False(GameManager.Instance.IsStart);
