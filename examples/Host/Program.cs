@@ -142,17 +142,20 @@ public static class Commands
 	{
 		var target = Find(path);
 		if (target == null) { return "no active object " + path; }
-		var called = new List<string>();
-		foreach (var component in target.GetComponents<MonoBehaviour>())
+		// The arguments are taken before any call, as the engine hands each script the same ones.
+		var calls = target.GetComponents<MonoBehaviour>()
+			.Select(component => (component, info: component.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
+				.FirstOrDefault(m => m.Name == method && m.GetParameters().Length == args.Length)))
+			.Where(call => call.info != null)
+			.Select(call => (call.component, call.info, values: call.info.GetParameters().Select((p, i) => Parse(args[i], p.ParameterType)).ToArray()))
+			.ToList();
+		foreach (var (component, info, values) in calls)
 		{
-			var info = component.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
-				.FirstOrDefault(m => m.Name == method && m.GetParameters().Length == args.Length);
-			if (info == null) { continue; }
-			var values = info.GetParameters().Select((p, i) => Parse(args[i], p.ParameterType)).ToArray();
-			info.Invoke(component, values);
-			called.Add(component.GetType().Name + "." + method);
+			// An exception is logged and play goes on, as in the engine.
+			try { info.Invoke(component, values); }
+			catch (TargetInvocationException e) { UnityEngine.Debug.LogError(e.InnerException); }
 		}
-		return called.Count > 0 ? "called " + string.Join(", ", called) : "no method " + method + " at " + path;
+		return calls.Count > 0 ? "called " + string.Join(", ", calls.Select(call => call.component.GetType().Name + "." + method)) : "no method " + method + " at " + path;
 	}
 
 	static object Parse(string text, System.Type type)
