@@ -14,16 +14,7 @@ public class GameTests
 	{
 		var user = new GameServer.User { uuid = Uuid, username = "警備員", coin = 1000, battery = battery, album_ticket = 3, open_stage = 0 };
 		for (int column = 1; column < (int)Tutorial_Type.Num; column++) { user.tutorial[column] = tutorialDone; }
-		game.Server.Users[Uuid] = user;
-		PlayerPrefs.SetString(NetManager.UUID_KEY, Aes.Encryption(Uuid));
-		Engine.LoadScene(SceneData.Splash);
-		game.RunUntil(() => Engine.ActiveSceneIndex == SceneData.Title && TransitionManager.Instance.GetState() == TransitionManager.TransitionState.None, "the title");
-		game.Do("call TitleManager SkipAnimation");
-		game.Do("tap TitleManager/startButton");
-		int scene = tutorialDone ? SceneData.Home : SceneData.Tutorial;
-		game.RunUntil(() => Engine.ActiveSceneIndex == scene, "scene " + scene);
-		game.RunUntil(() => TransitionManager.Instance.GetState() == TransitionManager.TransitionState.None, "the fade");
-		return user;
+		return game.LogIn(user);
 	}
 
 	/// <summary>Starts stage 1 as home's stage start does, and plays until the start animation ends.</summary>
