@@ -38,10 +38,11 @@ public static partial class Scenes
 			Add<BoxCollider>("TutorialEnemyCollider").tag = Tags.Tutorial;
 		}
 		var joystick = Add<Joystick>("Joystick");
+		Timer timer = null;
 
 		Add<GameManager>("GameManager", game =>
 		{
-			Set(game, "timer", Child<Timer>(game, "timer", timer => timer.enabled = false));
+			Set(game, "timer", timer = Child<Timer>(game, "timer", t => t.enabled = false));
 			Set(game, "mapField", Child<MapField>(game, "mapField", field =>
 			{
 				Get<Transform>(field, "parent").localScale = new Vector3(5, 5, 5);
@@ -88,7 +89,8 @@ public static partial class Scenes
 			Set(map, "hardChipPosition", Corners(5));
 		});
 		Add<EnemyManager>("EnemyManager", enemies => enemies.combinedEnemy = Prefab<CombinedEnemy>("Prefabs/Item/Map/CombinedEnemy", EnemyParts));
-		Add<PlayerManager>("PlayerManager", players => Set(players, "battery", battery));
+		var players = Add<PlayerManager>("PlayerManager", manager => Set(manager, "battery", battery));
+		AddDebug(timer, battery, Get<Light>(players, "fieldLight").gameObject);
 		Add<EffectManager>("EffectManager", effects =>
 		{
 			var pools = new[] { "clearEffectPool", "getEffectPool", "setEffectPool", "weakenEffectPool", "footstampEffectPool", "unionEffectPool", "unionMaterialEffectPool" };

@@ -37,6 +37,7 @@ public static partial class Scenes
 			Set(tweet, "clickWaitingIndicator", Child<ClickWaitingIndicator>(tweet, "clickWaitingIndicator"));
 			Set(home, "tweetWindow", tweet);
 		});
+		AddDebug();
 	}
 
 	/// <summary>The prefabs that home opens, with the arrays and button animators they hold.</summary>

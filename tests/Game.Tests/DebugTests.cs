@@ -58,7 +58,7 @@ public class DebugTests
 	{
 		using var game = new GameFixture();
 		var user = LogIn(game);
-		var menu = Scenes.AddDebug();
+		var menu = GameFixture.Find("DebugMenuModal");
 		game.Do("call DebugMenuModal StageOpen");
 		Assert.Equal("ステージ全開放", Confirmation(game).text);
 		Assert.Equal(GameServer.Server.StageMax, user.open_stage);
@@ -68,8 +68,8 @@ public class DebugTests
 		game.Do("call DebugMenuModal/parent/ConfirmationModal(Clone) OnPushOK");
 		game.RunUntil(() => menu == null, "the home scene to reload");
 		Assert.Equal(SceneData.Home, Engine.ActiveSceneIndex);
+		game.RunUntil(() => GameFixture.Find("DebugMenuModal") != null, "the home scene's debug menu");
 
-		Scenes.AddDebug();
 		game.Do("call DebugMenuModal StageClose");
 		Assert.Equal("ステージロック", Confirmation(game).text);
 		Assert.Equal(GameServer.Server.FirstOpenStage, user.open_stage);
@@ -81,7 +81,6 @@ public class DebugTests
 	{
 		using var game = new GameFixture();
 		LogIn(game);
-		Scenes.AddDebug();
 		game.Do("call DebugMenuModal AlbumAllOpen");
 		Assert.Equal("図鑑全開放", Confirmation(game).text);
 
@@ -95,22 +94,15 @@ public class DebugTests
 	[Fact]
 	public void SystemDebugChargesBatteryResetsTimerSetsSpeedAndSwitchesTheLight()
 	{
-		using var game = new GameFixture(withServer: false);
-		// The game scene's pieces as they stand before play: their play-time messages need the
-		// rest of the game scene (GameManager, MapManager, the joystick), so they are off.
-		var timer = Scenes.Add<Timer>("Timer", t => { t.enabled = false; Scenes.Set(t, "elapsedTime", 30); });
-		var toggle = Scenes.Add<ToggleButton>("BatteryToggle");
-		var battery = Scenes.Add<Battery>("BatteryGage", b =>
-		{
-			b.enabled = false;
-			Scenes.Set(b, "toggleButton", toggle);
-			Scenes.Set(b, "batteryColors", new Color[4]);
-			Scenes.Set(b, "batteryBgColors", new Color[4]);
-		});
-		Scenes.Add<PlayerManager>("PlayerManager", m => m.enabled = false);
-		var player = Scenes.Add<Player>("Player", p => p.enabled = false);
-		var fieldLight = Scenes.Add<Light>("FieldLight").gameObject;
-		Scenes.AddDebug(timer, battery, fieldLight);
+		using var game = new GameFixture();
+		GameTests.PlayStage(game, 1);
+		var timer = GameFixture.Find("GameManager/timer").GetComponent<Timer>();
+		var battery = GameFixture.Find("BatteryGage").GetComponent<Battery>();
+		var player = PlayerManager.Instance.GetPlayer();
+		var fieldLight = GameFixture.Find("PlayerManager/fieldLight");
+		battery.SetPower(100);
+		game.Run(3);
+		Assert.True(timer.GetRemainingTime() < 180);
 
 		game.Do("call DebugMenuModal OnPushDebug01");
 		game.Run(0.5f);

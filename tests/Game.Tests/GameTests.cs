@@ -18,7 +18,7 @@ public class GameTests
 	}
 
 	/// <summary>Starts stage 1 as home's stage start does, and plays until the start animation ends.</summary>
-	static GameServer.User PlayStage(GameFixture game, int difficulty)
+	internal static GameServer.User PlayStage(GameFixture game, int difficulty)
 	{
 		var user = Login(game, true);
 		Api.GameStart(new Dictionary<int, int>(), () =>
