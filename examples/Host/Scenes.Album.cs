@@ -38,12 +38,5 @@ public static partial class Scenes
 			}).ToList());
 			return list;
 		}
-
-		static T Child<T>(Component parent, string name) where T : Component
-		{
-			var child = new GameObject(name);
-			child.transform.SetParent(parent.transform);
-			return child.AddComponent<T>();
-		}
 	}
 }

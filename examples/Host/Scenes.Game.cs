@@ -46,10 +46,10 @@ public static partial class Scenes
 			Set(game, "mapField", Child<MapField>(game, "mapField", field =>
 			{
 				Get<Transform>(field, "parent").localScale = new Vector3(5, 5, 5);
-				Set(field, "tileMatList", Assets<Material>("Tile", MaterialSets));
-				Set(field, "wallMatList", Assets<Material>("Wall", MaterialSets));
-				Set(field, "miniMapMatList", Assets<Material>("MiniMap", MaterialSets));
-				Set(field, "areaNameMatList", Assets<Material>("AreaName", MaterialSets - 1));
+				Set(field, "tileMatList", Assets<Material>("Host/Tile", MaterialSets));
+				Set(field, "wallMatList", Assets<Material>("Host/Wall", MaterialSets));
+				Set(field, "miniMapMatList", Assets<Material>("Host/MiniMap", MaterialSets));
+				Set(field, "areaNameMatList", Assets<Material>("Host/AreaName", MaterialSets - 1));
 			}));
 			Set(game, "clear", Child<Clear>(game, "clear", clear => clear.gameObject.SetActive(false)));
 			var faild = Get<GameObject>(game, "faild");
@@ -74,7 +74,7 @@ public static partial class Scenes
 			}).gameObject.AddComponent<AnimationEvent>());
 			Set(game, "guideLog", Child<GuideLog>(game, "guideLog", log => Set(log, "position", new[] { 0f, -60f, -120f })));
 			Set(game, "blurPostEffect", Child<BlurPostEffect>(game, "blurPostEffect", blur => blur.enabled = false));
-			Set(game, "areaInfo", Child<AreaInfo>(game, "areaInfo", info => info.areaLabelList = Assets<Sprite>("AreaLabel", 6)));
+			Set(game, "areaInfo", Child<AreaInfo>(game, "areaInfo", info => info.areaLabelList = Assets<Sprite>("Host/AreaLabel", 6)));
 			Get<GameObject>(game, "map").SetActive(false);
 		});
 
@@ -116,8 +116,8 @@ public static partial class Scenes
 			Set(holder, "popIcon", Child<PopIconController>(holder, "popIcon"));
 			Child<Box>(holder, "Box", box =>
 			{
-				Set(box, "matTopList", Assets<Material>("BoxTop", MaterialSets - 2).ToList());
-				Set(box, "matSideList", Assets<Material>("BoxSide", MaterialSets - 2).ToList());
+				Set(box, "matTopList", Assets<Material>("Host/BoxTop", MaterialSets - 2).ToList());
+				Set(box, "matSideList", Assets<Material>("Host/BoxSide", MaterialSets - 2).ToList());
 			});
 			Child<BasicEnemy>(holder, "Enemy", EnemyParts);
 		});
@@ -170,22 +170,6 @@ public static partial class Scenes
 	static Vector3Int[] Corners(int size)
 	{
 		return new[] { new Vector3Int(0, 0, 0), new Vector3Int(size, 0, 0), new Vector3Int(size, 0, -size), new Vector3Int(0, 0, -size) };
-	}
-
-	/// <summary>A serialized field's value, such as the placeholder the engine gave it.</summary>
-	static T Get<T>(object target, string field)
-	{
-		for (var type = target.GetType(); ; type = type.BaseType)
-		{
-			var info = type.GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly);
-			if (info != null) { return (T)info.GetValue(target); }
-		}
-	}
-
-	/// <summary>Blank assets for a serialized array (materials, sprites).</summary>
-	static T[] Assets<T>(string name, int count) where T : UnityEngine.Object
-	{
-		return Enumerable.Range(0, count).Select(i => Resources.Load<T>("Host/" + name + i)).ToArray();
 	}
 
 	static readonly HashSet<UnityEngine.Object> prefabs = new HashSet<UnityEngine.Object>(ReferenceEqualityComparer.Instance);

@@ -17,7 +17,7 @@ public static partial class Scenes
 			var modalParent = home.transform.Cast<Transform>().First(child => child.name == "modalParent");
 			Set(home, "transitionButtonList", new[] { "shopButton", "albumButton", "otherButton", "marathonButton", "doubleScoreButton" }
 				.Select(name => Child<Button>(home, name)).ToArray());
-			var ranks = Enumerable.Range(0, 4).Select(rank => Resources.Load<Sprite>("Texture/Home/rank" + rank)).ToArray();
+			var ranks = Assets<Sprite>("Texture/Home/rank", 4);
 			Set(home, "stageLists", Enumerable.Range(1, 4).Select(difficulty =>
 			{
 				var list = Child<StageList>(home, "stageList" + difficulty);
@@ -45,7 +45,7 @@ public static partial class Scenes
 	{
 		var modal = Resources.Load<StageItemModal>(ResourceList.Ui.Modal.STAGEITEM_MODAL);
 		WithButtonAnimators(modal);
-		Set(modal, "charaImageList", Enumerable.Range(0, 12).Select(i => Resources.Load<Sprite>("Texture/Home/chara" + i)).ToArray());
+		Set(modal, "charaImageList", Assets<Sprite>("Texture/Home/chara", 12));
 		// A tile shows one of its labels, and its lock and "not enough coins" marks only when SetData says so.
 		var item = Resources.Load<StageItem>(ResourceList.Item.Home.STAGE_ITEM);
 		Set(item, "labelList", new[] { "haveLabel", "buyLabel", "lockLabel" }.Select(name => Child<Transform>(item, name).gameObject).ToArray());

@@ -11,11 +11,11 @@ public static partial class Scenes
 	/// </summary>
 	static partial void Result()
 	{
-		var detail = Add<ResultDetailModal>("ResultDetailModal", modal => Set(modal, "areaIconList", ResultSprites("Area/icon", 6)));
+		var detail = Add<ResultDetailModal>("ResultDetailModal", modal => Set(modal, "areaIconList", Assets<Sprite>("Texture/Area/icon", 6)));
 		Add<ResultManager>("ResultManager", manager =>
 		{
-			Set(manager, "rankImageList", ResultSprites("Result/rank", 4).ToList());
-			Set(manager, "bgImageList", ResultSprites("Result/bg", 2).ToList());
+			Set(manager, "rankImageList", Assets<Sprite>("Texture/Result/rank", 4).ToList());
+			Set(manager, "bgImageList", Assets<Sprite>("Texture/Result/bg", 2).ToList());
 			Set(manager, "detailModal", detail);
 			ResultTapOff(manager, "tapButton");
 		});
@@ -31,7 +31,7 @@ public static partial class Scenes
 		Add<MarathonManager>("MarathonManager", manager =>
 		{
 			var ranking = Child<Ranking>(manager, "ranking");
-			Set(ranking, "rankingArrowImageList", ResultSprites("Marathon/arrow", 3));
+			Set(ranking, "rankingArrowImageList", Assets<Sprite>("Texture/Marathon/arrow", 3));
 			Set(manager, "ranking", ranking);
 			Set(manager, "transitionButtonList", new[] { "otherButton", "albumButton", "shopButton", "stageButton", "doubleScoreButton" }
 				.Select(name => Child<Button>(manager, name)).ToList());
@@ -49,27 +49,17 @@ public static partial class Scenes
 		});
 	}
 
-	/// <summary>
-	/// The prefabs of these screens: the album element's area sprites (areas 2 to 7), the item
-	/// tile's labels (have, buy, lock) and pictures, the item modal's character pictures, and the
-	/// modals' button Animators.
-	/// </summary>
+	/// <summary>The result's album element prefab with its area sprites (areas 2 to 7).</summary>
 	static void ResultPrefabs()
 	{
 		var element = Resources.Load<ResultAlbumElement>(ResourceList.Item.Result.RESUT_ALBUM_ELEMENT);
-		Set(element, "areaIconList", ResultSprites("Area/icon", 6).ToList());
-		Set(element, "areaBgList", ResultSprites("Area/bg", 6).ToList());
-
+		Set(element, "areaIconList", Assets<Sprite>("Texture/Area/icon", 6).ToList());
+		Set(element, "areaBgList", Assets<Sprite>("Texture/Area/bg", 6).ToList());
 	}
 
 	/// <summary>The tap that leaves a result screen is off until the screen has finished.</summary>
 	static void ResultTapOff(Component manager, string button)
 	{
 		manager.transform.Cast<Transform>().Single(child => child.name == button).GetComponent<Button>().interactable = false;
-	}
-
-	static Sprite[] ResultSprites(string path, int count)
-	{
-		return Enumerable.Range(0, count).Select(i => Resources.Load<Sprite>("Texture/" + path + i)).ToArray();
 	}
 }
