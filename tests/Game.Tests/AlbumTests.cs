@@ -18,8 +18,7 @@ public class AlbumTests
 	static GameServer.User OpenAlbum(GameFixture game, System.Action<GameServer.User> setup = null)
 	{
 		Engine.LoadScene(SceneData.Splash);
-		game.RunUntil(() => Engine.ActiveSceneIndex == SceneData.Title
-			&& TransitionManager.Instance.GetState() == TransitionManager.TransitionState.None, "the title");
+		game.WaitForScene(SceneData.Title);
 		game.Do("call TitleManager SkipAnimation");
 		game.Do("tap TitleManager/startButton");
 		game.RunUntil(() => GameFixture.Find("TitleManager/uiParent/ContractModal(Clone)") != null, "the terms modal");
@@ -41,8 +40,6 @@ public class AlbumTests
 		return user;
 	}
 
-	static string Text(string path) => GameFixture.Find(path).GetComponent<Text>().text;
-
 	static void OpenDetail(GameFixture game, int slot)
 	{
 		Assert.StartsWith("called", game.Do("call " + Exhibit + slot + " OnPush"));
@@ -57,7 +54,7 @@ public class AlbumTests
 		game.Run(0.3f);
 		Assert.StartsWith("tapped", game.Do("tap " + Modal + "/yesButton"));
 		game.RunUntil(() => GameFixture.Find(Modal + "/modalName")?.GetComponent<Text>().text == "ヒント1", "the hint");
-		Assert.Equal("エジプトの部屋にいる。", Text(Modal + "/confirmationText"));
+		Assert.Equal("エジプトの部屋にいる。", GameFixture.Text(Modal + "/confirmationText"));
 	}
 
 	[Fact]
@@ -72,7 +69,7 @@ public class AlbumTests
 		var union = AlbumManager.Instance.unionAlbum[2].Single();
 		Assert.Equal(7001, union.enemy_id);
 		Assert.False(union.is_open);
-		Assert.Equal("残り3枚", Text("AlbumManager/ticket/countText"));
+		Assert.Equal("残り3枚", GameFixture.Text("AlbumManager/ticket/countText"));
 		Assert.Null(GameFixture.Find("TutorialManager/parent/SlideModal(Clone)"));
 	}
 
@@ -83,8 +80,8 @@ public class AlbumTests
 		OpenAlbum(game, user => user.album[2101].open_hint = 1);
 		OpenDetail(game, 0);
 
-		Assert.Equal("ねむりのマミー", Text(Detail + "name"));
-		Assert.Equal("包帯をまいた展示物。夜になると歩きだす。", Text(Detail + "detail"));
+		Assert.Equal("ねむりのマミー", GameFixture.Text(Detail + "name"));
+		Assert.Equal("包帯をまいた展示物。夜になると歩きだす。", GameFixture.Text(Detail + "detail"));
 		Assert.Null(GameFixture.Find(Detail + "hintLock2"));
 		Assert.NotNull(GameFixture.Find(Detail + "hintLock3"));
 		Assert.Same(GameFixture.Find(Exhibit + "0/charaImage").GetComponent<Image>().sprite,
@@ -101,9 +98,9 @@ public class AlbumTests
 		Assert.Equal(1, user.album[2101].open_hint);
 
 		game.Do("call " + Modal + " OnPushOK");
-		game.RunUntil(() => Text("AlbumManager/ticket/countText") == "残り2枚", "the ticket count");
+		game.RunUntil(() => GameFixture.Text("AlbumManager/ticket/countText") == "残り2枚", "the ticket count");
 		Assert.Null(GameFixture.Find(Detail + "hintLock2"));
-		Assert.Equal("残り2枚", Text(Detail + "ticketText"));
+		Assert.Equal("残り2枚", GameFixture.Text(Detail + "ticketText"));
 	}
 
 	[Fact]
@@ -132,7 +129,7 @@ public class AlbumTests
 		using var game = new GameFixture();
 		var user = OpenAlbum(game, u => u.tutorial.Remove((int)Tutorial_Type.ALBUM));
 		const string slide = "TutorialManager/parent/SlideModal(Clone)";
-		Assert.Contains("図鑑", Text(slide + "/text"));
+		Assert.Contains("図鑑", GameFixture.Text(slide + "/text"));
 
 		Assert.StartsWith("tapped", game.Do("tap " + slide + "/closeButton"));
 		game.RunUntil(() => { lock (game.Server.Users) { return user.tutorial.GetValueOrDefault((int)Tutorial_Type.ALBUM); } }, "the tutorial flag");

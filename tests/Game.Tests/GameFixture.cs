@@ -61,12 +61,11 @@ public sealed class GameFixture : IDisposable
 		lock (Server.Users) { Server.Users[user.uuid] = user; }
 		PlayerPrefs.SetString(NetManager.UUID_KEY, Aes.Encryption(user.uuid));
 		Engine.LoadScene(SceneData.Splash);
-		RunUntil(() => Engine.ActiveSceneIndex == SceneData.Title && TransitionManager.Instance.GetState() == TransitionManager.TransitionState.None, "the title");
+		WaitForScene(SceneData.Title);
 		Do("call TitleManager SkipAnimation");
 		Do("tap TitleManager/startButton");
 		bool tutorialDone = user.tutorial.TryGetValue((int)Tutorial_Type.MAIN, out var done) && done;
-		int scene = tutorialDone ? SceneData.Home : SceneData.Tutorial;
-		RunUntil(() => Engine.ActiveSceneIndex == scene && TransitionManager.Instance.GetState() == TransitionManager.TransitionState.None, "scene " + scene);
+		WaitForScene(tutorialDone ? SceneData.Home : SceneData.Tutorial);
 		return user;
 	}
 
@@ -74,6 +73,12 @@ public sealed class GameFixture : IDisposable
 	public void Open(string button, int scene)
 	{
 		Assert.StartsWith("tapped", Do("tap " + button));
+		WaitForScene(scene);
+	}
+
+	/// <summary>Runs frames until the scene is loaded and its fade is over.</summary>
+	public void WaitForScene(int scene)
+	{
 		RunUntil(() => Engine.ActiveSceneIndex == scene && TransitionManager.Instance.GetState() == TransitionManager.TransitionState.None, "scene " + scene);
 	}
 
@@ -102,6 +107,12 @@ public sealed class GameFixture : IDisposable
 	public string Do(string command)
 	{
 		return Commands.Run(command, out _);
+	}
+
+	/// <summary>The text shown at an active object's path.</summary>
+	public static string Text(string path)
+	{
+		return Find(path).GetComponent<UnityEngine.UI.Text>().text;
 	}
 
 	public static GameObject Find(string path)

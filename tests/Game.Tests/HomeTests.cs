@@ -23,8 +23,7 @@ public class HomeTests
 
 	static void WaitForHome(GameFixture game)
 	{
-		game.RunUntil(() => Engine.ActiveSceneIndex == SceneData.Home, "the home scene");
-		game.RunUntil(() => TransitionManager.Instance.GetState() == TransitionManager.TransitionState.None, "the home fade");
+		game.WaitForScene(SceneData.Home);
 	}
 
 	static void BackToHome(GameFixture game)
@@ -34,8 +33,6 @@ public class HomeTests
 	}
 
 	static T Get<T>(string path) => GameFixture.Find(path).GetComponent<T>();
-
-	static string Text(string path) => Get<Text>(path).text;
 
 	static void Tap(GameFixture game, string path)
 	{
@@ -105,7 +102,7 @@ public class HomeTests
 		});
 		game.Do("call HomeManager OpenStageItemModal 5");
 		game.RunUntil(() => GameFixture.Find(Home + "uiParent/ConfirmationModal(Clone)") != null, "the unlock condition");
-		Assert.Contains("第4ステージ", Text(Home + "uiParent/ConfirmationModal(Clone)/confirmationText"));
+		Assert.Contains("第4ステージ", GameFixture.Text(Home + "uiParent/ConfirmationModal(Clone)/confirmationText"));
 
 		game.Do("call HomeManager SetDifficultyId 2");
 		game.Do("call HomeManager OpenStageItemModal 2");
@@ -121,8 +118,8 @@ public class HomeTests
 		ride[0].OnPush();
 		search[0].OnPush();
 		game.Run(0.5f);
-		Assert.Equal("100 G", Text(ItemModal + "/userCoinText"));
-		Assert.Equal("モノクル", Text(ItemModal + "/searchItemName"));
+		Assert.Equal("100 G", GameFixture.Text(ItemModal + "/userCoinText"));
+		Assert.Equal("モノクル", GameFixture.Text(ItemModal + "/searchItemName"));
 		Tap(game, ItemModal + "/startButton");
 		game.RunUntil(() => Engine.ActiveSceneIndex == SceneData.Main, "the game scene");
 
@@ -162,7 +159,7 @@ public class HomeTests
 		using var game = new GameFixture();
 		LogInToHome(game);
 		Tap(game, Home + "marathonButton");
-		Assert.Contains("第5ステージのEXPART", Text(Home + "uiParent/ConfirmationModal(Clone)/confirmationText"));
+		Assert.Contains("第5ステージのEXPART", GameFixture.Text(Home + "uiParent/ConfirmationModal(Clone)/confirmationText"));
 		Assert.Equal(SceneData.Home, Engine.ActiveSceneIndex);
 	}
 
@@ -179,7 +176,7 @@ public class HomeTests
 		Tap(game, Home + "marathonButton");
 		const string modal = Home + "uiParent/MarathonSaveCheckModal(Clone)";
 		game.RunUntil(() => GameFixture.Find(modal) != null, "the save check");
-		Assert.Equal("スコア：1,200", Text(modal + "/scoreText"));
+		Assert.Equal("スコア：1,200", GameFixture.Text(modal + "/scoreText"));
 		Tap(game, modal + "/countinueButton");
 		game.RunUntil(() => Engine.ActiveSceneIndex == SceneData.Marathon, "the marathon scene");
 
@@ -206,7 +203,7 @@ public class HomeTests
 		using var game = new GameFixture();
 		var user = LogInToHome(game, u => u.tutorial[Server.TutHome] = false);
 		const string slides = "TutorialManager/parent/SlideModal(Clone)";
-		Assert.Equal("ホームではステージを選んで遊べます。", Text(slides + "/text"));
+		Assert.Equal("ホームではステージを選んで遊べます。", GameFixture.Text(slides + "/text"));
 		Tap(game, slides + "/closeButton");
 		game.RunUntil(() => user.tutorial[Server.TutHome], "the tutorial flag");
 		game.Frames(1);
@@ -219,15 +216,15 @@ public class HomeTests
 		using var game = new GameFixture();
 		LogInToHome(game);
 		const string bubble = Home + "tweetWindow";
-		Func<bool> lineShown = () => GameFixture.Find(bubble + "/clickWaitingIndicator") != null && Text(bubble + "/tweetText") != "";
+		Func<bool> lineShown = () => GameFixture.Find(bubble + "/clickWaitingIndicator") != null && GameFixture.Text(bubble + "/tweetText") != "";
 		game.RunUntil(lineShown, "the first line");
-		var first = Text(bubble + "/tweetText");
+		var first = GameFixture.Text(bubble + "/tweetText");
 
 		game.Frames(1);
 		game.Do("call " + bubble + " OnClick");
 		game.Frames(1);
 		game.RunUntil(lineShown, "the next line");
-		Assert.NotEqual(first, Text(bubble + "/tweetText"));
+		Assert.NotEqual(first, GameFixture.Text(bubble + "/tweetText"));
 	}
 
 	[Theory]

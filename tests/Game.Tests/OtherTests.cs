@@ -26,8 +26,6 @@ public class OtherTests
 		return user;
 	}
 
-	static string Text(string path) => GameFixture.Find(path).GetComponent<Text>().text;
-
 	static bool Marked(string path) => GameFixture.Find(path).GetComponent<Image>().enabled;
 
 	static HowToPlayElement[] HowToPlayEntries() => GameFixture.Find("OtherManager/uiParent/HowToPlayModal(Clone)/ui_parent").transform
@@ -49,9 +47,9 @@ public class OtherTests
 		OpenOptions(game);
 		game.Do("tap OtherManager/configButton");
 		game.Run(0.5f);
-		Assert.Equal("設定", Text(Config + "modalName"));
-		Assert.Equal("70%", Text(Config + "bgmText"));
-		Assert.Equal("70%", Text(Config + "seText"));
+		Assert.Equal("設定", GameFixture.Text(Config + "modalName"));
+		Assert.Equal("70%", GameFixture.Text(Config + "bgmText"));
+		Assert.Equal("70%", GameFixture.Text(Config + "seText"));
 		Assert.True(Marked(Config + "graphicLow") && Marked(Config + "fps30"));
 		Assert.False(Marked(Config + "graphicHigh") || Marked(Config + "fps60"));
 
@@ -61,7 +59,7 @@ public class OtherTests
 		game.Do("call " + Config + " ChangeValueSe");
 		game.Do("call " + Config + " CheckGraphicButton 2");
 		game.Do("call " + Config + " CheckFpsButton 1");
-		Assert.Equal("40%", Text(Config + "bgmText"));
+		Assert.Equal("40%", GameFixture.Text(Config + "bgmText"));
 		Assert.True(Marked(Config + "graphicHigh") && Marked(Config + "fps60"));
 		Assert.StartsWith("tapped", game.Do("tap " + Config + "yesButton"));
 		game.Run(0.5f);
@@ -112,10 +110,10 @@ public class OtherTests
 		const string slide = "OtherManager/uiHowToPlayModalParent/SlideModal(Clone)";
 		var pages = Master.TutotialDataList.Instance.GetTutorialByType(Tutorial_Type.MAIN);
 		Assert.Equal(pages.Count, GameFixture.Find(slide + "/imageParent").transform.childCount);
-		Assert.Equal(pages[0].message, Text(slide + "/text"));
+		Assert.Equal(pages[0].message, GameFixture.Text(slide + "/text"));
 		game.Do("call " + slide + " PageUp");
 		game.Run(1f);
-		Assert.Equal(pages[1].message, Text(slide + "/text"));
+		Assert.Equal(pages[1].message, GameFixture.Text(slide + "/text"));
 	}
 
 	[Fact]
@@ -140,8 +138,8 @@ public class OtherTests
 		game.RunUntil(() => File.Exists(terms), "the terms download");
 		game.Run(0.5f);
 		const string modal = "OtherManager/uiHowToPlayModalParent/ContractOtherModal(Clone)";
-		Assert.Equal("利用規約", Text(modal + "/modalName"));
-		Assert.Equal(File.ReadAllText(terms), Text(modal + "/confirmationText"));
+		Assert.Equal("利用規約", GameFixture.Text(modal + "/modalName"));
+		Assert.Equal(File.ReadAllText(terms), GameFixture.Text(modal + "/confirmationText"));
 		Assert.NotNull(GameFixture.Find(modal + "/content"));
 	}
 
@@ -150,12 +148,12 @@ public class OtherTests
 	{
 		using var game = new GameFixture();
 		var user = OpenOptions(game);
-		Assert.Equal("夜警", Text("UserInfo/name"));
+		Assert.Equal("夜警", GameFixture.Text("UserInfo/name"));
 		game.Do("tap OtherManager/renameButton");
 		game.Run(0.5f);
 		Assert.StartsWith("typed", game.Do("type " + Rename + "/content/UserCreateModal(Clone)/inputField 新人"));
 		game.Do("call " + Rename + " OnPushOK");
-		game.RunUntil(() => Text("UserInfo/name") == "新人", "the new name shown");
+		game.RunUntil(() => GameFixture.Text("UserInfo/name") == "新人", "the new name shown");
 
 		Assert.Equal("新人", user.username);
 		Assert.Equal("新人", NetManager.Instance.userdata.username);
@@ -174,7 +172,7 @@ public class OtherTests
 		// The server refuses an empty name, so a request sent would have shown its error.
 		Assert.Null(GameFixture.Find(ErrorModal));
 		Assert.Equal("夜警", user.username);
-		Assert.Equal("夜警", Text("UserInfo/name"));
+		Assert.Equal("夜警", GameFixture.Text("UserInfo/name"));
 	}
 
 	[Fact]
@@ -188,10 +186,10 @@ public class OtherTests
 		game.Do("call " + Rename + " OnPushOK");
 		game.RunUntil(() => GameFixture.Find(ErrorModal) != null, "the error modal");
 
-		Assert.Equal("エラー", Text(ErrorModal + "/modalName"));
-		Assert.Equal("名前は8文字以内で入力してください。", Text(ErrorModal + "/confirmationText"));
+		Assert.Equal("エラー", GameFixture.Text(ErrorModal + "/modalName"));
+		Assert.Equal("名前は8文字以内で入力してください。", GameFixture.Text(ErrorModal + "/confirmationText"));
 		Assert.Equal("夜警", user.username);
-		Assert.Equal("夜警", Text("UserInfo/name"));
+		Assert.Equal("夜警", GameFixture.Text("UserInfo/name"));
 	}
 
 	[Fact]
@@ -201,7 +199,7 @@ public class OtherTests
 		OpenOptions(game);
 		game.Do("tap OtherManager/creditButton");
 		game.Run(0.5f);
-		Assert.Equal("クレジット", Text("OtherManager/uiParent/CreditModal(Clone)/modalName"));
+		Assert.Equal("クレジット", GameFixture.Text("OtherManager/uiParent/CreditModal(Clone)/modalName"));
 		Assert.Null(GameFixture.Find("OtherManager/uiParent/CreditModal(Clone)/yesButton"));
 
 		Assert.Equal(SceneData.Title, LoadAfter(game, "OtherManager/titleButton"));
@@ -214,10 +212,10 @@ public class OtherTests
 		OpenOptions(game);
 		TransitionManager.Instance.mode = TransitionManager.Mode.Stage;
 		Assert.Equal(SceneData.Home, LoadAfter(game, "OtherManager/backButton"));
-		game.RunUntil(() => TransitionManager.Instance.GetState() == TransitionManager.TransitionState.None, "the home screen");
+		game.WaitForScene(SceneData.Home);
 
 		TransitionManager.Instance.SceneTransition(SceneData.Other, false);
-		game.RunUntil(() => Engine.ActiveSceneIndex == SceneData.Other && TransitionManager.Instance.GetState() == TransitionManager.TransitionState.None, "the options screen");
+		game.WaitForScene(SceneData.Other);
 		TransitionManager.Instance.mode = TransitionManager.Mode.Marathon;
 		Assert.Equal(SceneData.Marathon, LoadAfter(game, "OtherManager/backButton"));
 	}

@@ -69,8 +69,6 @@ public class PlayTests
 
 	static string Animation(Player player) => player.GetComponent<SimpleAnimation>().state;
 
-	static string Text(string path) => GameFixture.Find(path).GetComponent<Text>().text;
-
 	static string Log() => string.Join("\n", GameObject.Find("GameManager/guideLog").transform.Cast<Transform>().Select(e => e.GetComponentInChildren<Text>().text));
 
 	static string MiniMap(EnemyBase exhibit) => exhibit.MyHolder.Pair.Box.GetComponentInChildren<MeshRenderer>().material.textures["_MainTex"].name;
@@ -143,7 +141,7 @@ public class PlayTests
 		// With no spare battery the light goes out and its switch locks.
 		game.RunUntil(() => !light.Interactable, "the battery to die");
 		Assert.Equal(0f, gage.GetFloat("_Power"));
-		Assert.Equal("×0", Text("BatteryGage/reserveBatteryText"));
+		Assert.Equal("×0", GameFixture.Text("BatteryGage/reserveBatteryText"));
 		Assert.Equal("not interactable Switch/button", game.Do("tap Switch/button"));
 
 		// A battery picked up on the floor is used at once: the light is charged and can be switched on again.
@@ -153,12 +151,12 @@ public class PlayTests
 		Assert.True(battery == null);
 		Assert.False(light.IsOn);
 		Assert.Equal(Off, gage.color);
-		Assert.Equal("×0", Text("BatteryGage/reserveBatteryText"));
+		Assert.Equal("×0", GameFixture.Text("BatteryGage/reserveBatteryText"));
 		game.Do("tap Switch/button");
 		Assert.Equal(Green, gage.color);
 		// One more is kept as a spare.
 		Trigger(player, GameObject.Find("ReserveBattery(Clone)").transform);
-		Assert.Equal("×1", Text("BatteryGage/reserveBatteryText"));
+		Assert.Equal("×1", GameFixture.Text("BatteryGage/reserveBatteryText"));
 	}
 
 	[Fact]
@@ -171,7 +169,7 @@ public class PlayTests
 		Assert.Equal("questionStandTexture", MiniMap(cat));
 		Capture(game, player, cat);
 		Assert.Null(player.CarriedEnemy);
-		Assert.Equal("残り1体", Text("GameManager/enemyCount"));
+		Assert.Equal("残り1体", GameFixture.Text("GameManager/enemyCount"));
 		Assert.Equal("standTexture", MiniMap(cat));
 
 		// The exhibit heads for a corner of its area or the next; its agent takes it there and the
@@ -208,7 +206,7 @@ public class PlayTests
 		Capture(game, player, mummy, cat);
 		Assert.Same(mummy, player.CarriedEnemy);
 		Capture(game, player, mummy);
-		Assert.Equal("残り0体", Text("GameManager/enemyCount"));
+		Assert.Equal("残り0体", GameFixture.Text("GameManager/enemyCount"));
 		game.RunUntil(() => GameManager.Instance.IsClear, "the clear");
 	}
 
@@ -240,7 +238,7 @@ public class PlayTests
 		Assert.Equal(recipe.after_enemy_id, union.Data.enemy_id);
 		Assert.Equal(new EnemyBase[] { mummy, cat }, union.ElementEnemies);
 		Assert.False(mummy.gameObject.activeSelf || cat.gameObject.activeSelf);
-		Assert.Equal("残り2体", Text("GameManager/enemyCount"));
+		Assert.Equal("残り2体", GameFixture.Text("GameManager/enemyCount"));
 		game.RunUntil(() => Log().Contains("合体展示物  " + Label(area) + "出現！"), "the guide log");
 
 		// Carried to the mummy's box, the mummy is put back and the cat is carried on.
@@ -248,9 +246,9 @@ public class PlayTests
 		Assert.True(union == null);
 		Assert.Same(cat, player.CarriedEnemy);
 		Assert.False(mummy.IsActive);
-		Assert.Equal("残り1体", Text("GameManager/enemyCount"));
+		Assert.Equal("残り1体", GameFixture.Text("GameManager/enemyCount"));
 		Capture(game, player, cat);
-		Assert.Equal("残り0体", Text("GameManager/enemyCount"));
+		Assert.Equal("残り0体", GameFixture.Text("GameManager/enemyCount"));
 	}
 
 	[Fact]
@@ -259,12 +257,12 @@ public class PlayTests
 		using var game = new GameFixture();
 		var player = Play(game, search: ItemId.Compass);
 		Trigger(Area(AreaName.Egypt), player);
-		Assert.Equal("エジプトエリア", Text("GameManager/areaInfo/areaText"));
+		Assert.Equal("エジプトエリア", GameFixture.Text("GameManager/areaInfo/areaText"));
 		Assert.Equal("AreaLabel5", GameFixture.Find("GameManager/areaInfo/areaLabel").GetComponent<Image>().sprite.name);
 		Trigger(Area(AreaName.Egypt), player, "OnTriggerExit");
 		Assert.Equal(AreaName.Corridor, player.CurrentAreaName);
 		Trigger(Area(AreaName.Lobby), player);
-		Assert.Equal("ロビー", Text("GameManager/areaInfo/areaText"));
+		Assert.Equal("ロビー", GameFixture.Text("GameManager/areaInfo/areaText"));
 
 		// The compass needle turns to the nearest exhibit: one to the right is at +90 degrees.
 		Exhibit(2101).transform.position = player.transform.position + new Vector3(200, 0, 0);
@@ -303,7 +301,7 @@ public class PlayTests
 			Assert.Equal("anim_Surprise", player.SurpriseIcon.EventAnimation.state);
 			game.Do("call " + player.name + "/surpriseIcon EndAction");
 			game.RunUntil(() => GameFixture.Find(slides) != null, "the step's slides");
-			Assert.StartsWith(text, Text(slides + "/text"));
+			Assert.StartsWith(text, GameFixture.Text(slides + "/text"));
 			Assert.False(exhibit.gameObject.activeSelf);
 			game.Do("tap " + slides + "/closeButton");
 			game.RunUntil(() => GameFixture.Find(slides) == null, "the slides to close");

@@ -7,13 +7,12 @@ using Xunit;
 /// <summary>The result screen, the marathon lobby and the marathon result.</summary>
 public class ResultTests
 {
-	static string TextAt(string path) => GameFixture.Find(path).GetComponent<Text>().text;
 
 	/// <summary>At the title, a new player logged in and the master data loaded.</summary>
 	static GameServer.User LogIn(GameFixture game)
 	{
 		Engine.LoadScene(SceneData.Splash);
-		game.RunUntil(() => Engine.ActiveSceneIndex == SceneData.Title && TransitionManager.Instance.GetState() == TransitionManager.TransitionState.None, "the title");
+		game.WaitForScene(SceneData.Title);
 		Api.CreateUserData("夜警");
 		bool ready = false;
 		Api.Login(tutorial => Api.GetMaster(() => ready = true, true));
@@ -39,7 +38,7 @@ public class ResultTests
 	static void Open(GameFixture game, int scene)
 	{
 		TransitionManager.Instance.SceneTransition(scene);
-		game.RunUntil(() => Engine.ActiveSceneIndex == scene && TransitionManager.Instance.GetState() == TransitionManager.TransitionState.None, "scene " + scene);
+		game.WaitForScene(scene);
 	}
 
 	/// <summary>A result screen's tap to leave is on once its counting is over.</summary>
@@ -63,14 +62,14 @@ public class ResultTests
 		Open(game, SceneData.Result);
 		WaitForTap(game, "ResultManager/tapButton");
 
-		Assert.Equal(string.Format("{0:#,0} G", score), TextAt("ResultManager/salary"));
+		Assert.Equal(string.Format("{0:#,0} G", score), GameFixture.Text("ResultManager/salary"));
 		Assert.Equal("rank" + rank, GameFixture.Find("ResultManager/rank").GetComponent<Image>().sprite.name);
 		var elements = GameFixture.Find("ResultManager/albumItemParent").transform;
 		Assert.Equal(2, elements.childCount);
 		Assert.StartsWith("called", game.Do("call ResultManager/albumItemParent/ResultAlbumElement(Clone) SetDetailModal"));
 		game.Run(0.5f);
 		Assert.NotNull(GameFixture.Find("ResultDetailModal/parent"));
-		Assert.Equal("ねむりのマミー", TextAt("ResultDetailModal/name"));
+		Assert.Equal("ねむりのマミー", GameFixture.Text("ResultDetailModal/name"));
 
 		Assert.StartsWith("tapped", game.Do("tap ResultManager/tapButton"));
 		WaitForScene(game, SceneData.Home);
@@ -86,7 +85,7 @@ public class ResultTests
 		Open(game, SceneData.Result);
 		WaitForTap(game, "ResultManager/tapButton");
 
-		Assert.Equal(string.Format("{0:#,0} G", DataInfoManager.Instance.Score * 2), TextAt("ResultManager/salary"));
+		Assert.Equal(string.Format("{0:#,0} G", DataInfoManager.Instance.Score * 2), GameFixture.Text("ResultManager/salary"));
 		Assert.False(DataInfoManager.Instance.IsDoubleScore);
 	}
 
@@ -122,8 +121,8 @@ public class ResultTests
 		Open(game, SceneData.Marathon);
 
 		Assert.Equal(new[] { "先輩", "夜警" }, GameFixture.Find(Lobby + "ranking/rankingListParent").transform.Cast<Transform>().Select(e => e.Cast<Transform>().First(c => c.name == "name").GetComponent<Text>().text));
-		Assert.Equal("2", TextAt(Lobby + "ranking/rankText"));
-		Assert.Equal("500", TextAt(Lobby + "ranking/scoreText"));
+		Assert.Equal("2", GameFixture.Text(Lobby + "ranking/rankText"));
+		Assert.Equal("500", GameFixture.Text(Lobby + "ranking/scoreText"));
 	}
 
 	[Theory]
@@ -176,7 +175,7 @@ public class ResultTests
 		game.Do("tap " + Lobby + "stageButton");
 		game.Run(0.5f);
 		var modal = Lobby + "uiParent/MarathonSaveCheckModal(Clone)/";
-		Assert.Equal("前回のステージ：3", TextAt(modal + "stageText"));
+		Assert.Equal("前回のステージ：3", GameFixture.Text(modal + "stageText"));
 		Assert.StartsWith("tapped", game.Do("tap " + modal + choice));
 		WaitForScene(game, SceneData.Home);
 
@@ -197,10 +196,9 @@ public class ResultTests
 		Open(game, SceneData.Result);
 		WaitForTap(game, "ResultManager/tapButton");
 		game.Do("tap ResultManager/tapButton");
-		WaitForScene(game, SceneData.Marathon);
-		game.RunUntil(() => TransitionManager.Instance.GetState() == TransitionManager.TransitionState.None, "the lobby");
-		Assert.Equal(string.Format("{0:#,0}", floor), TextAt(Lobby + "ranking/nowScoreText"));
-		Assert.Equal("1", TextAt(Lobby + "ranking/nowClearText"));
+		game.WaitForScene(SceneData.Marathon);
+		Assert.Equal(string.Format("{0:#,0}", floor), GameFixture.Text(Lobby + "ranking/nowScoreText"));
+		Assert.Equal("1", GameFixture.Text(Lobby + "ranking/nowClearText"));
 
 		StartFloor(game);
 		Assert.Equal(2, DataInfoManager.Instance.DifficultyId);
@@ -210,8 +208,8 @@ public class ResultTests
 		Open(game, SceneData.MarathonResult);
 		WaitForTap(game, "MarathonResultManager/tapButton");
 
-		Assert.Equal("2", TextAt("MarathonResultManager/floarText"));
-		Assert.Equal(string.Format("{0:#,0}", total), TextAt("MarathonResultManager/scoreText"));
+		Assert.Equal("2", GameFixture.Text("MarathonResultManager/floarText"));
+		Assert.Equal(string.Format("{0:#,0}", total), GameFixture.Text("MarathonResultManager/scoreText"));
 		Assert.True(DataInfoManager.Instance.IsHighScore);
 		Assert.Equal(DataInfoManager.RANK_UPDATE.UP, DataInfoManager.Instance.IsRankUpdate);
 		Assert.Equal(total, user.marathon_score);

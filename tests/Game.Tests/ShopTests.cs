@@ -35,7 +35,6 @@ public class ShopTests
 
 	static string Text(Component parent, string child) => Child(parent, child).GetComponent<Text>().text;
 
-	static string Text(string path) => GameFixture.Find(path).GetComponent<Text>().text;
 
 	/// <summary>Taps a row's + or - button (a press and release of its repeat button).</summary>
 	static void Press(Component row, string button, int times = 1)
@@ -58,10 +57,10 @@ public class ShopTests
 			user.light_range_count = 25;
 		});
 
-		Assert.Equal("夜警", Text(Info + "name"));
-		Assert.Equal("1,000 G", Text(Info + "coin"));
-		Assert.Equal("3", Text(Info + "battery"));
-		Assert.Equal("ステージモード警備中！", Text(Info + "label"));
+		Assert.Equal("夜警", GameFixture.Text(Info + "name"));
+		Assert.Equal("1,000 G", GameFixture.Text(Info + "coin"));
+		Assert.Equal("3", GameFixture.Text(Info + "battery"));
+		Assert.Equal("ステージモード警備中！", GameFixture.Text(Info + "label"));
 
 		var rows = Rows();
 		Assert.Equal(6, rows.Length);
@@ -89,9 +88,9 @@ public class ShopTests
 		// Batteries: 600 G is spent, so the fifth 100 G battery would pass the 1,000 G held.
 		Press(rows[0], "upRepeatButton", 5);
 		Assert.Equal("4", Text(rows[0], "countText"));
-		Assert.Equal("1,000 G", Text("ShopManager/itemBuyList/totalPriceText"));
+		Assert.Equal("1,000 G", GameFixture.Text("ShopManager/itemBuyList/totalPriceText"));
 		Press(rows[0], "downRepeatButton");
-		Assert.Equal("900 G", Text("ShopManager/itemBuyList/totalPriceText"));
+		Assert.Equal("900 G", GameFixture.Text("ShopManager/itemBuyList/totalPriceText"));
 
 		game.Do("call ShopManager/itemBuyList OnPush");
 		game.Run(0.5f);
@@ -103,11 +102,11 @@ public class ShopTests
 		Assert.Equal(100, user.coin);
 		Assert.Equal(6, user.battery);
 		Assert.Equal(99, user.items[1]);
-		Assert.Equal("100 G", Text(Info + "coin"));
-		Assert.Equal("6", Text(Info + "battery"));
+		Assert.Equal("100 G", GameFixture.Text(Info + "coin"));
+		Assert.Equal("6", GameFixture.Text(Info + "battery"));
 		Assert.Equal("99", Text(rows[1], "haveCountText"));
 		Assert.Equal("6", Text(rows[0], "haveCountText"));
-		Assert.Equal("0 G", Text("ShopManager/itemBuyList/totalPriceText"));
+		Assert.Equal("0 G", GameFixture.Text("ShopManager/itemBuyList/totalPriceText"));
 	}
 
 	[Fact]
@@ -121,7 +120,7 @@ public class ShopTests
 		Press(Light(LIGHTTYPE.RANGE), "upRepeatButton", 3);
 		Assert.Equal("+3", Text(Light(LIGHTTYPE.RANGE), "countText"));
 		Assert.Equal("Lv 2", Text(Light(LIGHTTYPE.RANGE), "levelText"));
-		Assert.Equal("350 G", Text("ShopManager/lightUpList/totalPriceText"));
+		Assert.Equal("350 G", GameFixture.Text("ShopManager/lightUpList/totalPriceText"));
 
 		game.Do("call ShopManager/lightUpList OnPush");
 		game.Run(0.5f);
@@ -134,15 +133,15 @@ public class ShopTests
 		Assert.Equal(650, user.coin);
 		Assert.Equal(3, user.light_battery_count);
 		Assert.Equal(11, user.light_range_count);
-		Assert.Equal("650 G", Text(Info + "coin"));
+		Assert.Equal("650 G", GameFixture.Text(Info + "coin"));
 		Assert.Equal("+0", Text(Light(LIGHTTYPE.RANGE), "countText"));
-		Assert.Equal("0 G", Text("ShopManager/lightUpList/totalPriceText"));
+		Assert.Equal("0 G", GameFixture.Text("ShopManager/lightUpList/totalPriceText"));
 
 		const string effect = "ShopManager/lightUpList/uiParent/LightUpEffectModal(Clone)/";
 		game.Run(2f);
-		Assert.Equal("Lv 1", Text(effect + "RANGE/beforeLevelText"));
-		Assert.Equal("Lv 2", Text(effect + "RANGE/afterLevelText"));
-		Assert.Equal("Lv 1", Text(effect + "BATTERY/afterLevelText"));
+		Assert.Equal("Lv 1", GameFixture.Text(effect + "RANGE/beforeLevelText"));
+		Assert.Equal("Lv 2", GameFixture.Text(effect + "RANGE/afterLevelText"));
+		Assert.Equal("Lv 1", GameFixture.Text(effect + "BATTERY/afterLevelText"));
 		Assert.Null(GameFixture.Find(effect + "ANGLE"));
 	}
 
@@ -155,7 +154,7 @@ public class ShopTests
 		Press(Light(LIGHTTYPE.ANGLE), "upRepeatButton");
 		game.Do("tap ShopManager/backButton");
 		game.Run(0.5f);
-		Assert.Equal("強化が完了していません。\nホームへ戻りますか？", Text(BackModal + "/confirmationText"));
+		Assert.Equal("強化が完了していません。\nホームへ戻りますか？", GameFixture.Text(BackModal + "/confirmationText"));
 		game.Do("tap " + BackModal + "/cancelButton");
 		game.Run(0.5f);
 		Assert.Null(GameFixture.Find(BackModal));
@@ -164,7 +163,7 @@ public class ShopTests
 		Press(Rows()[0], "upRepeatButton");
 		game.Do("tap ShopManager/backButton");
 		game.Run(0.5f);
-		Assert.Equal("購入が完了していません。\nホームへ戻りますか？", Text(BackModal + "/confirmationText"));
+		Assert.Equal("購入が完了していません。\nホームへ戻りますか？", GameFixture.Text(BackModal + "/confirmationText"));
 		Assert.Equal(SceneData.Shop, Engine.ActiveSceneIndex);
 		game.Do("tap " + BackModal + "/yesButton");
 		game.RunUntil(() => Engine.ActiveSceneIndex == SceneData.Home, "the home scene");
@@ -188,7 +187,7 @@ public class ShopTests
 		var user = OpenShop(game, u => u.tutorial.Remove((int)Tutorial_Type.SHOP));
 
 		const string slide = "TutorialManager/parent/SlideModal(Clone)";
-		Assert.Equal("ショップではアイテムを買ったりライトを強化できます。", Text(slide + "/text"));
+		Assert.Equal("ショップではアイテムを買ったりライトを強化できます。", GameFixture.Text(slide + "/text"));
 		Assert.False(user.tutorial.ContainsKey((int)Tutorial_Type.SHOP));
 		game.Do("tap " + slide + "/closeButton");
 		game.RunUntil(() => user.tutorial.ContainsKey((int)Tutorial_Type.SHOP), "the tutorial flag");

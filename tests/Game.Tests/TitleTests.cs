@@ -15,8 +15,7 @@ public class TitleTests
 	static void StartToTitle(GameFixture game)
 	{
 		Engine.LoadScene(SceneData.Splash);
-		game.RunUntil(() => Engine.ActiveSceneIndex == SceneData.Title, "the title scene");
-		game.RunUntil(() => TransitionManager.Instance.GetState() == TransitionManager.TransitionState.None, "the title fade");
+		game.WaitForScene(SceneData.Title);
 		Assert.StartsWith("called", game.Do("call TitleManager SkipAnimation"));
 		Assert.NotNull(GameFixture.Find("TitleManager/tapLogo"));
 	}
