@@ -14,7 +14,7 @@ public enum EffectName { ObjectClearEffect, ObjectGetEffect, ObjectSetEffect, En
 public enum GameState { Start, Prepare, Playing, End }
 
 /// <summary>Master m_item item_id values; None is DataInfoManager's -1, no item chosen.</summary>
-public enum ItemId { None = -1, Skates = 1, Transporter, Bear, Monocle, Compass }
+public enum ItemId { None = -1, Skates = 1, Transporter, Bear, Monocle = 31, Compass }
 
 /// <summary>Light growth types; MAX is their count.</summary>
 public enum LIGHTTYPE { BATTERY, RANGE, ANGLE, MAX }

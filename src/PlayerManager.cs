@@ -46,9 +46,9 @@ public class PlayerManager : SingletonBehaviour<PlayerManager>
     {
         Player player;
 
-        // The Monocle search item selects the glasses variant of each prefab; any other value
-        // selects the no-glasses variant.
-        if (SingletonBehaviour<DataInfoManager>.Instance.SearchItemId != (int)ItemId.Monocle)
+        // Search item 31 selects the glasses variant of each prefab; any other value selects the
+        // no-glasses variant.
+        if (SingletonBehaviour<DataInfoManager>.Instance.SearchItemId != 31)
         {
             switch ((ItemId)SingletonBehaviour<DataInfoManager>.Instance.RideItemId)
             {

@@ -1,13 +1,14 @@
 using System.Linq;
 using UnityEngine;
+using UnityEngine.UI;
 
 public static partial class Scenes
 {
 	/// <summary>
 	/// The album: the exhibition pages (area_id 2 to 6) and the union page, each a row of ten
 	/// exhibit slots (a union page holds ten, UserAlbumList), the ticket count, the detail modal
-	/// (its hidden panel, the area icons from area_id 2 and the locks of hints 1 to 3) and the
-	/// tutorial's parent.
+	/// (its hidden panel, the area icons from area_id 2 and the locks of hints 1 to 3), the
+	/// exhibition and union tabs and the tutorial's parent.
 	/// </summary>
 	static partial void Album()
 	{
@@ -25,17 +26,28 @@ public static partial class Scenes
 			Set(album, "pageLists", lists.ToList());
 			Set(album, "detailModal", detail);
 			Set(album, "ticket", Child<Ticket>(album, "ticket"));
+			// The tabs, wired in the editor: each shows its list from the first page and hides the other.
+			foreach (var shown in lists)
+			{
+				Child<Button>(album, shown.name + "Tab", tab => tab.onClick.AddListener(() =>
+				{
+					foreach (var list in lists) { list.gameObject.SetActive(list == shown); }
+					shown.ResetPage();
+				}));
+			}
 		});
 
 		static PageList Pages(Component album, string name, int count)
 		{
 			var list = Child<PageList>(album, name);
-			Set(list, "pageList", Enumerable.Range(0, count).Select(i =>
+			var pages = Enumerable.Range(0, count).Select(i =>
 			{
 				var page = Child<Page>(list, "page" + i);
 				Set(page, "charaDataList", Enumerable.Range(0, 10).Select(j => Child<AlbumCharaData>(page, "exhibit" + j)).ToList());
 				return page;
-			}).ToList());
+			}).ToList();
+			Set(list, "pageList", pages);
+			Set(list, "buttonShadowList", pages.Select(page => Child<Image>(page, "buttonShadow")).ToList());
 			return list;
 		}
 	}

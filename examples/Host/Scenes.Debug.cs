@@ -24,7 +24,7 @@ public static partial class Scenes
 
 	/// <summary>
 	/// The debug modal prefabs: the log filters on, the system debug buttons in their order
-	/// (battery, time, light).
+	/// (battery, time, light), the speed slider's range.
 	/// </summary>
 	static void DebugPrefabs()
 	{
@@ -34,6 +34,8 @@ public static partial class Scenes
 			if (child.GetComponent<Toggle>() != null) { child.GetComponent<Toggle>().isOn = true; }
 		}
 		var other = Resources.Load<DebugOtherModal>(ResourceList.Ui.Modal.DEBUG_OTHER_MODAL);
+		// The speed slider reaches past the player's speeds (30, more with a ride item).
+		Set(Get<Slider>(other, "sliderSpeed"), "m_MaxValue", 100f);
 		Set(other, "buttonList", new[] { "batteryButton", "timeButton", "lightButton" }.Select(name =>
 		{
 			var button = new GameObject(name).AddComponent<Button>();

@@ -11,8 +11,8 @@ namespace GameServer
     {
         /// <summary>Tutorial columns: (int)Tutorial_Type. HowToPlayModal indexes its names by it from 1 ("null" at 0).</summary>
         public const int TutMain = 1, TutHome = 2, TutShop = 3, TutAlbum = 4, TutMarathon = 5;
-        /// <summary>Stages of the stage list; clearing the last one opens the marathon.</summary>
-        public const int StageMax = 5;
+        /// <summary>Stages of the stage list; clearing the last one at EXPERT (Difficulty 4) opens the marathon.</summary>
+        public const int StageMax = 5, Expert = 4;
         public const int FirstOpenStage = 0;
         const int NameMax = 8, CountMax = 99, LightPointMax = 90, GameMarathon = 1;
 
@@ -275,11 +275,11 @@ namespace GameServer
             {
                 var key = (stage, difficulty);
                 u.stage_rank[key] = u.stage_rank.TryGetValue(key, out int best) ? Math.Min(best, rank) : rank;
+                if (stage == StageMax && difficulty == Expert) u.open_marathon = true;
                 if (stage > u.open_stage)
                 {
                     int before = u.open_stage;
                     u.open_stage = stage;
-                    if (stage == StageMax) u.open_marathon = true;
                     var item = ItemRows.FirstOrDefault(x => (int)x["open_stage"] > before && (int)x["open_stage"] <= u.open_stage);
                     if (item != null) answer["open_item"] = (int)item["item_id"];
                 }

@@ -74,6 +74,22 @@ public class AlbumTests
 	}
 
 	[Fact]
+	public void TheTabsSwitchToTheUnionPageAndBack()
+	{
+		using var game = new GameFixture();
+		OpenAlbum(game, user => user.album[7001] = new GameServer.AlbumState { is_open = true });
+		Assert.StartsWith("tapped", game.Do("tap AlbumManager/unionTab"));
+		Assert.Null(GameFixture.Find(Exhibit + "0"));
+		Assert.StartsWith("called", game.Do("call AlbumManager/union/page0/exhibit0 OnPush"));
+		game.RunUntil(() => GameFixture.Find(Detail + "parent") != null, "the detail panel");
+		Assert.Equal("ねこマミー", GameFixture.Text(Detail + "name"));
+
+		Assert.StartsWith("tapped", game.Do("tap AlbumManager/exhibitionTab"));
+		Assert.NotNull(GameFixture.Find(Exhibit + "0"));
+		Assert.Null(GameFixture.Find("AlbumManager/union"));
+	}
+
+	[Fact]
 	public void TappingAnExhibitShowsItsNameTextAndOpenedHints()
 	{
 		using var game = new GameFixture();

@@ -108,15 +108,16 @@ public class DebugTests
 		game.Run(0.5f);
 		const string modal = "DebugMenuModal/parent/ModalController(Clone)/content/DebugOtherModal(Clone)";
 		Assert.Equal(player.Speed.ToString(), GameFixture.Find(modal + "/nowSpeed").GetComponent<Text>().text);
+		Assert.Equal(player.Speed, GameFixture.Find(modal + "/sliderSpeed").GetComponent<Slider>().value);
 		Assert.StartsWith("tapped", game.Do("tap " + modal + "/batteryButton"));
 		Assert.StartsWith("tapped", game.Do("tap " + modal + "/timeButton"));
 		Assert.StartsWith("tapped", game.Do("tap " + modal + "/lightButton"));
-		GameFixture.Find(modal + "/sliderSpeed").GetComponent<Slider>().value = 0.5f;
+		Assert.StartsWith("typed", game.Do("type " + modal + "/sliderSpeed 45"));
 		Assert.StartsWith("called", game.Do("call " + modal + " ChangeSpeed"));
 
 		Assert.Equal(battery.maxBatteryPower, battery.GetRemainPowerValue());
 		Assert.Equal(180, timer.GetRemainingTime());
-		Assert.Equal(0.5f, player.Speed);
+		Assert.Equal(45, player.Speed);
 		Assert.False(fieldLight.activeSelf);
 	}
 }

@@ -21,14 +21,19 @@ public class GameTests
 	internal static GameServer.User PlayStage(GameFixture game, int difficulty)
 	{
 		var user = Login(game, true);
+		StartStage(game, difficulty, 1);
+		return user;
+	}
+
+	static void StartStage(GameFixture game, int difficulty, int stage)
+	{
 		Api.GameStart(new Dictionary<int, int>(), () =>
 		{
-			DataInfoManager.Instance.SetStageId(difficulty, 1);
+			DataInfoManager.Instance.SetStageId(difficulty, stage);
 			TransitionManager.Instance.SceneTransition(SceneData.Main);
 		}, () => { });
 		game.RunUntil(() => Engine.ActiveSceneIndex == SceneData.Main, "the game scene");
 		EndStartAnimation(game);
-		return user;
 	}
 
 	/// <summary>The start animation's clip ends: its event calls the game's handler.</summary>
@@ -143,6 +148,22 @@ public class GameTests
 		Assert.Equal(0, user.stage_rank[(1, 1)]);
 
 		game.RunUntil(() => Engine.ActiveSceneIndex == SceneData.Result, "the result scene");
+	}
+
+	[Fact]
+	public void ClearingTheLastStageOpensTheMarathonOnlyAtExpert()
+	{
+		using var game = new GameFixture();
+		var user = Login(game, true);
+		user.open_stage = GameServer.Server.StageMax - 1;
+		foreach (var (difficulty, open) in new[] { (Difficulty.Hard, false), (Difficulty.Expert, true) })
+		{
+			StartStage(game, (int)difficulty, GameServer.Server.StageMax);
+			Capture();
+			game.WaitForScene(SceneData.Result);
+			Assert.Equal(GameServer.Server.StageMax, user.open_stage);
+			Assert.Equal(open, user.open_marathon);
+		}
 	}
 
 	[Fact]

@@ -125,10 +125,10 @@ public class HomeTests
 
 		Assert.Equal(100, user.coin);
 		Assert.Equal(0, user.items[1]);
-		Assert.Equal(0, user.items[4]);
+		Assert.Equal(0, user.items[(int)ItemId.Monocle]);
 		Assert.NotNull(user.game_token);
 		var data = DataInfoManager.Instance;
-		Assert.Equal((2, 2, 1, 4), (data.StageId, data.DifficultyId, data.RideItemId, data.SearchItemId));
+		Assert.Equal((2, 2, 1, (int)ItemId.Monocle), (data.StageId, data.DifficultyId, data.RideItemId, data.SearchItemId));
 		Assert.True(data.UserLightValue.light_range > 0);
 	}
 
