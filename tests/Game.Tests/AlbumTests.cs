@@ -26,7 +26,7 @@ public class AlbumTests
 		game.Do("tap TitleManager/uiParent/ContractModal(Clone)/yesButton");
 		game.Run(0.5f);
 		game.Do("call TitleManager/uiParent/ModalController(Clone) OnPushOK");
-		game.RunUntil(() => Engine.ActiveSceneIndex == SceneData.Tutorial, "the tutorial scene");
+		game.WaitForScene(SceneData.Tutorial);
 
 		var user = game.Server.Users.Values.Single();
 		lock (game.Server.Users)
@@ -36,7 +36,8 @@ public class AlbumTests
 			setup?.Invoke(user);
 		}
 		TransitionManager.Instance.SceneTransition(SceneData.Album);
-		game.RunUntil(() => Engine.ActiveSceneIndex == SceneData.Album && AlbumManager.Instance.exhibitionAlbum != null, "the album");
+		game.WaitForScene(SceneData.Album);
+		game.RunUntil(() => AlbumManager.Instance.exhibitionAlbum != null, "the album");
 		return user;
 	}
 
