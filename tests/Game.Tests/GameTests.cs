@@ -25,11 +25,14 @@ public class GameTests
 		return user;
 	}
 
-	static void StartStage(GameFixture game, int difficulty, int stage)
+	/// <summary>Starts a stage with the chosen items (item type -> item id) as home's stage start does, and plays until the start animation ends.</summary>
+	internal static void StartStage(GameFixture game, int difficulty, int stage, Dictionary<int, int> items = null)
 	{
-		Api.GameStart(new Dictionary<int, int>(), () =>
+		items ??= new Dictionary<int, int>();
+		Api.GameStart(items, () =>
 		{
 			DataInfoManager.Instance.SetStageId(difficulty, stage);
+			DataInfoManager.Instance.SetStageItemId(items);
 			TransitionManager.Instance.SceneTransition(SceneData.Main);
 		}, () => { });
 		game.RunUntil(() => Engine.ActiveSceneIndex == SceneData.Main, "the game scene");

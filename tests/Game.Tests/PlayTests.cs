@@ -19,14 +19,7 @@ public class PlayTests
 		var items = new Dictionary<int, int>();
 		if (ride != ItemId.None) { items[1] = (int)ride; user.items[(int)ride] = 1; }
 		if (search != ItemId.None) { items[2] = (int)search; user.items[(int)search] = 1; }
-		Api.GameStart(items, () =>
-		{
-			DataInfoManager.Instance.SetStageId(1, 1);
-			DataInfoManager.Instance.SetStageItemId(items);
-			TransitionManager.Instance.SceneTransition(SceneData.Main);
-		}, () => { });
-		game.RunUntil(() => Engine.ActiveSceneIndex == SceneData.Main, "the game scene");
-		GameTests.EndStartAnimation(game);
+		GameTests.StartStage(game, 1, 1, items);
 		game.Run(0.2f);
 		return PlayerManager.Instance.GetPlayer();
 	}
