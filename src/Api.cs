@@ -196,11 +196,14 @@ public class Api
             string json = MiniJSON.Json.Serialize(dic);
             Common comdata = JsonUtility.FromJson<Common>(json);
             AppDebug.LogError("ログインに失敗しました。");
-            // On a failed login the stored device id is deleted and userdata is cleared.
-            // HaveUserPrefs then returns false, so the next launch has to go through
-            // CreateUserData again.
-            PlayerPrefs.DeleteKey("uuid");
-            SingletonBehaviour<NetManager>.Instance.userdata = null;
+            // When the server refuses the login, the stored device id is deleted and userdata is
+            // cleared. HaveUserPrefs then returns false, so the next launch has to go through
+            // CreateUserData again. A server that fails to answer (no common block) keeps both.
+            if (dic != null)
+            {
+                PlayerPrefs.DeleteKey("uuid");
+                SingletonBehaviour<NetManager>.Instance.userdata = null;
+            }
 
             SingletonBehaviour<NetManager>.Instance.OpenErrorModal("エラー", comdata.message, errorCB);
 

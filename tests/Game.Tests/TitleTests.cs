@@ -165,4 +165,45 @@ public class TitleTests
 		game.RunUntil(() => loads > 0, "a scene load");
 		Assert.Equal(SceneData.Title, Engine.ActiveSceneIndex);
 	}
+
+	[Fact]
+	public void LoginTheServerFailsToAnswerKeepsTheDeviceAndTheRetryLogsTheSameUserIn()
+	{
+		using var game = new GameFixture();
+		SignUp(game, "夜警");
+		game.RunUntil(() => Engine.ActiveSceneIndex == SceneData.Tutorial, "the tutorial scene");
+		var user = game.Server.Users.Values.Single();
+
+		game.Restart();
+		StartToTitle(game);
+		game.Server.Failing.Add("login");
+		game.Do("tap TitleManager/startButton");
+		var modal = "NetManager/uiParent/ConfirmationModal(Clone)";
+		game.RunUntil(() => GameFixture.Find(modal) != null, "the error modal");
+		Assert.Equal("通信エラー", GameFixture.Text(modal + "/modalName"));
+		game.Server.Failing.Clear();
+		game.Do("call " + modal + " OnPushOK");
+		game.WaitForScene(SceneData.Title);
+		Assert.Equal(user.uuid, Aes.Decryption(PlayerPrefs.GetString(NetManager.UUID_KEY)));
+
+		StartToTitle(game);
+		game.Do("tap TitleManager/startButton");
+		game.RunUntil(() => Engine.ActiveSceneIndex == SceneData.Tutorial, "the tutorial scene");
+		Assert.Single(game.Server.Users);
+		Assert.Equal("夜警", NetManager.Instance.userdata.username);
+	}
+
+	[Fact]
+	public void SoundBundleTheServerFailsToSendShowsTheConnectionError()
+	{
+		using var game = new GameFixture();
+		game.Server.Failing.Add("resource/AssetBundle/Android/se");
+		SignUp(game, "夜警");
+		var modal = "NetManager/uiParent/ConfirmationModal(Clone)";
+		// The sign-up's login and master data go through; the sound bundle after them fails.
+		game.RunUntil(() => GameFixture.Find(modal) != null, "the error modal");
+		Assert.Single(game.Server.Users);
+		Assert.Equal("通信エラー", GameFixture.Text(modal + "/modalName"));
+		Assert.Null(NetManager.Instance.assetBundle);
+	}
 }
