@@ -25,8 +25,8 @@ public class NetManager : SingletonBehaviour<NetManager>
 	protected Queue<AccessContainer> requestList = new Queue<AccessContainer>();
 
 	/// <summary>
-	/// null means idle; cleared when a response accepts moving on, or on Cancel, Exit or an asset
-	/// bundle success.
+	/// null means idle; cleared when a response accepts moving on, or on Cancel, Exit, an asset
+	/// bundle success or a failed offline read.
 	/// </summary>
 	protected AccessContainer request = null;
 
@@ -211,6 +211,7 @@ public class NetManager : SingletonBehaviour<NetManager>
 				} else {
 					HttpCode(www, container);
 				}
+				www.Dispose();
 				break;
 		}
 		yield return null;
@@ -236,14 +237,17 @@ public class NetManager : SingletonBehaviour<NetManager>
 			yield return null;
 		}
 
-		// A success frees the queue here whatever SuccessResponse would say; a failed cast leaves
-		// the previous bundle in assetBundle.
+		// A success frees the queue here whatever SuccessResponse would say; an HTTP error or data
+		// that is no bundle gives no bundle and fails as a network error does.
+		AssetBundle bundle = null;
 		if (!www.isNetworkError) {
 			try {
-				assetBundle = ((DownloadHandlerAssetBundle)www.downloadHandler).assetBundle;
+				bundle = ((DownloadHandlerAssetBundle)www.downloadHandler).assetBundle;
 			} catch (Exception) {
 			}
-
+		}
+		if (bundle != null) {
+			assetBundle = bundle;
 			request = null;
 
 			AppDebug.Log("HTTP通信(response)assetbundle load");
@@ -252,7 +256,7 @@ public class NetManager : SingletonBehaviour<NetManager>
 			FailureResponse(www, container);
 			Debug.LogError(www.error);
 		}
-
+		www.Dispose();
 	}
 
 	/// <summary>
@@ -274,6 +278,7 @@ public class NetManager : SingletonBehaviour<NetManager>
 
 		} catch (Exception e) {
 			Debug.LogErrorFormat("source:{0},message:{1}", e.Source, e.Message);
+			request = null;
 		}
 	}
 
