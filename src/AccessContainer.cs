@@ -185,7 +185,7 @@ public class AccessContainer
                 }
 
                 //共通エラーを処理してthenに入らない場合
-                if (!container.errorCallBack(dic["common"], null))
+                if (container.errorCallBack == null || !container.errorCallBack(dic["common"], null))
                 {
                     //共通のエラーモーダルウィンドウ
                     SingletonBehaviour<NetManager>.Instance.OpenErrorModal("通信エラー", erorLog, null, true);

@@ -19,21 +19,21 @@ public abstract class SavableSingletonBase<T> where T : SavableSingletonBase<T>,
     {
         get
         {
-            // A missing or empty file leaves instance null and opens the error modal. Deleting the
-            // "version" key makes the next start download master data again.
+            // A missing, empty or unreadable file leaves instance null and opens the error modal.
+            // Deleting the "version" key makes the next start download master data again.
             if (instance == null)
             {
 				string data = File.Exists(GetSavePath()) ? File.ReadAllText(GetSavePath()) : null;
-                if (string.IsNullOrEmpty(data) || data.Length <= 0)
+                if (!string.IsNullOrEmpty(data))
+                {
+                    LoadFromJSON(data);
+                }
+                if (instance == null)
                 {
                     SingletonBehaviour<NetManager>.Instance.OpenErrorModal("0", "マスター取得失敗\nタイトルに戻ります", null, true);
 
                     // バージョンキーをデリートして、マスター取得し直せるように
                     UnityEngine.PlayerPrefs.DeleteKey("version");                    
-                }
-                else if (data.Length > 0)
-                {
-                    LoadFromJSON(data);
                 }
             }
 
@@ -141,7 +141,7 @@ public abstract class SavableSingletonBase<T> where T : SavableSingletonBase<T>,
     private static string GetSaveKey()
     {
         // The SHA1 of the type's full name, shown as hyphenated hex, is stable for a given name.
-        var cryptoServiceProvider = new SHA1CryptoServiceProvider();
+        using var cryptoServiceProvider = new SHA1CryptoServiceProvider();
         byte[] bytes = cryptoServiceProvider.ComputeHash(Encoding.ASCII.GetBytes(typeof(T).FullName));
         return BitConverter.ToString(bytes);
     }
