@@ -37,9 +37,10 @@ public abstract class EnemyBase : CharacterBase
     protected bool[] passedRoute;
     [SerializeField] protected int currentRoutePoint;
     protected PoolableObjectBase hitLightEffect;
+    private Action onLightExit;
     [SerializeField] protected float lightInterval = 0.5f;
     protected float currentlightInterval;
-    [SerializeField] protected float slowDownRate = -0.5f;
+    [SerializeField] protected float slowDownRate = 0.5f;
     [SerializeField] protected float recoveryRate = 0.1f;
     protected float remainRecoverTime;
 
@@ -429,9 +430,9 @@ public abstract class EnemyBase : CharacterBase
                     parent: transform);
             }
 
-            // A handler is added on every entry and is never removed, so it clears whatever effect
-            // is current when that light reports its exit.
-            other.GetComponent<SquarePyramidCollider>().OnExit += () =>
+            // One handler is kept and added at most once to each light, so it clears whatever
+            // effect is current when that light reports its exit.
+            onLightExit ??= () =>
             {
                 if (hitLightEffect)
                 {
@@ -440,6 +441,8 @@ public abstract class EnemyBase : CharacterBase
 
                 hitLightEffect = null;
             };
+            other.GetComponent<SquarePyramidCollider>().OnExit -= onLightExit;
+            other.GetComponent<SquarePyramidCollider>().OnExit += onLightExit;
         }
 
         if (other.transform.CompareTag("Enemy"))
@@ -639,9 +642,9 @@ public abstract class EnemyBase : CharacterBase
     public bool CheckCurrentState(EnemyState state)
     {
         var name = "State_";
-        // This logs an error when the method name does start with "State_", the opposite of what
-        // the message says; the comparison still runs.
-        if (state.Method.ToString().StartsWith(name))
+        // An error is logged for a method whose name does not start with "State_"; the comparison
+        // still runs.
+        if (!state.Method.Name.StartsWith(name))
         {
             Debug.LogError("This is not state function!!");
         }
@@ -941,6 +944,8 @@ public abstract class EnemyBase : CharacterBase
 
             yield return null;
         }
+
+        currentCoroutine = null;
     }
 
     #endregion

@@ -204,6 +204,32 @@ public class PlayTests
 	}
 
 	[Fact]
+	public void AnExhibitPutAwayWhileFleeingFleesAndCalmsDownAgainOnceOut()
+	{
+		using var game = new GameFixture();
+		var player = Play(game);
+		var mummy = Exhibit(2101);
+		mummy.transform.position = player.transform.position + new Vector3(150, 0, 0);
+		Trigger(mummy.Sensor, player);
+		game.Frames(10);
+		Assert.True(mummy.CheckCurrentState(EnemyBase.EnemyAvoidState.SmartGoFar));
+
+		// Put back in its box while fleeing, then out again on the floor as the map's spawn does.
+		mummy.SetEnemyActive(false);
+		game.Frames(3);
+		mummy.SetEnemyActive(true, player.transform.position + new Vector3(150, 0, 0));
+		Trigger(mummy.Sensor, player);
+		game.Frames(10);
+		Assert.True(mummy.CheckCurrentState(EnemyBase.EnemyAvoidState.SmartGoFar));
+		Assert.True(Vector3.Distance(mummy.Agent.destination, player.transform.position) > 1000);
+
+		// Its agent takes it far away, where it calms down and goes back to its patrol.
+		mummy.transform.position = mummy.Agent.destination;
+		game.Run(8);
+		Assert.True(mummy.CheckCurrentState(EnemyBase.EnemyWanderState.RandomNextArea));
+	}
+
+	[Fact]
 	public void TwoExhibitsOfARecipeBecomeTheUnionWhichSplitsAtTheirBoxes()
 	{
 		using var game = new GameFixture();
