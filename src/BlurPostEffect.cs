@@ -60,7 +60,10 @@ public class BlurPostEffect : MonoBehaviour
         }
 
         Graphics.Blit(last, dest);
-        // When intensity is 0, last is source and gets released here.
-        RenderTexture.ReleaseTemporary(last);
+        // When no level was made, last is source, which is not a temporary and is not released.
+        if (last != source)
+        {
+            RenderTexture.ReleaseTemporary(last);
+        }
     }
 }

@@ -271,6 +271,7 @@ public class GameManager :SingletonBehaviour<GameManager>
 
         else
         {
+            SetDic(SingletonBehaviour<NetManager>.Instance.assetBundle.LoadAllAssets<Sprite>());
             mapField.CreateField(
                 (time) =>
                 {
