@@ -49,7 +49,7 @@ public class AnimationEvent : MonoBehaviour
     {
         if (actionDic == null) { return; }
 
-        if (actionDic[key] != null)
+        if (actionDic.ContainsKey(key) && actionDic[key] != null)
         {
             actionDic[key]();
         }

@@ -9,7 +9,7 @@ public class AreaInfo : MonoBehaviour
     [SerializeField] Image areaLabel;
     [SerializeField] Text areaText;
     public Sprite[] areaLabelList;
-    AreaName areaInfoId;//判断用のID
+    AreaName areaInfoId = AreaName.None;//判断用のID
     /// <summary>
     /// The order follows the numeric AreaName values used as indexes, so areaLabelList must be laid
     /// out in the same order.

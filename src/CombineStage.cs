@@ -53,10 +53,10 @@ public class CombineStage {
     /// <returns>成功時にはtrue、失敗時にはfalse</returns>
     public bool TryCombine(out CombinedEnemyBase combinedEnemy, System.Action cutInCallback = null)
     {
-        if (recipe == null)
+        if (recipe == null || SingletonBehaviour<GameManager>.Instance.IsFaild)
         {
-            // The game-failed check runs only when no recipe is cached yet, so one found by
-            // TryGetRecipe earlier skips it.
+            // A recipe found by TryGetRecipe earlier is looked up again; the game-failed check
+            // runs either way.
             if (!TryGetRecipe()||SingletonBehaviour<GameManager>.Instance.IsFaild)
             {
                 combinedEnemy = null;

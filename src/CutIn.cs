@@ -126,11 +126,8 @@ public class CutIn : MonoBehaviour
         // Re-enabled in Finish.
         uiCanvas.enabled = false;
 
-        // A null callback keeps any earlier endCallback, which Finish then runs again.
-        if (callback != null)
-        {
-            endCallback = callback;
-        }
+        // A null callback clears any earlier endCallback, so Finish does not run it again.
+        endCallback = callback;
 
         isStart = true;
         SingletonBehaviour<AudioManager>.Instance.PlaySE("se_inGame_happening");

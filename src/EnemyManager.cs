@@ -288,19 +288,20 @@ public class EnemyManager : SingletonBehaviour<EnemyManager>
 
 	public void ToStaticEnemy(int enemy_id)
 	{
+		bool found = false;
 		for (int i = 0; i < candidateEnemyPairs.Count; i++)
 		{
 			var pair = candidateEnemyPairs[i];
 			
-			// Every matching pair is made static, and the error log runs afterwards even when a
-			// match was found.
+			// Every matching pair is made static; the error is logged only when none matched.
 			if (pair.Enemy.Data.enemy_id == enemy_id)
 			{
 				ToStaticEnemy(pair.Enemy);
+				found = true;
 			}
 		}
 
-		AppDebug.LogError("Faild ToStaticEnemy(int)");
+		if (!found) AppDebug.LogError("Faild ToStaticEnemy(int)");
 	}
 
 

@@ -236,7 +236,7 @@ public class HandLight : MonoBehaviour
         if (null == battery || battery.IsDiedBattery) { return; }
 
         // Drain is applied once per whole second, not spread over frames; leftover time past one
-        // second is dropped when the counter resets.
+        // second is kept for the next.
         timeCnt += Time.deltaTime;
         if (timeCnt >= 1) // 1秒経過時
         {
@@ -247,7 +247,7 @@ public class HandLight : MonoBehaviour
                 // light never drains.
                 battery.AddPower((int)usePowerAmount);
             }
-            timeCnt = 0;
+            timeCnt -= 1;
         }
     }
 

@@ -92,8 +92,7 @@ public class Timer : MonoBehaviour
             SingletonBehaviour<GameManager>.Instance.FaildAction();
             return;
         }
-        // A second passes only after frameCnt reaches 1, and the tick itself adds no time, so each
-        // step takes slightly over one second.
+        // A second passes once frameCnt reaches 1; the time past it is kept for the next second.
         if (frameCnt >= 1)//1秒経過時
         {
             //針
@@ -112,7 +111,7 @@ public class Timer : MonoBehaviour
             }
 
             elapsedTime++;
-            frameCnt = 0;
+            frameCnt += Time.deltaTime - 1;
 
             // カウントダウン
             if (GetRemainingTime() < numberImageList.Length + 1)

@@ -52,9 +52,9 @@ public class WeatherController : MonoBehaviour
 
         public bool CheckThunder()
         {
-            // rand covers 0 to 99 and the test is <=, so a weight of 50 gives a 51 in 100 chance.
+            // rand covers 0 to 99 and the test is <, so a weight of 50 gives a 50 in 100 chance.
             int rand = Random.Range(0, 100);
-            if (rand <= this.thunderWeight)
+            if (rand < this.thunderWeight)
             {
                 AppDebug.Log("thunder!");
                 return true;
@@ -75,14 +75,14 @@ public class WeatherController : MonoBehaviour
                 bigThunderWeight
             };
             int totalWeight = smallThunderWeight + mediumThunderWeight + bigThunderWeight;
-            // rand spans 0 to total-1; with weights 70,20,10, values 0-70 give small, 71-90
-            // medium, 91-99 big.
+            // rand spans 0 to total-1; with weights 70,20,10, values 0-69 give small, 70-89
+            // medium, 90-99 big.
             int rand = Random.Range(0, totalWeight);
 
 
             for (int i = 0; i < weightArray.Length; i++)
             {
-                if (rand <= weightArray[i])
+                if (rand < weightArray[i])
                 {
                     return i;
                 }
