@@ -549,6 +549,7 @@ public class HomeManager : SingletonBehaviour<HomeManager>
                                  SingletonBehaviour<TransitionManager>.Instance.SceneTransition(3, false);
                              }, () =>
                              {
+                                 SingletonBehaviour<NetManager>.Instance.OpenErrorModal("エラー", "アイテム消費に失敗しました", null, false);
                              });
                          }, null
                          , false);
@@ -564,6 +565,7 @@ public class HomeManager : SingletonBehaviour<HomeManager>
                              SingletonBehaviour<TransitionManager>.Instance.SceneTransition(3, false);
                          }, () =>
                          {
+                             SingletonBehaviour<NetManager>.Instance.OpenErrorModal("エラー", "アイテム消費に失敗しました", null, false);
                          });
                      }
                  }, () =>

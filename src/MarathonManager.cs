@@ -301,6 +301,7 @@ public class MarathonManager : MonoBehaviour
                                 transitionManager.Connect(false);
                                 SingletonBehaviour<TransitionManager>.Instance.SceneTransition((int)TransitionManager.Scene.INGAME);
                             }, () => {
+                                SingletonBehaviour<NetManager>.Instance.OpenErrorModal("エラー", "アイテム消費に失敗しました", null, false);
                             });
                         });
                     } else {
@@ -314,6 +315,7 @@ public class MarathonManager : MonoBehaviour
                             transitionManager.Connect(false);
                             SingletonBehaviour<TransitionManager>.Instance.SceneTransition((int)TransitionManager.Scene.INGAME);
                         }, () => {
+                            SingletonBehaviour<NetManager>.Instance.OpenErrorModal("エラー", "アイテム消費に失敗しました", null, false);
                         });
                     }
                 },

@@ -132,6 +132,34 @@ public class HomeTests
 		Assert.True(data.UserLightValue.light_range > 0);
 	}
 
+	[Theory]
+	[InlineData(false)]
+	[InlineData(true)]
+	public void StartRefusedByTheServerShowsAnErrorAndFreesTheScreen(bool buy)
+	{
+		using var game = new GameFixture();
+		var user = LogInToHome(game, u =>
+		{
+			u.open_stage = 3;
+			u.coin = 400;
+			u.items[1] = 1;
+		});
+		game.Do("call HomeManager OpenStageItemModal 2");
+		game.RunUntil(() => GameFixture.Find(ItemModal) != null, "the item modal");
+		GameFixture.Find(ItemModal + "/rideItamAreaTrans").transform.Cast<Transform>().First().GetComponent<StageItem>().OnPush();
+		if (buy) { GameFixture.Find(ItemModal + "/searchItemAreaTrans").transform.Cast<Transform>().First().GetComponent<StageItem>().OnPush(); }
+		game.Run(0.5f);
+		// The skates shown as owned were used up on another device: game/start refuses.
+		lock (game.Server.Users) { user.items[1] = 0; }
+		Tap(game, ItemModal + "/startButton");
+		game.RunUntil(() => GameFixture.Find("TransitionManager/connectBg") == null, "the connecting screen to go");
+
+		Assert.NotNull(GameFixture.Find("NetManager/uiParent/ConfirmationModal(Clone)"));
+		Assert.Equal(SceneData.Home, Engine.ActiveSceneIndex);
+		Assert.Equal(buy ? 100 : 400, user.coin);
+		Assert.Null(user.game_token);
+	}
+
 	[Fact]
 	public void WatchingTheAdDoublesTheScoreAndCancelDoesNothing()
 	{

@@ -164,6 +164,30 @@ public class ResultTests
 		Assert.NotNull(user.game_token);
 	}
 
+	[Fact]
+	public void StartRefusedByTheServerShowsAnErrorAndFreesTheLobby()
+	{
+		using var game = new GameFixture();
+		var user = LogIn(game);
+		user.tutorial[GameServer.Server.TutMarathon] = true;
+		user.items[1] = 1;
+		TransitionManager.Instance.mode = TransitionManager.Mode.Marathon;
+		Open(game, SceneData.Marathon);
+		Assert.StartsWith("called", game.Do("call MarathonManager OpenStageItemModal"));
+		game.Run(0.5f);
+		const string modal = Lobby + "modalParent/StageItemModal(Clone)";
+		GameFixture.Find(modal + "/rideItamAreaTrans").transform.Cast<Transform>().First().GetComponent<StageItem>().OnPush();
+		game.Run(0.5f);
+		// The skates shown as owned were used up on another device: game/start refuses.
+		lock (game.Server.Users) { user.items[1] = 0; }
+		Assert.StartsWith("tapped", game.Do("tap " + modal + "/startButton"));
+		game.RunUntil(() => GameFixture.Find("TransitionManager/connectBg") == null, "the connecting screen to go");
+
+		Assert.NotNull(GameFixture.Find("NetManager/uiParent/ConfirmationModal(Clone)"));
+		Assert.Equal(SceneData.Marathon, Engine.ActiveSceneIndex);
+		Assert.Null(user.game_token);
+	}
+
 	[Theory]
 	[InlineData("countinueButton", true)]
 	[InlineData("newGameButton", false)]
