@@ -111,15 +111,15 @@ public class TransitionManager : SingletonBehaviour<TransitionManager>
         {
             case TransitionState.None:
                 break;
-            // _FadeTime goes down by fadeTime each frame; when it is at or below 0 it is held at
-            // 0, so the else branch that starts Loading is reached only if the value is negative.
+            // _FadeTime goes down by fadeTime each frame and is held at 0; the frame after it
+            // reaches 0 the else branch starts Loading.
             case TransitionState.FadeIn:
 				fadeMat.EnableKeyword(fadeTimeKey);
-                if (fadeMat.GetFloat(fadeTimeKey) >= 0)
+                if (fadeMat.GetFloat(fadeTimeKey) > 0)
                 {
 					var dfteime = fadeMat.GetFloat(fadeTimeKey);
 					var calc = dfteime - this.fadeTime;
-					if (dfteime <= 0f)
+					if (calc <= 0f)
 					{
 						fadeMat.SetFloat(fadeTimeKey, 0);
 						break;
@@ -138,8 +138,9 @@ public class TransitionManager : SingletonBehaviour<TransitionManager>
                 break;
             // フェード表示終了
             case TransitionState.Loading:
-                // The Load coroutine is started every frame while the state stays Loading, until
-                // one instance sets SceneLoad.
+                // Moving to FadeStay first starts the Load coroutine only once; it sets SceneLoad
+                // when the downloads are done.
+                state = TransitionState.FadeStay;
                 StartCoroutine(Load());
                 break;
             case TransitionState.SceneLoad:
@@ -151,11 +152,11 @@ public class TransitionManager : SingletonBehaviour<TransitionManager>
                 break;
             case TransitionState.FadeOut:
 				fadeMat.EnableKeyword(fadeTimeKey);
-				if (fadeMat.GetFloat(fadeTimeKey) <= 1.0f)
+				if (fadeMat.GetFloat(fadeTimeKey) < 1.0f)
 				{
 					var dfteime = fadeMat.GetFloat(fadeTimeKey);
                         var calc = dfteime + this.fadeTime;
-					if (dfteime >= 1.0f)
+					if (calc >= 1.0f)
 					{
 						fadeMat.SetFloat(fadeTimeKey, 1f);
 						break;

@@ -161,6 +161,24 @@ public class HomeTests
 	}
 
 	[Fact]
+	public void ATransitionWithRequestsStillQueuedCallsItsStayCallbackOnceAndLoadsOnce()
+	{
+		using var game = new GameFixture();
+		LogInToHome(game);
+		for (int i = 0; i < 30; i++) { Api.GetUserItemList(null, false); }
+		int stays = 0, loads = 0;
+		Action<int> loaded = index => loads++;
+		Engine.SceneLoaded += loaded;
+		TransitionManager.Instance.SceneTransition(SceneData.Shop, false, () => stays++);
+		game.WaitForScene(SceneData.Shop);
+		game.Run(1f);
+		Engine.SceneLoaded -= loaded;
+
+		Assert.Equal(1, stays);
+		Assert.Equal(1, loads);
+	}
+
+	[Fact]
 	public void WatchingTheAdDoublesTheScoreAndCancelDoesNothing()
 	{
 		using var game = new GameFixture();

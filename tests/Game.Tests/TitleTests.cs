@@ -43,6 +43,16 @@ public class TitleTests
 	}
 
 	[Fact]
+	public void ATransitionAskedForOnTheFirstFrameStillLoadsItsScene()
+	{
+		using var game = new GameFixture();
+		Engine.LoadScene(SceneData.Splash);
+		// As a splash shown for no time asks: the first fade has only begun.
+		TransitionManager.Instance.SceneTransition(SceneData.Title);
+		game.WaitForScene(SceneData.Title);
+	}
+
+	[Fact]
 	public void TermsAreFetchedOnceThenReadFromTheCache()
 	{
 		using var game = new GameFixture();
