@@ -105,9 +105,10 @@ public class ResultManager : SingletonBehaviour<ResultManager>
     {
         var transitionManager = SingletonBehaviour<TransitionManager>.Instance;
         // Tapping leaves the scene and releases the detail modal and sprites; it is usable only
-        // after FinishAction enables it.
+        // after FinishAction enables it, and only once.
         tapButton.onClick.AddListener(() => 
         {
+            tapButton.interactable = false;
             detailModal.Uninit();
             detailSpriteDic.Clear();
             detailSpriteDic = null;

@@ -49,9 +49,9 @@ public class TipsModal : MonoBehaviour
     
     public void ChangeTips()
     {
-        // The int overload of Random.Range excludes its upper bound, so with Length-1 the last tip
-        // is never drawn at random.
-        int rand = Random.Range(0, tipsArray.Length-1);
+        // The int overload of Random.Range excludes its upper bound, so Length lets every tip be
+        // drawn.
+        int rand = Random.Range(0, tipsArray.Length);
         currentTipsNum = rand;
         var tips = tipsArray[rand];
         title.text = tips.title;
