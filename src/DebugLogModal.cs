@@ -21,7 +21,7 @@ public class DebugLogModal : ModalController {
         // open also appear; OnDestroy unsubscribes.
         DebugManager.addLogDataList += SetData;
 
-        foreach (var data in DebugManager.logDataList) {
+        foreach (var data in DebugManager.logDataList.ToArray()) {
             SetData(data);
         }
         // Each SetData already re-filters, so this extra pass only matters when the stored list is

@@ -10,13 +10,15 @@ namespace UnityEngine
     public static class Resources
     {
         internal static readonly Dictionary<(string, Type), Object> cache = new Dictionary<(string, Type), Object>();
+        // Paths a test leaves out of the build: Load gives null for them, as the engine does for a path it lacks.
+        internal static readonly HashSet<string> missing = new HashSet<string>();
 
         // A component type gives a prefab template (an asset: no messages, not in the scene) holding
         // it; an asset type gives a blank asset. Both are named after the path's last part and kept.
         // One path is one prefab, whether it is asked for as a GameObject or as a component of it.
         public static T Load<T>(string path) where T : Object
         {
-            if (path == null) return null;
+            if (path == null || missing.Contains(path)) return null;
             Type t = Engine.Concrete(typeof(T));
             if (t == null) return null;
             bool prefab = t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t);

@@ -99,6 +99,7 @@ namespace UnityEngine
             doomed.Clear();
             loads.Clear();
             Resources.cache.Clear();
+            Resources.missing.Clear();
             Time.Reset();
             FrameCount = 0;
             ActiveSceneIndex = -1;

@@ -51,6 +51,24 @@ public class DebugTests
 		Assert.Contains(nameof(LogViewerListsEveryLogWithItsTypeAndOpensItsStackTrace), text);
 	}
 
+	[Fact]
+	public void LogViewerOpensWhenItsRowPrefabIsMissing()
+	{
+		using var game = new GameFixture(withServer: false);
+		Scenes.AddDebug();
+		game.Frames(1);
+		Debug.LogWarning("debug warning");
+		int before = DebugManager.logDataList.Count;
+		Resources.missing.Add("Prefabs/UI/Modal/LogText");
+		Assert.StartsWith("called", game.Do("call DebugMenuModal OnPushDebug02"));
+		game.Run(0.5f);
+
+		// The failed load is logged while the stored entries are replayed, and the replay goes on.
+		var logged = DebugManager.logDataList.Skip(before).Select(log => log.logText).ToList();
+		Assert.Contains(logged, text => text.StartsWith("ERROR : Resources.Load"));
+		Assert.DoesNotContain(logged, text => text.Contains("InvalidOperationException"));
+	}
+
 	static Text Row(LogText row) => row.transform.Cast<Transform>().Single(t => t.name == "log").GetComponent<Text>();
 
 	[Fact]
