@@ -172,12 +172,12 @@ public class StageItemModal : ModalController
 		{
 			foreach (var key2 in itemDic[key].Keys)
 			{
-				// Checked only for Buy items of the other type priced below userCoin, and only
-				// when the toggled item is itself a Buy item. With 1,000 coins and a 600 item now
-				// on, a 500 item of the other type shows notHave, since 400 < 500.
-				if (itemDic[key][key2].GetLabelType == LabelType.Buy && userCoin > itemDic[key][key2].GetItemData.price && data.item_type != key && itemDic[data.item_type][data.item_id].GetLabelType == LabelType.Buy)
+				// Checked for Buy items of the other type priced up to userCoin, against the coin
+				// left by the toggled item when it is a Buy item now on. With 1,000 coins and a 600
+				// item now on, a 500 item of the other type shows notHave, since 400 < 500.
+				if (itemDic[key][key2].GetLabelType == LabelType.Buy && userCoin >= itemDic[key][key2].GetItemData.price && data.item_type != key)
 				{
-					if(userCoin - ((itemDic[data.item_type][data.item_id].useToggle.isOn)?data.price:0)  < itemDic[key][key2].GetItemData.price)
+					if(userCoin - ((itemDic[data.item_type][data.item_id].useToggle.isOn && itemDic[data.item_type][data.item_id].GetLabelType == LabelType.Buy)?data.price:0)  < itemDic[key][key2].GetItemData.price)
 					{
 						itemDic[key][key2].notHave.gameObject.SetActive(true);
 					}

@@ -133,6 +133,34 @@ public class HomeTests
 	}
 
 	[Fact]
+	public void AnOwnedItemReplacingABoughtOneUngreysTheOtherTypesItems()
+	{
+		using var game = new GameFixture();
+		LogInToHome(game, u =>
+		{
+			u.open_stage = 3;
+			u.coin = 500;
+			u.items[1] = 1;
+		});
+		game.Do("call HomeManager OpenStageItemModal 1");
+		game.RunUntil(() => GameFixture.Find(ItemModal) != null, "the item modal");
+		var ride = GameFixture.Find(ItemModal + "/rideItamAreaTrans").transform.Cast<Transform>().Select(t => t.GetComponent<StageItem>()).ToList();
+		var search = GameFixture.Find(ItemModal + "/searchItemAreaTrans").transform.Cast<Transform>().Select(t => t.GetComponent<StageItem>()).ToList();
+		// Skates (owned), transporter (500 G); monocle (300 G).
+		Assert.Equal(new[] { LabelType.Have, LabelType.Buy }, ride.Take(2).Select(i => i.GetLabelType));
+		Assert.Equal(LabelType.Buy, search[0].GetLabelType);
+
+		ride[1].OnPush();
+		Assert.True(search[0].notHave.gameObject.activeSelf);
+		// The owned skates replace the transporter, so the monocle is affordable again.
+		ride[0].OnPush();
+		Assert.False(ride[1].useToggle.isOn);
+		Assert.False(search[0].notHave.gameObject.activeSelf);
+		game.Run(0.5f);
+		Assert.Equal("500 G", GameFixture.Text(ItemModal + "/userCoinText"));
+	}
+
+	[Fact]
 	public void WatchingTheAdDoublesTheScoreAndCancelDoesNothing()
 	{
 		using var game = new GameFixture();
