@@ -24,12 +24,13 @@ public class AlbumCharaData : MonoBehaviour
         AppDebug.Log(userAlbumData == null);
 
         Sprite sprite = SingletonBehaviour<AlbumManager>.Instance.GetSprite(userAlbumData.enemy_id);
-        charaImage.sprite = shadowImage.sprite = sprite;
+        charaImage.sprite = sprite;
         
         this.userAlbumData = userAlbumData;
 
         if (shadowImage != null)
         {
+            shadowImage.sprite = sprite;
             shadowImage.gameObject.SetActive(!userAlbumData.is_open);
         }
     }

@@ -80,6 +80,7 @@ public class ObjectDetailModal : MonoBehaviour {
                     // Area icons are indexed from area_id 2, so area_id 2 maps to element 0; a
                     // smaller id or one past the list end throws.
                     this.areaImage.sprite = this.areaIconList[data.enemyData.area_id - 2];
+                    this.areaImage.enabled = true;
                     this.detail.text = data.enemyData.profile_text;
                 } else {
                     this.ResetData();

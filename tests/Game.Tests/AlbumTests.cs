@@ -13,9 +13,9 @@ public class AlbumTests
 
 	/// <summary>
 	/// A new player signs up, has found the mummy (2101) and opens the album as Home's album button
-	/// does; setup changes the player's server state first.
+	/// does; setup changes the player's server state first, loaded the album scene before its data comes.
 	/// </summary>
-	static GameServer.User OpenAlbum(GameFixture game, System.Action<GameServer.User> setup = null)
+	static GameServer.User OpenAlbum(GameFixture game, System.Action<GameServer.User> setup = null, System.Action loaded = null)
 	{
 		Engine.LoadScene(SceneData.Splash);
 		game.WaitForScene(SceneData.Title);
@@ -36,6 +36,8 @@ public class AlbumTests
 			setup?.Invoke(user);
 		}
 		TransitionManager.Instance.SceneTransition(SceneData.Album);
+		game.RunUntil(() => Engine.ActiveSceneIndex == SceneData.Album, "the album scene");
+		loaded?.Invoke();
 		game.WaitForScene(SceneData.Album);
 		game.RunUntil(() => AlbumManager.Instance.exhibitionAlbum != null, "the album");
 		return user;
@@ -75,6 +77,16 @@ public class AlbumTests
 	}
 
 	[Fact]
+	public void AnExhibitSlotWithoutAShadowImageStillShowsItsExhibit()
+	{
+		using var game = new GameFixture();
+		OpenAlbum(game, loaded: () => Scenes.Set(GameFixture.Find(Exhibit + "0").GetComponent<AlbumCharaData>(), "shadowImage", null));
+
+		Assert.Equal("2101", GameFixture.Find(Exhibit + "0/charaImage").GetComponent<Image>().sprite.name);
+		Assert.Equal("2103", GameFixture.Find(Exhibit + "1/charaImage").GetComponent<Image>().sprite.name);
+	}
+
+	[Fact]
 	public void TheTabsSwitchToTheUnionPageAndBack()
 	{
 		using var game = new GameFixture();
@@ -103,6 +115,21 @@ public class AlbumTests
 		Assert.NotNull(GameFixture.Find(Detail + "hintLock3"));
 		Assert.Same(GameFixture.Find(Exhibit + "0/charaImage").GetComponent<Image>().sprite,
 			GameFixture.Find(Detail + "charaImage").GetComponent<Image>().sprite);
+	}
+
+	[Fact]
+	public void AFoundExhibitOpenedAfterAnUnfoundOneShowsItsArea()
+	{
+		using var game = new GameFixture();
+		OpenAlbum(game);
+		OpenDetail(game, 1);
+		Assert.False(GameFixture.Find(Detail + "areaImage").GetComponent<Image>().enabled);
+		Assert.StartsWith("tapped", game.Do("tap " + Detail + "backButton"));
+		game.RunUntil(() => GameFixture.Find(Detail + "parent") == null, "the detail to close");
+
+		OpenDetail(game, 0);
+		Assert.Equal("ねむりのマミー", GameFixture.Text(Detail + "name"));
+		Assert.True(GameFixture.Find(Detail + "areaImage").GetComponent<Image>().enabled);
 	}
 
 	[Fact]
