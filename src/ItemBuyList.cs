@@ -37,9 +37,9 @@ public class ItemBuyList : MonoBehaviour {
 		totalPrice = 0;
 
 		List<ItemData> itemDatas = ItemsData.Instance.itemDataList;
+		// アイテムリスト生成
+		itemDataList = new List<ItemElement>();
 		if (itemDatas != null) {
-			// アイテムリスト生成
-			itemDataList = new List<ItemElement>();
 			for (int i = 0; i < itemDatas.Count; i++) {
 				ItemElement res = Resources.Load<ItemElement>( "Prefabs/Item/Shop/ItemElement" );
 

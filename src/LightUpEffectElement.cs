@@ -47,7 +47,7 @@ public class LightUpEffectElement : MonoBehaviour {
 			// the final fraction.
 			if (finishLevel > nowLevel) {
 				LevelUp();
-			} else if (finishFill > gage.fillAmount) {			// 最終レベル演出
+			} else if (finishFill >= gage.fillAmount) {			// 最終レベル演出
 				LevelUp();
 				// Clamped so the overshoot from the fixed step does not leave it past finishFill.
 				if (gage.fillAmount >= finishFill) {

@@ -191,8 +191,8 @@ public class StageItemModal : ModalController
 		AvaterChange(dic);
 	}
 	/// <summary>
-	/// Ride items set the base picture and search items combine with it, so a combined picture
-	/// comes out only when the ride entry is read before the search entry.
+	/// Ride items set the base picture and search items combine with it, so the types are read
+	/// in order and the ride entry (type 1) comes before the search entry (type 2).
 	/// </summary>
 	private void AvaterChange(Dictionary<int, int> dic)
 	{
@@ -200,7 +200,7 @@ public class StageItemModal : ModalController
 		CharaImageType type = CharaImageType.Default;
 		string rideitemname = "なし";
 		string searchitemname = "なし";
-		foreach (var key in dic.Keys)
+		foreach (var key in new SortedSet<int>(dic.Keys))
 		{
 			switch ((ItemId)dic[key])
 			{
