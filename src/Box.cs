@@ -101,7 +101,8 @@ public class Box : SceneObjectBase {
             {
                 triggerEnter();
                 // Subscribes triggerExit to the light's OnExit so the exit still fires when the
-                // light collider goes away instead of leaving the box.
+                // light collider goes away instead of leaving the box; added at most once a light.
+                other.GetComponent<SquarePyramidCollider>().OnExit -= triggerExit;
                 other.GetComponent<SquarePyramidCollider>().OnExit += triggerExit;
             }
         }
