@@ -40,6 +40,9 @@ public class HomeTests
 		Assert.StartsWith("tapped", game.Do("tap " + path));
 	}
 
+	/// <summary>The item modal's items of one area (ride or search), in order.</summary>
+	static List<StageItem> Items(string area) => GameFixture.Find(ItemModal + "/" + area).transform.Cast<Transform>().Select(t => t.GetComponent<StageItem>()).ToList();
+
 	static bool Locked(int difficulty, int stage) => GameFixture.Find(Home + "stageList" + difficulty + "/stage" + stage + "/stageLock") != null;
 
 	[Fact]
@@ -107,8 +110,8 @@ public class HomeTests
 		game.Do("call HomeManager SetDifficultyId 2");
 		game.Do("call HomeManager OpenStageItemModal 2");
 		game.RunUntil(() => GameFixture.Find(ItemModal) != null, "the item modal");
-		var ride = GameFixture.Find(ItemModal + "/rideItamAreaTrans").transform.Cast<Transform>().Select(t => t.GetComponent<StageItem>()).ToList();
-		var search = GameFixture.Find(ItemModal + "/searchItemAreaTrans").transform.Cast<Transform>().Select(t => t.GetComponent<StageItem>()).ToList();
+		var ride = Items("rideItamAreaTrans");
+		var search = Items("searchItemAreaTrans");
 		// Skates (owned), transporter (500 G, more than the coins), bear (stage 5); monocle (300 G), compass (stage 4).
 		Assert.Equal(new[] { LabelType.Have, LabelType.Buy, LabelType.Lock }, ride.Select(i => i.GetLabelType));
 		Assert.Equal(new[] { LabelType.Buy, LabelType.Lock }, search.Select(i => i.GetLabelType));
@@ -146,8 +149,8 @@ public class HomeTests
 		});
 		game.Do("call HomeManager OpenStageItemModal 2");
 		game.RunUntil(() => GameFixture.Find(ItemModal) != null, "the item modal");
-		GameFixture.Find(ItemModal + "/rideItamAreaTrans").transform.Cast<Transform>().First().GetComponent<StageItem>().OnPush();
-		if (buy) { GameFixture.Find(ItemModal + "/searchItemAreaTrans").transform.Cast<Transform>().First().GetComponent<StageItem>().OnPush(); }
+		Items("rideItamAreaTrans")[0].OnPush();
+		if (buy) { Items("searchItemAreaTrans")[0].OnPush(); }
 		game.Run(0.5f);
 		// The skates shown as owned were used up on another device: game/start refuses.
 		lock (game.Server.Users) { user.items[1] = 0; }
@@ -190,8 +193,8 @@ public class HomeTests
 		});
 		game.Do("call HomeManager OpenStageItemModal 1");
 		game.RunUntil(() => GameFixture.Find(ItemModal) != null, "the item modal");
-		var ride = GameFixture.Find(ItemModal + "/rideItamAreaTrans").transform.Cast<Transform>().Select(t => t.GetComponent<StageItem>()).ToList();
-		var search = GameFixture.Find(ItemModal + "/searchItemAreaTrans").transform.Cast<Transform>().Select(t => t.GetComponent<StageItem>()).ToList();
+		var ride = Items("rideItamAreaTrans");
+		var search = Items("searchItemAreaTrans");
 		// Skates (owned), transporter (500 G); monocle (300 G).
 		Assert.Equal(new[] { LabelType.Have, LabelType.Buy }, ride.Take(2).Select(i => i.GetLabelType));
 		Assert.Equal(LabelType.Buy, search[0].GetLabelType);
