@@ -26,7 +26,7 @@ public class GuideLog : MonoBehaviour
     void Start()
     {
         guideLogList = new Queue<GuideLogData>();
-        elementPath = Resources.Load<GuideLogElement>("Prefabs/Item/Main/GuideLogElement");
+        elementPath = Resources.Load<GuideLogElement>(ResourceList.Item.Main.GUIDE_LOG_ELEMENT);
 
         if (null == elementPath)
         {

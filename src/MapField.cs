@@ -66,7 +66,7 @@ public class MapField : MonoBehaviour
                         if (null == chipTile)
                         {
                             // The prefab is loaded once and reused for every later cell.
-                            chipTile = Resources.Load<MapChip>("Prefabs/Item/Map/MapChipTile");
+                            chipTile = Resources.Load<MapChip>(ResourceList.Item.Map.MAP_CHIP_TILE);
                         }
 
                         if (null != chipTile)
@@ -135,7 +135,7 @@ public class MapField : MonoBehaviour
 
                                                             }
 
-                                                            MeshRenderer mesh01 = Resources.Load<MeshRenderer>("Prefabs/Item/Map/MiniMapAreaName");
+                                                            MeshRenderer mesh01 = Resources.Load<MeshRenderer>(ResourceList.Item.Map.MINIMAP_AREA_NAME);
 
                                                             if(null != mesh01)
                                                             {
@@ -197,7 +197,7 @@ public class MapField : MonoBehaviour
                         {
                             if (null == chipTile)
                             {
-                                chipTile = Resources.Load<MapChip>("Prefabs/Item/Map/MapChipTile");
+                                chipTile = Resources.Load<MapChip>(ResourceList.Item.Map.MAP_CHIP_TILE);
                             }
 
                             if (null != chipTile)
@@ -213,7 +213,7 @@ public class MapField : MonoBehaviour
 
                                                             if (null == chipWall)
                                                             {
-                                                                chipWall = Resources.Load<MapChip>("Prefabs/Item/Map/MapChipWall");
+                                                                chipWall = Resources.Load<MapChip>(ResourceList.Item.Map.MAP_CHIP_WALL);
                                                             }
 
                                                             if (null != chipWall)
@@ -259,7 +259,7 @@ public class MapField : MonoBehaviour
                         {
                             if (null == chipWall)
                             {
-                                chipWall = Resources.Load<MapChip>("Prefabs/Item/Map/MapChipWall");
+                                chipWall = Resources.Load<MapChip>(ResourceList.Item.Map.MAP_CHIP_WALL);
                             }
 
                             if (null != chipWall)
@@ -336,7 +336,7 @@ public class MapField : MonoBehaviour
         int randomWidth = 0, randomHeight = 0;
         int count = 0;
 
-        GameObject battery = Resources.Load<GameObject>("Prefabs/Item/Map/ReserveBattery");
+        GameObject battery = Resources.Load<GameObject>(ResourceList.Item.Map.MAP_RESERVEBATTERY);
 
         if (null == battery)
         {
