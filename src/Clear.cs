@@ -93,7 +93,7 @@ public class Clear : MonoBehaviour
             {
                 if (SingletonBehaviour<TransitionManager>.Instance.mode != TransitionManager.Mode.Tutorial)
                 {
-                    SingletonBehaviour<TransitionManager>.Instance.SceneTransition(4);
+                    SingletonBehaviour<TransitionManager>.Instance.SceneTransition(SceneData.Result);
                 }
                 else
                 {
@@ -105,7 +105,7 @@ public class Clear : MonoBehaviour
                         Api.TutorialDone(Tutorial_Type.MAIN);
                         Time.timeScale = 1f;
                         SingletonBehaviour<TransitionManager>.Instance.mode = TransitionManager.Mode.Stage;
-                        SingletonBehaviour<TransitionManager>.Instance.SceneTransition(2, false, () =>
+                        SingletonBehaviour<TransitionManager>.Instance.SceneTransition(SceneData.Home, false, () =>
                         {
                             SingletonBehaviour<GameManager>.Instance.DicClear();
                         });

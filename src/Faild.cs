@@ -66,7 +66,7 @@ public class Faild : MonoBehaviour
                 SingletonBehaviour<DataInfoManager>.Instance.IsDoubleScore = false;
                 SingletonBehaviour<AudioManager>.Instance.StopBGM();
                 SingletonBehaviour<AudioManager>.Instance.PlaySE("se_button_8");
-                manager.SceneTransition(2);
+                manager.SceneTransition(SceneData.Home);
             });
         });
 
@@ -144,7 +144,7 @@ public class Faild : MonoBehaviour
                                                 else
                                                 {
                                                     SingletonBehaviour<DataInfoManager>.Instance.IsDoubleScore = false;
-                                                    manager.SceneTransition(8);
+                                                    manager.SceneTransition(SceneData.MarathonResult);
                                                 }
                                             }, true);
                                         });
@@ -175,7 +175,7 @@ public class Faild : MonoBehaviour
                 OpenAds.ShowAds(() =>
                 {
                     SingletonBehaviour<AudioManager>.Instance.StopBGM();
-                    SingletonBehaviour<TransitionManager>.Instance.SceneTransition(3);
+                    SingletonBehaviour<TransitionManager>.Instance.SceneTransition(SceneData.Main);
                 });
             }, () =>
             {
@@ -186,7 +186,7 @@ public class Faild : MonoBehaviour
         {
             // Without the modal prefab, the retry goes straight to the scene with no ad.
             AppDebug.LogError("ADSエラー");
-            SingletonBehaviour<TransitionManager>.Instance.SceneTransition(3);
+            SingletonBehaviour<TransitionManager>.Instance.SceneTransition(SceneData.Main);
         }
     }
 }
