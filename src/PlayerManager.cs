@@ -48,7 +48,7 @@ public class PlayerManager : SingletonBehaviour<PlayerManager>
 
         // Search item 31 selects the glasses variant of each prefab; any other value selects the
         // no-glasses variant.
-        if (SingletonBehaviour<DataInfoManager>.Instance.SearchItemId != 31)
+        if (SingletonBehaviour<DataInfoManager>.Instance.SearchItemId != (int)ItemId.Monocle)
         {
             switch ((ItemId)SingletonBehaviour<DataInfoManager>.Instance.RideItemId)
             {
