@@ -19,16 +19,16 @@ public class GuideLog : MonoBehaviour
     private List<GuideLogElement> viewLogList; //表示ログリスト
 
     private Queue<GuideLogData> guideLogList;
-    private GuideLogElement elementPath;
+    private GuideLogElement elementPrefab;
     private float logCreateTime;
     private bool logCreateFlg; //表示判定
 
     void Start()
     {
         guideLogList = new Queue<GuideLogData>();
-        elementPath = Resources.Load<GuideLogElement>(ResourceList.Item.Main.GUIDE_LOG_ELEMENT);
+        elementPrefab = Resources.Load<GuideLogElement>(ResourceList.Item.Main.GUIDE_LOG_ELEMENT);
 
-        if (null == elementPath)
+        if (null == elementPrefab)
         {
             AppDebug.LogError("PathError:GuideLogElement");
         }
@@ -57,7 +57,7 @@ public class GuideLog : MonoBehaviour
                     return;
                 }
 
-                var logElement = Instantiate<GuideLogElement>(elementPath, transform);
+                var logElement = Instantiate<GuideLogElement>(elementPrefab, transform);
                 // A new element takes slot position[viewLogList.Count], so position needs at least
                 // viewMax entries. The end callback removes entry 0, so elements must finish in
                 // the order they were added, and the rest shift to slots 0, 1, and so on.
