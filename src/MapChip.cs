@@ -51,11 +51,11 @@ public class MapChip : MonoBehaviour
 
     void CreateCharacter(StagePieceData data)
     {
-        BoxAndEnemyHolder ce1 = Resources.Load<BoxAndEnemyHolder>(ResourceList.Item.Map.Box.BOX_ENEMY);
+        BoxAndEnemyHolder holderPrefab = Resources.Load<BoxAndEnemyHolder>(ResourceList.Item.Map.Box.BOX_ENEMY);
 
-        if (null != ce1)
+        if (null != holderPrefab)
         {
-            BoxAndEnemyHolder ce = Instantiate(ce1, this.gameObject.transform);
+            BoxAndEnemyHolder holder = Instantiate(holderPrefab, this.gameObject.transform);
 
             // Odd ids are enemies; for an even id the enemy sprite comes from the next id, chip_id
             // + 1.
@@ -63,16 +63,16 @@ public class MapChip : MonoBehaviour
             {
                 AppDebug.Log("Enemy生成 ID:"+(data.chip_id % 1000).ToString());
                 // 奇数なら敵
-                ce.InitFromMasterData(data.chip_id);
-                ce.SetBoxMaterial(data.chip_id);
+                holder.InitFromMasterData(data.chip_id);
+                holder.SetBoxMaterial(data.chip_id);
             }
             else
             {
                 AppDebug.Log("Character生成 ID:" + (data.chip_id % 1000).ToString());
                 // 偶数なら人間
-                ce.Pair.Enemy.SetSprite(SingletonBehaviour<GameManager>.Instance.GetSprite(data.chip_id + 1));
-                ce.InitFromMasterData(data.chip_id);
-                ce.SetBoxMaterial(data.chip_id);
+                holder.Pair.Enemy.SetSprite(SingletonBehaviour<GameManager>.Instance.GetSprite(data.chip_id + 1));
+                holder.InitFromMasterData(data.chip_id);
+                holder.SetBoxMaterial(data.chip_id);
             }
         }
         else
@@ -87,12 +87,12 @@ public class MapChip : MonoBehaviour
     void CreateObject(string path, Action<GameObject> callback)
     {
         // A missing resource is skipped silently and the object callback is not called.
-        GameObject stagePiece00 = Resources.Load<GameObject>(path);
+        GameObject stagePiecePrefab = Resources.Load<GameObject>(path);
         
-        if (null != stagePiece00)
+        if (null != stagePiecePrefab)
         {
-            GameObject chipWall = Instantiate(stagePiece00, this.gameObject.transform);
-            callback?.Invoke(chipWall);
+            GameObject stagePiece = Instantiate(stagePiecePrefab, this.gameObject.transform);
+            callback?.Invoke(stagePiece);
         }
     }
 
