@@ -135,14 +135,14 @@ public class MapField : MonoBehaviour
 
                                                             }
 
-                                                            MeshRenderer mesh01 = Resources.Load<MeshRenderer>(ResourceList.Item.Map.MINIMAP_AREA_NAME);
+                                                            MeshRenderer areaNamePrefab = Resources.Load<MeshRenderer>(ResourceList.Item.Map.MINIMAP_AREA_NAME);
 
-                                                            if(null != mesh01)
+                                                            if(null != areaNamePrefab)
                                                             {
-                                                                MeshRenderer miniMeshRenderer01 = Instantiate(mesh01, chipList[y,x].transform);
+                                                                MeshRenderer areaNameRenderer = Instantiate(areaNamePrefab, chipList[y,x].transform);
                                                                 // Area ids start at 1, so the label material index
                                                                 // is areaId - 1.
-                                                                miniMeshRenderer01.material = areaNameMatList[areaId - 1];
+                                                                areaNameRenderer.material = areaNameMatList[areaId - 1];
 
                                                                 //ステージによって掲示物を拡大
                                                                 if (TransitionManager.Mode.Marathon != SingletonBehaviour<TransitionManager>.Instance.mode)
@@ -151,13 +151,13 @@ public class MapField : MonoBehaviour
                                                                     {
                                                                         //1×2　エリア
                                                                         case Difficulty.Tutorial:
-                                                                            miniMeshRenderer01.gameObject.transform.localScale = new Vector3(3.0f, 1.0f, 1.5f);
+                                                                            areaNameRenderer.gameObject.transform.localScale = new Vector3(3.0f, 1.0f, 1.5f);
                                                                             break;
                                                                         
                                                                         //2×3　エリア
                                                                         case Difficulty.Easy:
                                                                         case Difficulty.Normal:
-                                                                            miniMeshRenderer01.gameObject.transform.localScale = new Vector3(5.0f, 1.0f, 2.5f);
+                                                                            areaNameRenderer.gameObject.transform.localScale = new Vector3(5.0f, 1.0f, 2.5f);
                                                                             break;
                                                                     }
                                                                 }
