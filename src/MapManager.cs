@@ -266,10 +266,10 @@ public class MapManager : SingletonBehaviour<MapManager>
             {
                 // The center is the midpoint of corners 0 and 2, which sit opposite each other.
                 Vector3 center = Vector3.Lerp(areas[i].Point(0), areas[i].Point(2), 0.5f);
-                AreaCollider ac = Instantiate<AreaCollider>(areaColliderPrefab);
-                ac.transform.SetParent(routePointOffset);
-                ac.transform.position = center;
-                ac.SetAreaName((AreaName)i);
+                AreaCollider areaCollider = Instantiate<AreaCollider>(areaColliderPrefab);
+                areaCollider.transform.SetParent(routePointOffset);
+                areaCollider.transform.position = center;
+                areaCollider.SetAreaName((AreaName)i);
 
                 // Abs handles a negative height from corners set in descending z; the +1 covers
                 // both end chips, so width 10 gives 1100 units.
@@ -277,7 +277,7 @@ public class MapManager : SingletonBehaviour<MapManager>
                 float sizeZ = System.Math.Abs(areaHeight) + 1;
                 Vector3 size = new Vector3(sizeX, 1f, sizeZ) * 100f;
 
-                ac.SetSize(size);
+                areaCollider.SetSize(size);
             }
         }
     }
