@@ -227,7 +227,7 @@ public class EnemyManager : SingletonBehaviour<EnemyManager>
 	public EnemyBase GetNearestEnemy(Transform target)
 	{
 		float distance = 0;
-		float maxdistance = 0;
+		float nearestDistance = 0;
 		EnemyBase enemyBase = null;
 
 		foreach (var enemy in becamedEnemies)
@@ -236,11 +236,11 @@ public class EnemyManager : SingletonBehaviour<EnemyManager>
 
 			distance = Vector3.Distance(target.transform.position, enemy.transform.position);
 
-			// maxdistance holds the smallest distance found so far; 0 means none yet, so an enemy
+			// nearestDistance holds the smallest distance found so far; 0 means none yet, so an enemy
 			// at exactly distance 0 does not stay the pick.
-			if (maxdistance == 0 || maxdistance > distance)
+			if (nearestDistance == 0 || nearestDistance > distance)
 			{
-				maxdistance = distance;
+				nearestDistance = distance;
 				enemyBase = enemy;
 			}
 		}
