@@ -231,9 +231,9 @@ public class Player : CharacterBase {
         // A RideItemId of -1 adds no speed bonus; any other id is looked up in ItemsData and its
         // value is added to Speed.
         if (SingletonBehaviour<DataInfoManager>.Instance.RideItemId != -1) {
-            int enemyId = SingletonBehaviour<DataInfoManager>.Instance.RideItemId;
+            int rideItemId = SingletonBehaviour<DataInfoManager>.Instance.RideItemId;
 
-            int itemSpeed = SavableSingletonBase<ItemsData>.Instance.GetItemdata(enemyId).value;
+            int itemSpeed = SavableSingletonBase<ItemsData>.Instance.GetItemdata(rideItemId).value;
             
             Speed += itemSpeed;
         }
@@ -582,8 +582,8 @@ public class Player : CharacterBase {
     }
 
     void OnDestroy() {
-        foreach (Transform obj in transform) {
-            Destroy(obj.gameObject);
+        foreach (Transform child in transform) {
+            Destroy(child.gameObject);
         }
     }
 }
