@@ -447,11 +447,11 @@ public abstract class EnemyBase : CharacterBase
 
         if (other.transform.CompareTag("Enemy"))
         {
-            var e = other.transform.GetComponent<EnemyBase>();
-            if (e.IsActive)
+            var otherEnemy = other.transform.GetComponent<EnemyBase>();
+            if (otherEnemy.IsActive)
             {
                 // Both enemies get this trigger, so StageEnemy may be called once from each side.
-                EnemyManager.Instance.StageEnemy(this, e);
+                EnemyManager.Instance.StageEnemy(this, otherEnemy);
             }
         }
     }
@@ -641,10 +641,10 @@ public abstract class EnemyBase : CharacterBase
 
     public bool CheckCurrentState(EnemyState state)
     {
-        var name = "State_";
+        var prefix = "State_";
         // An error is logged for a method whose name does not start with "State_"; the comparison
         // still runs.
-        if (!state.Method.Name.StartsWith(name))
+        if (!state.Method.Name.StartsWith(prefix))
         {
             Debug.LogError("This is not state function!!");
         }
@@ -725,8 +725,8 @@ public abstract class EnemyBase : CharacterBase
 
     protected void State_Chase()
     {
-        var t = GetPlayer().transform.position;
-        agent.destination = new Vector3(t.x, 0f, t.z);
+        var playerPosition = GetPlayer().transform.position;
+        agent.destination = new Vector3(playerPosition.x, 0f, playerPosition.z);
     }
 
     protected void State_SimpleAvoid()
@@ -817,13 +817,13 @@ public abstract class EnemyBase : CharacterBase
 
     protected void Wander_Main(int nextRoutePoint)
     {
-        var dis = new Vector2(agent.destination.x, agent.destination.z);
-        var posi = new Vector2(agent.transform.position.x, agent.transform.position.z);
+        var destination = new Vector2(agent.destination.x, agent.destination.z);
+        var position = new Vector2(agent.transform.position.x, agent.transform.position.z);
         if (!isArrived)
         {
             // Arrival means a horizontal distance under about 70.7 units, since 5000 is a squared
             // distance. isArrived keeps a second coroutine from starting while one is waiting.
-            if ((dis - posi).sqrMagnitude < 5000f)
+            if ((destination - position).sqrMagnitude < 5000f)
             {
                 isArrived = true;
                 onArrived();
@@ -834,11 +834,11 @@ public abstract class EnemyBase : CharacterBase
 
     protected void Wander_Main(AreaName areaName)
     {
-        var dis = new Vector2(agent.destination.x, agent.destination.z);
-        var posi = new Vector2(agent.transform.position.x, agent.transform.position.z);
+        var destination = new Vector2(agent.destination.x, agent.destination.z);
+        var position = new Vector2(agent.transform.position.x, agent.transform.position.z);
         if (!isArrived)
         {
-            if ((dis - posi).sqrMagnitude < 5000f)
+            if ((destination - position).sqrMagnitude < 5000f)
             {
                 isArrived = true;
                 onArrived();
