@@ -182,9 +182,9 @@ public class Battery : MonoBehaviour
         reserveBatteryText.text = $"×{GameManager.Instance.GetRepairBattery()}";
     }
 
-    void CheckColor(bool flg)
+    void CheckColor(bool isOn)
     {
-        if (flg)
+        if (isOn)
         {
             // Integer thresholds: with 1000, Red is 250 or less, Yellow is 500 or less, and Green
             // is above that.
