@@ -29,7 +29,7 @@ public class GameManager :SingletonBehaviour<GameManager>
 
     [SerializeField]
     private WeatherController weatherController;
-    private WEATHERTYPE watherId = WEATHERTYPE.SUNNY;
+    private WEATHERTYPE weatherType = WEATHERTYPE.SUNNY;
 
     public MapField Map
     {
@@ -209,9 +209,9 @@ public class GameManager :SingletonBehaviour<GameManager>
                 {
                     AppDebug.Log("天候：" + weather_id);
 
-                    watherId = SavableSingletonBase<StagesWeather>.Instance.GetWeather(weather_id);
+                    weatherType = SavableSingletonBase<StagesWeather>.Instance.GetWeather(weather_id);
 
-                    weatherController.SetData(watherId);
+                    weatherController.SetData(weatherType);
 
                     timer.SetTimer(time);
 
@@ -219,7 +219,7 @@ public class GameManager :SingletonBehaviour<GameManager>
                     // twice would call SuccessAction twice on annihilation.
                     SingletonBehaviour<EnemyManager>.Instance.onAnnihilation += SuccessAction;
 
-                    string bgmName = watherId == WEATHERTYPE.SUNNY ? "bgm_inGame" : "bgm_game_rain";
+                    string bgmName = weatherType == WEATHERTYPE.SUNNY ? "bgm_inGame" : "bgm_game_rain";
                     SingletonBehaviour<TransitionManager>.Instance.Connect(true);
                     SetEnemyCount();
                     SingletonBehaviour<AudioManager>.Instance.PlayBGM(bgmName, 0.7f, () =>
@@ -277,15 +277,15 @@ public class GameManager :SingletonBehaviour<GameManager>
                 {
                     AppDebug.Log("天候：" + weather_id);
 
-                    watherId = SavableSingletonBase<StagesWeather>.Instance.GetWeather(weather_id);
+                    weatherType = SavableSingletonBase<StagesWeather>.Instance.GetWeather(weather_id);
 
-                    weatherController.SetData(watherId);
+                    weatherController.SetData(weatherType);
 
                     timer.SetTimer(time);
 
                     SingletonBehaviour<EnemyManager>.Instance.onAnnihilation += SuccessAction;
 
-                    string bgmName = watherId == WEATHERTYPE.SUNNY ? "bgm_inGame" : "bgm_game_rain";
+                    string bgmName = weatherType == WEATHERTYPE.SUNNY ? "bgm_inGame" : "bgm_game_rain";
                     SingletonBehaviour<TransitionManager>.Instance.Connect(true);
                     SetEnemyCount();
                     SingletonBehaviour<AudioManager>.Instance.PlayBGM(bgmName, 1f, () =>
