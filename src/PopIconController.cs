@@ -10,9 +10,9 @@ public class PopIconController : MonoBehaviour
     public void SetData(int enemyId)
     {
         icon.sprite = SingletonBehaviour<GameManager>.Instance.GetSprite(enemyId);
-        var height = SavableSingletonBase<EnemysAlbum>.Instance.GetEnemyAlbumDataByEnemyID(enemyId).albumCharaPattern;
+        var pattern = SavableSingletonBase<EnemysAlbum>.Instance.GetEnemyAlbumDataByEnemyID(enemyId).albumCharaPattern;
         // Characters with the Width pattern have their icon raised to 1.0 instead of 0.35.
-        if (height == AlbumCharaPattern.Width)
+        if (pattern == AlbumCharaPattern.Width)
         {
             icon.transform.localPosition = new Vector3(0, RAISE_HEIGHT, 0);
         }
