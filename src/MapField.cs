@@ -365,7 +365,7 @@ public class MapField : MonoBehaviour
                     && (0 != chipList[randomHeight, randomWidth].chipId))
                 {
                     //置く処理
-                    GameObject obj = Instantiate(battery, chipList[randomHeight, randomWidth].transform);
+                    Instantiate(battery, chipList[randomHeight, randomWidth].transform);
                     chipList[randomHeight, randomWidth].battarySet = true;
                     count++;
                 }
@@ -386,7 +386,7 @@ public class MapField : MonoBehaviour
                 && (0 != chipList[randomHeight, randomWidth].chipId))
             {
                 //置く処理
-                GameObject obj = Instantiate(battery, chipList[randomHeight, randomWidth].transform);
+                Instantiate(battery, chipList[randomHeight, randomWidth].transform);
                 chipList[randomHeight, randomWidth].battarySet = true;
                 count++;
             }
