@@ -66,7 +66,7 @@ public class MapField : MonoBehaviour
                         if (null == chipTile)
                         {
                             // The prefab is loaded once and reused for every later cell.
-                            chipTile = Resources.Load<MapChip>("Prefabs/Item/Map/MapChipTile");
+                            chipTile = Resources.Load<MapChip>(ResourceList.Item.Map.MAP_CHIP_TILE);
                         }
 
                         if (null != chipTile)
@@ -135,14 +135,14 @@ public class MapField : MonoBehaviour
 
                                                             }
 
-                                                            MeshRenderer mesh01 = Resources.Load<MeshRenderer>("Prefabs/Item/Map/MiniMapAreaName");
+                                                            MeshRenderer areaNamePrefab = Resources.Load<MeshRenderer>(ResourceList.Item.Map.MINIMAP_AREA_NAME);
 
-                                                            if(null != mesh01)
+                                                            if(null != areaNamePrefab)
                                                             {
-                                                                MeshRenderer miniMeshRenderer01 = Instantiate(mesh01, chipList[y,x].transform);
+                                                                MeshRenderer areaNameRenderer = Instantiate(areaNamePrefab, chipList[y,x].transform);
                                                                 // Area ids start at 1, so the label material index
                                                                 // is areaId - 1.
-                                                                miniMeshRenderer01.material = areaNameMatList[areaId - 1];
+                                                                areaNameRenderer.material = areaNameMatList[areaId - 1];
 
                                                                 //ステージによって掲示物を拡大
                                                                 if (TransitionManager.Mode.Marathon != SingletonBehaviour<TransitionManager>.Instance.mode)
@@ -151,13 +151,13 @@ public class MapField : MonoBehaviour
                                                                     {
                                                                         //1×2　エリア
                                                                         case Difficulty.Tutorial:
-                                                                            miniMeshRenderer01.gameObject.transform.localScale = new Vector3(3.0f, 1.0f, 1.5f);
+                                                                            areaNameRenderer.gameObject.transform.localScale = new Vector3(3.0f, 1.0f, 1.5f);
                                                                             break;
                                                                         
                                                                         //2×3　エリア
                                                                         case Difficulty.Easy:
                                                                         case Difficulty.Normal:
-                                                                            miniMeshRenderer01.gameObject.transform.localScale = new Vector3(5.0f, 1.0f, 2.5f);
+                                                                            areaNameRenderer.gameObject.transform.localScale = new Vector3(5.0f, 1.0f, 2.5f);
                                                                             break;
                                                                     }
                                                                 }
@@ -197,7 +197,7 @@ public class MapField : MonoBehaviour
                         {
                             if (null == chipTile)
                             {
-                                chipTile = Resources.Load<MapChip>("Prefabs/Item/Map/MapChipTile");
+                                chipTile = Resources.Load<MapChip>(ResourceList.Item.Map.MAP_CHIP_TILE);
                             }
 
                             if (null != chipTile)
@@ -213,7 +213,7 @@ public class MapField : MonoBehaviour
 
                                                             if (null == chipWall)
                                                             {
-                                                                chipWall = Resources.Load<MapChip>("Prefabs/Item/Map/MapChipWall");
+                                                                chipWall = Resources.Load<MapChip>(ResourceList.Item.Map.MAP_CHIP_WALL);
                                                             }
 
                                                             if (null != chipWall)
@@ -259,7 +259,7 @@ public class MapField : MonoBehaviour
                         {
                             if (null == chipWall)
                             {
-                                chipWall = Resources.Load<MapChip>("Prefabs/Item/Map/MapChipWall");
+                                chipWall = Resources.Load<MapChip>(ResourceList.Item.Map.MAP_CHIP_WALL);
                             }
 
                             if (null != chipWall)
@@ -336,7 +336,7 @@ public class MapField : MonoBehaviour
         int randomWidth = 0, randomHeight = 0;
         int count = 0;
 
-        GameObject battery = Resources.Load<GameObject>("Prefabs/Item/Map/ReserveBattery");
+        GameObject battery = Resources.Load<GameObject>(ResourceList.Item.Map.MAP_RESERVEBATTERY);
 
         if (null == battery)
         {
@@ -365,7 +365,7 @@ public class MapField : MonoBehaviour
                     && (0 != chipList[randomHeight, randomWidth].chipId))
                 {
                     //置く処理
-                    GameObject obj = Instantiate(battery, chipList[randomHeight, randomWidth].transform);
+                    Instantiate(battery, chipList[randomHeight, randomWidth].transform);
                     chipList[randomHeight, randomWidth].battarySet = true;
                     count++;
                 }
@@ -386,7 +386,7 @@ public class MapField : MonoBehaviour
                 && (0 != chipList[randomHeight, randomWidth].chipId))
             {
                 //置く処理
-                GameObject obj = Instantiate(battery, chipList[randomHeight, randomWidth].transform);
+                Instantiate(battery, chipList[randomHeight, randomWidth].transform);
                 chipList[randomHeight, randomWidth].battarySet = true;
                 count++;
             }
