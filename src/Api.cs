@@ -5,7 +5,7 @@ using UnityEngine.SceneManagement;
 using Master;
 
 /// <summary>
-/// MARK:WebApi
+/// WebApi
 /// </summary>
 public class Api
 {
@@ -55,7 +55,7 @@ public class Api
             AppDebug.Log(versionDic == null);
             cont.argParams.Add(VERSIONKEY, versionDic);
             // The stored version is removed as soon as it is copied into the request. Until a
-            // success response writes it back at 115, no version is kept, so the next call goes
+            // success response writes it back below, no version is kept, so the next call goes
             // out without one.
             PlayerPrefs.DeleteKey(VERSIONKEY);
         }
@@ -514,7 +514,7 @@ public class Api
             UserLightData list = JsonUtility.FromJson<UserLightData>(dataJson);
 
             AppDebug.Log(list.ToString());
-            // The tutorial flag defaults to true when the key is absent. GetMarathonRanking
+            // The tutorial flag defaults to true when the key is absent. MarathonRanking
             // defaults to false instead.
             var tutorial = true;
             if (dic.ContainsKey("tutorial"))
