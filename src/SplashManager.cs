@@ -24,7 +24,7 @@ public class SplashManager : MonoBehaviour {
 		
 		if (showInterval <= timeCount) {
 			isTransition = true;
-			SingletonBehaviour<TransitionManager>.Instance.SceneTransition(1);
+			SingletonBehaviour<TransitionManager>.Instance.SceneTransition(SceneData.Title);
 		}
 		if (1f <= frameCount) {
 			timeCount++;

@@ -202,14 +202,14 @@ public class TitleManager : SingletonBehaviour<TitleManager>
 							// 0,0 is set, the mode becomes Tutorial and scene 10 loads.
 							if(tutorialDone){
 								transitionManager.Connect(false);
-								transitionManager.SceneTransition(2);
+								transitionManager.SceneTransition(SceneData.Home);
 							}else{
 								// データ整理
 								var dataMgr = SingletonBehaviour<DataInfoManager>.Instance;
 								dataMgr.SetStageId(0,0);
 								transitionManager.mode = TransitionManager.Mode.Tutorial;
 								transitionManager.Connect(false);
-								transitionManager.SceneTransition(10);
+								transitionManager.SceneTransition(SceneData.Tutorial);
 							}
 							// 段解放
 							SingletonBehaviour<DataInfoManager>.Instance.OpenStageOld = NetManager.Instance.userdata.open_stage;
