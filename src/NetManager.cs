@@ -144,15 +144,14 @@ public class NetManager : SingletonBehaviour<NetManager>
 	{
 		string url = container.GetUrl();
 		string param = container.GetRequestFormat();
-		string param_encrypt = param;
 		// The raw body below replaces the form upload from Post, so the server gets the parameters
 		// as UTF-8 bytes.
-		using (UnityWebRequest www = UnityWebRequest.Post(url, param_encrypt)) {
+		using (UnityWebRequest www = UnityWebRequest.Post(url, param)) {
 			container.CreateHeaderInfo(www, container, param);
 
 			//UNity2017から.NETでJSONをやりとりするには
-			byte[] bodyRaw = Encoding.UTF8.GetBytes(param_encrypt);
-			www.uploadHandler = (UploadHandler)new UploadHandlerRaw(bodyRaw);
+			byte[] bodyRaw = Encoding.UTF8.GetBytes(param);
+			www.uploadHandler = new UploadHandlerRaw(bodyRaw);
 
 			//タイムアウト設定
 			www.timeout = container.container.timeout;
@@ -306,7 +305,6 @@ public class NetManager : SingletonBehaviour<NetManager>
 	/// <param name="www"></param>
 	private void SuccessResponse(UnityWebRequest www, AccessContainer container)
 	{
-		var connect = container.container;
 		bool isNext = false;
 		if (container.container.category == ConnectContainer.Category.TEXTURE) {
 			var bytes = www.downloadHandler.data;
