@@ -21,10 +21,9 @@ public class UserAlbumList
     /// </summary>
     public Dictionary<int, List<UserAlbumData>> GetExhibitionAlbumDic()
     {
-        var albumDic = albumList.OrderBy(x => x.enemy_id)
+        return albumList.OrderBy(x => x.enemy_id)
             .Where(x => x.enemyData.area_id != UNION_ENEMY_ID).ToLookup(album => album.enemyData.area_id)
             .ToDictionary(album => album.Key, album => album.ToList());
-        return albumDic;
     }
 
     /// <summary>

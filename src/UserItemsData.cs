@@ -30,8 +30,7 @@ public class UserItemsData
     public Dictionary<int, UserItemData> GetUserItemDic()
     {
         this.CompList();
-        var itemDic = userItemList.ToDictionary(itemlist => itemlist.item_data.item_id, item => item);
-        return itemDic;
+        return userItemList.ToDictionary(item => item.item_data.item_id, item => item);
     }
 
     /// <summary>

@@ -15,8 +15,7 @@ namespace Master
         /// </summary>
         public StageData GetStageData(int stageID, int difficultyID)
         {
-            var stage = stageDataList.Where(x => x.stage_id == stageID).First(x => x.difficulty_id == difficultyID);
-            return stage;
+            return stageDataList.Where(x => x.stage_id == stageID).First(x => x.difficulty_id == difficultyID);
         }
 
         public int GetStageTime(int stageID, int difficultyID)
