@@ -16,7 +16,7 @@ namespace Master
         public Dictionary<int, Dictionary<int, LightGrowUp>> GetGrowupList()
         {
             var growuplist = new Dictionary<int, Dictionary<int, LightGrowUp>>();
-            for (int i = 0; i < 3; i++)
+            for (int i = 0; i < (int)LIGHTTYPE.MAX; i++)
             {
                 var dictionary = lightGrowUpList.Where(x => x.light_type == i)
                     .ToDictionary(x => x.level, x => x);
