@@ -45,16 +45,16 @@ public class AccessContainer
         //action
         var requestData = new Dictionary<string, object>();
         //共通情報用
-        var keyName = new Dictionary<string, object>();
+        var common = new Dictionary<string, object>();
 
         /////共通情報
         //パラメータをAPI名にまとめる
         requestData.Add("action", container.argParams);
         foreach (var item in container.commonParams)
         {
-            keyName.Add(item.Key, item.Value);
+            common.Add(item.Key, item.Value);
         }
-        requestData.Add("common", keyName);
+        requestData.Add("common", common);
 
         //シリアライズ
         json = Json.Serialize(requestData);
@@ -163,24 +163,24 @@ public class AccessContainer
         {
             Dictionary<string, object> responseCommon = dic["common"] as Dictionary<string, object>;
             string json = Json.Serialize(responseCommon);
-            Common rejson = JsonUtility.FromJson<Common>(json);
+            Common comdata = JsonUtility.FromJson<Common>(json);
 
             // code must be a numeric string, or int.Parse throws.
-            if (int.Parse(rejson.code) != 200)
+            if (int.Parse(comdata.code) != 200)
             {
                 string erorLog = string.Empty;
 
-                if (int.Parse(rejson.code) == 603)
+                if (int.Parse(comdata.code) == 603)
                 {
                     erorLog = ErrorMessage.NGWORD;
                 }
-                else if (int.Parse(rejson.code) == 510)
+                else if (int.Parse(comdata.code) == 510)
                 {
                     erorLog = ErrorMessage.AUTHFAILD;
                 }
                 else
                 {
-                    erorLog = "エラーコード：" + rejson.code;
+                    erorLog = "エラーコード：" + comdata.code;
 
                 }
 
