@@ -64,9 +64,9 @@ public class UserItemsData
     /// Returns true (locked) when the first value is above the second. The caller passes the item's
     /// open_stage as the first value.
     /// </summary>
-    private bool CheckLock(int itemId , int OpenStage)
+    private bool CheckLock(int itemOpenStage , int userOpenStage)
     {
-        if (itemId <= OpenStage)return false;
+        if (itemOpenStage <= userOpenStage)return false;
         else return true;
     }
 }
