@@ -30,12 +30,12 @@ public class TerminalManager: SingletonBehaviour<TerminalManager>
 	{
 		base.Awake();
         screenSize = new Vector2(Screen.width, Screen.height);
-        int gankensuu = this.EuclideanAlgorithm((int)screenSize.x, (int) screenSize.y);
+        int gcd = this.EuclideanAlgorithm((int)screenSize.x, (int) screenSize.y);
         // The aspect is reduced by the greatest common divisor, for example 1136x640 with divisor
         // 16 gives 71:40.
-        aspect = new Vector2(screenSize.x / gankensuu, screenSize.y / gankensuu);
+        aspect = new Vector2(screenSize.x / gcd, screenSize.y / gcd);
         AppDebug.Log("画面サイズ：" + screenSize);
-		AppDebug.Log("最大公約数：" + gankensuu);
+		AppDebug.Log("最大公約数：" + gcd);
 		AppDebug.Log("アスペクト比：" + aspect);
 
 
