@@ -4,7 +4,7 @@ public class SplashManager : MonoBehaviour {
 	[SerializeField]
 	int showInterval;
 	int timeCount;
-	float frameCount;
+	float elapsedTime;
 	// Use this for initialization
 	void Start () {
 		SingletonBehaviour<TerminalManager>.Instance.SetFps (30);
@@ -14,7 +14,7 @@ public class SplashManager : MonoBehaviour {
     bool isTransition = false;
 	
     /// <summary>
-    /// Time is counted in whole seconds: frameCount gathers deltaTime, and once it reaches 1 the
+    /// Time is counted in whole seconds: elapsedTime gathers deltaTime, and once it reaches 1 the
     /// counter goes up by one.
     /// </summary>
     void FixedUpdate()
@@ -26,11 +26,11 @@ public class SplashManager : MonoBehaviour {
 			isTransition = true;
 			SingletonBehaviour<TransitionManager>.Instance.SceneTransition(SceneData.Title);
 		}
-		if (1f <= frameCount) {
+		if (1f <= elapsedTime) {
 			timeCount++;
-			frameCount = 0f;
+			elapsedTime = 0f;
 		} else {
-			frameCount += Time.deltaTime;
+			elapsedTime += Time.deltaTime;
 		}
 
     }
