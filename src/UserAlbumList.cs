@@ -13,7 +13,7 @@ public class UserAlbumList
     /// <summary>
     /// Album entries whose area_id equals this value are shown as union enemies, not under an area.
     /// </summary>
-    private const int UNION_ENEMY_ID = 7;
+    private const int UNION_AREA_ID = 7;
 
     /// <summary>
     /// Groups the non-union entries by area_id, sorted by enemy_id inside each group. Every entry
@@ -22,7 +22,7 @@ public class UserAlbumList
     public Dictionary<int, List<UserAlbumData>> GetExhibitionAlbumDic()
     {
         return albumList.OrderBy(x => x.enemy_id)
-            .Where(x => x.enemyData.area_id != UNION_ENEMY_ID).ToLookup(album => album.enemyData.area_id)
+            .Where(x => x.enemyData.area_id != UNION_AREA_ID).ToLookup(album => album.enemyData.area_id)
             .ToDictionary(album => album.Key, album => album.ToList());
     }
 
@@ -33,7 +33,7 @@ public class UserAlbumList
     public Dictionary<int, List<UserAlbumData>> GetUnionAlbumDic()
     {
         var unionDataList = albumList.OrderBy(x => x.enemy_id)
-            .Where(x => x.enemyData.area_id == UNION_ENEMY_ID).ToList();
+            .Where(x => x.enemyData.area_id == UNION_AREA_ID).ToList();
         Dictionary<int, List<UserAlbumData>> unionDataDic = new Dictionary<int, List<UserAlbumData>>();
         for (int i = 0; i < unionDataList.Count; i++)
         {
