@@ -37,7 +37,7 @@ public class Aes
     }
 
     public static string Decryption(string key) {
-        byte[] EncryptPlainText = Convert.FromBase64String(key);
+        byte[] encryptedBytes = Convert.FromBase64String(key);
 
         RijndaelManaged aes = new RijndaelManaged();
         aes.KeySize = 128;
@@ -52,9 +52,9 @@ public class Aes
 
         ICryptoTransform decryptor = aes.CreateDecryptor();
 
-        byte[] encryptBytes = decryptor.TransformFinalBlock(EncryptPlainText, 0, EncryptPlainText.Length);
+        byte[] decryptedBytes = decryptor.TransformFinalBlock(encryptedBytes, 0, encryptedBytes.Length);
         decryptor.Dispose();
 
-        return Encoding.ASCII.GetString(encryptBytes);
+        return Encoding.ASCII.GetString(decryptedBytes);
     }
 }
