@@ -172,8 +172,8 @@ public class AudioManager : SingletonBehaviour<AudioManager>
         connectedContainer, (bun, argu) =>
         {
             AssetBundle request = bun as AssetBundle;
-            AudioClip[] test = request.LoadAllAssets<AudioClip>();
-            SetSeDic(test);
+            AudioClip[] clips = request.LoadAllAssets<AudioClip>();
+            SetSeDic(clips);
             callback?.Invoke();
         });
     }
