@@ -168,10 +168,10 @@ public class TitleManager : SingletonBehaviour<TitleManager>
 							// on and recentres it.
 							modal.Content.gameObject.SetActive(false);
 
-							modal.OpenModal("利用規約",(Transform obj) => 
+							modal.OpenModal("利用規約",(Transform content) => 
 							{
-								obj.gameObject.SetActive(true);
-								obj.transform.localPosition = Vector3.zero;
+								content.gameObject.SetActive(true);
+								content.transform.localPosition = Vector3.zero;
 							}, scrollType: ScrollType.Vertical);
 							transitionManager.Connect(false);
 
