@@ -180,10 +180,10 @@ public class Api
                     // The server sends the tutorial flag as a number. It is converted to int
                     // first, then to bool, so 0 gives false and any other value gives true.
                     var tInt = Convert.ToInt32(dic["tutorial"]);
-                    var tb = Convert.ToBoolean(tInt);
+                    var tutorial = Convert.ToBoolean(tInt);
                     if (successCB != null)
                     {
-                        successCB(tb);
+                        successCB(tutorial);
                     }
                 }
             }
@@ -245,7 +245,7 @@ public class Api
             if (dic.ContainsKey("tutorial"))
             {
                 var tInt = Convert.ToInt32(dic["tutorial"]);
-                var tb = Convert.ToBoolean(tInt);
+                var tutorial = Convert.ToBoolean(tInt);
                 AppDebug.Log(dic["tutorial"]);
                 AppDebug.Log(data == null);
                 // With no stage_rank in the response, an empty UserStageRanks is used, so GetDic
@@ -259,7 +259,7 @@ public class Api
 
                 if (successCB != null)
                 {
-                    successCB(tb, data.GetDic());
+                    successCB(tutorial, data.GetDic());
                 }
             }
 
@@ -295,10 +295,10 @@ public class Api
                 {
                     AppDebug.Log(dic["tutorial"]);
                     var tInt = Convert.ToInt32(dic["tutorial"]);
-                    var tb = Convert.ToBoolean(tInt);
+                    var tutorial = Convert.ToBoolean(tInt);
                     if (successCB != null)
                     {
-                        successCB(sendData.GetExhibitionAlbumDic(),sendData.GetUnionAlbumDic(), tb);
+                        successCB(sendData.GetExhibitionAlbumDic(),sendData.GetUnionAlbumDic(), tutorial);
                     }
                 }
             }
@@ -663,16 +663,16 @@ public class Api
             var dic = act as Dictionary<string, object>;
             var dataJson = MiniJSON.Json.Serialize(dic);
             var rd = JsonUtility.FromJson<MarathonRankingData>(dataJson);
-            var tBool = false;
+            var tutorial = false;
             if (dic.ContainsKey("tutorial"))
             {
                 AppDebug.Log(dic["tutorial"]);
                 var tInt = Convert.ToInt32(dic["tutorial"]);
-                tBool = Convert.ToBoolean(tInt);
+                tutorial = Convert.ToBoolean(tInt);
             }
             if (successCB != null)
             {
-                successCB(rd,tBool);
+                successCB(rd,tutorial);
             }
         },
       (act, arg) =>
