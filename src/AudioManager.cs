@@ -196,8 +196,7 @@ public class AudioManager : SingletonBehaviour<AudioManager>
             // need no network access.
             if (null != bgmBundle)
             {
-                AudioClip bgmClip = new AudioClip();
-                bgmClip = bgmBundle.LoadAsset<AudioClip>(name);
+                AudioClip bgmClip = bgmBundle.LoadAsset<AudioClip>(name);
                 SetBGMDic(bgmClip);
                 nowBgmName = name;
                 callback?.Invoke();
@@ -210,8 +209,7 @@ public class AudioManager : SingletonBehaviour<AudioManager>
                 {
                     AssetBundle request = bun as AssetBundle;
                     AppDebug.Log(request.ToString());
-                    AudioClip bgmClip = new AudioClip();
-                    bgmClip = request.LoadAsset<AudioClip>(name);
+                    AudioClip bgmClip = request.LoadAsset<AudioClip>(name);
                     // A missing clip is not added, and PlayBGM then logs that the name was not
                     // found.
                     if (null != bgmClip)
