@@ -4,7 +4,7 @@ using UnityEngine.UI;
 
 public class ButtonUtility : MonoBehaviour
 {
-	public void Transition(int name) {
-		SingletonBehaviour<TransitionManager>.Instance.SceneTransition(name, false, null, null);
+	public void Transition(int scene) {
+		SingletonBehaviour<TransitionManager>.Instance.SceneTransition(scene, false, null, null);
 	}
 }
