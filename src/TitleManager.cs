@@ -168,10 +168,10 @@ public class TitleManager : SingletonBehaviour<TitleManager>
 							// on and recentres it.
 							modal.Content.gameObject.SetActive(false);
 
-							modal.OpenModal("利用規約",(Transform obj) => 
+							modal.OpenModal("利用規約",(Transform content) => 
 							{
-								obj.gameObject.SetActive(true);
-								obj.transform.localPosition = Vector3.zero;
+								content.gameObject.SetActive(true);
+								content.transform.localPosition = Vector3.zero;
 							}, scrollType: ScrollType.Vertical);
 							transitionManager.Connect(false);
 
@@ -202,14 +202,14 @@ public class TitleManager : SingletonBehaviour<TitleManager>
 							// 0,0 is set, the mode becomes Tutorial and scene 10 loads.
 							if(tutorialDone){
 								transitionManager.Connect(false);
-								transitionManager.SceneTransition(2);
+								transitionManager.SceneTransition(SceneData.Home);
 							}else{
 								// データ整理
 								var dataMgr = SingletonBehaviour<DataInfoManager>.Instance;
 								dataMgr.SetStageId(0,0);
 								transitionManager.mode = TransitionManager.Mode.Tutorial;
 								transitionManager.Connect(false);
-								transitionManager.SceneTransition(10);
+								transitionManager.SceneTransition(SceneData.Tutorial);
 							}
 							// 段解放
 							SingletonBehaviour<DataInfoManager>.Instance.OpenStageOld = NetManager.Instance.userdata.open_stage;

@@ -30,8 +30,7 @@ public class UserItemsData
     public Dictionary<int, UserItemData> GetUserItemDic()
     {
         this.CompList();
-        var itemDic = userItemList.ToDictionary(itemlist => itemlist.item_data.item_id, item => item);
-        return itemDic;
+        return userItemList.ToDictionary(item => item.item_data.item_id, item => item);
     }
 
     /// <summary>
@@ -65,9 +64,9 @@ public class UserItemsData
     /// Returns true (locked) when the first value is above the second. The caller passes the item's
     /// open_stage as the first value.
     /// </summary>
-    private bool CheckLock(int itemId , int OpenStage)
+    private bool CheckLock(int itemOpenStage , int userOpenStage)
     {
-        if (itemId <= OpenStage)return false;
+        if (itemOpenStage <= userOpenStage)return false;
         else return true;
     }
 }
