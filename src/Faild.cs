@@ -163,7 +163,7 @@ public class Faild : MonoBehaviour
     /// </summary>
     private void CountnueMenu()
     {
-        ConfirmationModal confirmationModal = Resources.Load<ConfirmationModal>(ResourceList.Ui.Modal.CONFIRMATION_MODAL);
+        ConfirmationModal confirmationModal = Resources.Load<ConfirmationModal>("Prefabs/UI/Modal/ConfirmationModal");
         if (null != confirmationModal)
         {
             ConfirmationModal modal = Instantiate(confirmationModal, parent);

@@ -26,7 +26,7 @@ public class GuideLog : MonoBehaviour
     void Start()
     {
         guideLogList = new Queue<GuideLogData>();
-        elementPrefab = Resources.Load<GuideLogElement>(ResourceList.Item.Main.GUIDE_LOG_ELEMENT);
+        elementPrefab = Resources.Load<GuideLogElement>("Prefabs/Item/Main/GuideLogElement");
 
         if (null == elementPrefab)
         {

@@ -38,7 +38,7 @@ public class MapChip : MonoBehaviour
         }
         else if (data.chip_id % 1000 == 0)
         {
-            CreateObject(ResourceList.Item.Map.MAP_CHIP_WALL, objCallback);
+            CreateObject("Prefabs/Item/Map/MapChipWall", objCallback);
         }
         else
         {
@@ -51,7 +51,7 @@ public class MapChip : MonoBehaviour
 
     void CreateCharacter(StagePieceData data)
     {
-        BoxAndEnemyHolder holderPrefab = Resources.Load<BoxAndEnemyHolder>(ResourceList.Item.Map.Box.BOX_ENEMY);
+        BoxAndEnemyHolder holderPrefab = Resources.Load<BoxAndEnemyHolder>("Prefabs/Item/Map/Box/BoxAndEnemyHolder");
 
         if (null != holderPrefab)
         {

@@ -66,7 +66,7 @@ public class MapField : MonoBehaviour
                         if (null == chipTile)
                         {
                             // The prefab is loaded once and reused for every later cell.
-                            chipTile = Resources.Load<MapChip>(ResourceList.Item.Map.MAP_CHIP_TILE);
+                            chipTile = Resources.Load<MapChip>("Prefabs/Item/Map/MapChipTile");
                         }
 
                         if (null != chipTile)
@@ -135,7 +135,7 @@ public class MapField : MonoBehaviour
 
                                                             }
 
-                                                            MeshRenderer areaNamePrefab = Resources.Load<MeshRenderer>(ResourceList.Item.Map.MINIMAP_AREA_NAME);
+                                                            MeshRenderer areaNamePrefab = Resources.Load<MeshRenderer>("Prefabs/Item/Map/MiniMapAreaName");
 
                                                             if(null != areaNamePrefab)
                                                             {
@@ -197,7 +197,7 @@ public class MapField : MonoBehaviour
                         {
                             if (null == chipTile)
                             {
-                                chipTile = Resources.Load<MapChip>(ResourceList.Item.Map.MAP_CHIP_TILE);
+                                chipTile = Resources.Load<MapChip>("Prefabs/Item/Map/MapChipTile");
                             }
 
                             if (null != chipTile)
@@ -213,7 +213,7 @@ public class MapField : MonoBehaviour
 
                                                             if (null == chipWall)
                                                             {
-                                                                chipWall = Resources.Load<MapChip>(ResourceList.Item.Map.MAP_CHIP_WALL);
+                                                                chipWall = Resources.Load<MapChip>("Prefabs/Item/Map/MapChipWall");
                                                             }
 
                                                             if (null != chipWall)
@@ -259,7 +259,7 @@ public class MapField : MonoBehaviour
                         {
                             if (null == chipWall)
                             {
-                                chipWall = Resources.Load<MapChip>(ResourceList.Item.Map.MAP_CHIP_WALL);
+                                chipWall = Resources.Load<MapChip>("Prefabs/Item/Map/MapChipWall");
                             }
 
                             if (null != chipWall)
@@ -336,7 +336,7 @@ public class MapField : MonoBehaviour
         int randomWidth = 0, randomHeight = 0;
         int count = 0;
 
-        GameObject battery = Resources.Load<GameObject>(ResourceList.Item.Map.MAP_RESERVEBATTERY);
+        GameObject battery = Resources.Load<GameObject>("Prefabs/Item/Map/ReserveBattery");
 
         if (null == battery)
         {

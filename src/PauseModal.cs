@@ -34,7 +34,7 @@ public class PauseModal : ModalController {
     public void RetryButton() {
         SingletonBehaviour<AudioManager>.Instance.PlaySE("se_button_3");
 
-        var confirmationPrefab = Resources.Load<ConfirmationModal>(ResourceList.Ui.Modal.CONFIRMATION_MODAL);
+        var confirmationPrefab = Resources.Load<ConfirmationModal>("Prefabs/UI/Modal/ConfirmationModal");
         if (null != confirmationPrefab) {
             var modal = Instantiate(confirmationPrefab, this.uiTransParent);
             modal.OpenModal("確認", null, null, false, ScrollType.None);
@@ -61,7 +61,7 @@ public class PauseModal : ModalController {
     public void ConfigButton() {
         SingletonBehaviour<AudioManager>.Instance.PlaySE("se_button_3");
 
-        var configPrefab = Resources.Load<ConfigModal>(ResourceList.Ui.Modal.CONFIG_MODAL);
+        var configPrefab = Resources.Load<ConfigModal>("Prefabs/UI/Modal/ConfigModal");
         if (null != configPrefab) {
             var modal = Instantiate(configPrefab, this.uiTransParent);
             modal.OpenModal("設定", null, null, false, ScrollType.None);
@@ -81,7 +81,7 @@ public class PauseModal : ModalController {
     public void BackHomeButton() {
         SingletonBehaviour<AudioManager>.Instance.PlaySE("se_button_3");
 
-        var confirmationPrefab = Resources.Load<ConfirmationModal>(ResourceList.Ui.Modal.CONFIRMATION_MODAL);
+        var confirmationPrefab = Resources.Load<ConfirmationModal>("Prefabs/UI/Modal/ConfirmationModal");
         if (null != confirmationPrefab) {
             var modal = Instantiate(confirmationPrefab, this.uiTransParent);
             modal.OpenModal("確認", null, null, false, ScrollType.None);

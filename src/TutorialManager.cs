@@ -15,7 +15,7 @@ public class TutorialManager : SingletonBehaviour<TutorialManager>
     /// </summary>
     public void CreateModal(Tutorial_Type type, TutorialStep step = TutorialStep.Default, Action callback = null)
     {
-        var slideModalPrefab = Resources.Load<SlideModal>(ResourceList.Ui.Modal.SLIDE_MODAL);
+        var slideModalPrefab = Resources.Load<SlideModal>("Prefabs/UI/Modal/Slide/SlideModal");
         if (null != slideModalPrefab)
         {
             var slidePanel = Instantiate(slideModalPrefab, parent);
