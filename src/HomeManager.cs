@@ -86,26 +86,25 @@ public class HomeManager : SingletonBehaviour<HomeManager>
         // fpsを30に変更
         SingletonBehaviour<TerminalManager>.Instance.SetFps(30);
 
-        // Scene index 5 is the stage select entry; the index order is defined by
-        // TransitionManager, so renumbering scenes breaks these buttons.
+        // Shop
         transitionButtonList[0].onClick.AddListener(() =>
         {
             SingletonBehaviour<AudioManager>.Instance.PlaySE("se_button_8");
-            transitionManager.SceneTransition(5, false);
+            transitionManager.SceneTransition(SceneData.Shop, false);
         });
 
         // BOX
         transitionButtonList[1].onClick.AddListener(() =>
         {
             SingletonBehaviour<AudioManager>.Instance.PlaySE("se_button_8");
-            transitionManager.SceneTransition(6, false);
+            transitionManager.SceneTransition(SceneData.Album, false);
         });
 
-        // Shop
+        // Other
         transitionButtonList[2].onClick.AddListener(() =>
         {
             SingletonBehaviour<AudioManager>.Instance.PlaySE("se_button_8");
-            transitionManager.SceneTransition(9, false);
+            transitionManager.SceneTransition(SceneData.Other, false);
         });
 
         //マラソンが開放されている場合
@@ -159,7 +158,7 @@ public class HomeManager : SingletonBehaviour<HomeManager>
                                                       SingletonBehaviour<AudioManager>.Instance.PlaySE("se_button_8");
                                                       transitionManager.mode = TransitionManager.Mode.Marathon;
                                                       transitionManager.Connect(false);
-                                                      transitionManager.SceneTransition(7, false);
+                                                      transitionManager.SceneTransition(SceneData.Marathon, false);
                                                   }
                                                   else
                                                   {
@@ -188,7 +187,7 @@ public class HomeManager : SingletonBehaviour<HomeManager>
                                                       SingletonBehaviour<AudioManager>.Instance.PlaySE("se_button_8");
                                                       transitionManager.mode = TransitionManager.Mode.Marathon;
                                                       transitionManager.Connect(false);
-                                                      transitionManager.SceneTransition(7, false);
+                                                      transitionManager.SceneTransition(SceneData.Marathon, false);
                                                   }
                                                   else
                                                   {
@@ -220,7 +219,7 @@ public class HomeManager : SingletonBehaviour<HomeManager>
                         SingletonBehaviour<AudioManager>.Instance.PlaySE("se_button_8");
                         transitionManager.mode = TransitionManager.Mode.Marathon;
                         transitionManager.Connect(false);
-                        transitionManager.SceneTransition(7, false);
+                        transitionManager.SceneTransition(SceneData.Marathon, false);
                     }
                     AppDebug.Log(SingletonBehaviour<NetManager>.Instance.userMarathonData.ToString());
                 });
@@ -546,7 +545,7 @@ public class HomeManager : SingletonBehaviour<HomeManager>
                                  SingletonBehaviour<DataInfoManager>.Instance.SetStageItemId(useItem.GetUseStageItem());
                                  SingletonBehaviour<AudioManager>.Instance.StopBGM();
                                  transitionManager.Connect(false);
-                                 SingletonBehaviour<TransitionManager>.Instance.SceneTransition(3, false);
+                                 SingletonBehaviour<TransitionManager>.Instance.SceneTransition(SceneData.Main, false);
                              }, () =>
                              {
                                  SingletonBehaviour<NetManager>.Instance.OpenErrorModal("エラー", "アイテム消費に失敗しました", null, false);
@@ -562,7 +561,7 @@ public class HomeManager : SingletonBehaviour<HomeManager>
                              SingletonBehaviour<DataInfoManager>.Instance.SetStageItemId(useItem.GetUseStageItem());
                              SingletonBehaviour<AudioManager>.Instance.StopBGM();
                              transitionManager.Connect(false);
-                             SingletonBehaviour<TransitionManager>.Instance.SceneTransition(3, false);
+                             SingletonBehaviour<TransitionManager>.Instance.SceneTransition(SceneData.Main, false);
                          }, () =>
                          {
                              SingletonBehaviour<NetManager>.Instance.OpenErrorModal("エラー", "アイテム消費に失敗しました", null, false);
