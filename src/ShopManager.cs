@@ -80,12 +80,12 @@ public class ShopManager : SingletonBehaviour<ShopManager>
 					var modal = Instantiate (confirmationModalPrefab, this.uiParent);
 					modal.OpenModal ("確認");
 					modal.SetData ("購入が完了していません。\nホームへ戻りますか？", () => {
-						// Leaving goes to scene 2 in Stage mode and to scene 7 in any other mode;
+						// Leaving goes to Home in Stage mode and to Marathon in any other mode;
 						// all three branches below follow this same rule.
 						if(SingletonBehaviour<TransitionManager>.Instance.mode == TransitionManager.Mode.Stage){
-							SingletonBehaviour<TransitionManager>.Instance.SceneTransition(2);
+							SingletonBehaviour<TransitionManager>.Instance.SceneTransition(SceneData.Home);
 						}else{
-							SingletonBehaviour<TransitionManager>.Instance.SceneTransition(7);
+							SingletonBehaviour<TransitionManager>.Instance.SceneTransition(SceneData.Marathon);
 						}
 						
 					}, () => {
@@ -103,9 +103,9 @@ public class ShopManager : SingletonBehaviour<ShopManager>
 					modal.OpenModal ("確認");
 					modal.SetData ("強化が完了していません。\nホームへ戻りますか？", () => {
 						if(SingletonBehaviour<TransitionManager>.Instance.mode == TransitionManager.Mode.Stage){
-							SingletonBehaviour<TransitionManager>.Instance.SceneTransition(2);
+							SingletonBehaviour<TransitionManager>.Instance.SceneTransition(SceneData.Home);
 						}else{
-							SingletonBehaviour<TransitionManager>.Instance.SceneTransition(7);
+							SingletonBehaviour<TransitionManager>.Instance.SceneTransition(SceneData.Marathon);
 						}
 					}, () => {
 						modal.OnPushOK();
@@ -114,9 +114,9 @@ public class ShopManager : SingletonBehaviour<ShopManager>
 				SingletonBehaviour<AudioManager>.Instance.PlaySE("se_button_8");
 
 					if(SingletonBehaviour<TransitionManager>.Instance.mode == TransitionManager.Mode.Stage){
-						SingletonBehaviour<TransitionManager>.Instance.SceneTransition(2);
+						SingletonBehaviour<TransitionManager>.Instance.SceneTransition(SceneData.Home);
 					}else{
-						SingletonBehaviour<TransitionManager>.Instance.SceneTransition(7);
+						SingletonBehaviour<TransitionManager>.Instance.SceneTransition(SceneData.Marathon);
 					}
 				}
 				}
