@@ -36,9 +36,9 @@ public class OtherManager : MonoBehaviour
             backButton.onClick.AddListener(() =>
             {
                 SingletonBehaviour<AudioManager>.Instance.PlaySE("se_button_8");
-                // Mode 0 returns to the normal select scene; any other mode returns to the
+                // Stage mode returns to the normal select scene; any other mode returns to the
                 // amusement select scene.
-                if((int)SingletonBehaviour<TransitionManager>.Instance.mode == 0)
+                if(SingletonBehaviour<TransitionManager>.Instance.mode == TransitionManager.Mode.Stage)
                 {
                     SingletonBehaviour<TransitionManager>.Instance.SceneTransition((int)ResourceList.Scene.SELECT_SEQUENCE, false);
                 }

@@ -113,7 +113,7 @@ public class ResultManager : SingletonBehaviour<ResultManager>
             detailSpriteDic.Clear();
             detailSpriteDic = null;
             SingletonBehaviour<AudioManager>.Instance.PlaySE("se_button_8");
-            if((int)transitionManager.mode == 0)
+            if(transitionManager.mode == TransitionManager.Mode.Stage)
             {
                 transitionManager.SceneTransition((int)ResourceList.Scene.SELECT_SEQUENCE);
             }
