@@ -183,7 +183,7 @@ public class ResultManager : SingletonBehaviour<ResultManager>
                     salary.gameObject.SetActive(true);
                     // Counts coin from 0 up to salaryNum over one second; e.g. 9780 displays as
                     // "9,780 G".
-                    DOTween.To(() => coin, a => coin = (int)a, salaryNum, 1.0f).
+                    DOTween.To(() => coin, a => coin = a, salaryNum, 1.0f).
                         OnUpdate(() => { salary.text = string.Format("{0:#,0} G", coin); }).
                         OnComplete(() =>
                         {
@@ -200,7 +200,7 @@ public class ResultManager : SingletonBehaviour<ResultManager>
                                     salaryUpImage.transform.localScale = new Vector3(1.0f, 1.0f, 1.0f);
                                     salary.color = new Color(1.0f, 0.8f, 0.6f, 1.0f);
                                     // Doubles the total; e.g. 9780 counts up to 19,560 G.
-                                    DOTween.To(() => coin, a => coin = (int)a, salaryNum * 2, 0.5f).
+                                    DOTween.To(() => coin, a => coin = a, salaryNum * 2, 0.5f).
                                         OnUpdate(() => { salary.text = string.Format("{0:#,0} G", coin); }).
                                         OnComplete(() =>
                                         {
