@@ -132,21 +132,21 @@ public class ResultManager : SingletonBehaviour<ResultManager>
         var iconAccess = new ConnectContainer("icon", ConnectContainer.Category.ASSETBUNDLE);
         // The icon bundle loads first and the album bundle second; the Start state begins only
         // after both have loaded, the BGM is ready and the fade-in is done.
-        SingletonBehaviour<NetManager>.Instance.AccessRequest(iconAccess, (iconbundle, iconArg) =>
+        SingletonBehaviour<NetManager>.Instance.AccessRequest(iconAccess, (loadedIconBundle, iconArg) =>
         {
             // Keeps a bundle that is already held, so a repeated callback does not replace it.
             if(null == iconBundle)
             {
-                iconBundle = (AssetBundle)iconbundle;
+                iconBundle = (AssetBundle)loadedIconBundle;
             }
             var icons = iconBundle.LoadAllAssets<Sprite>();
             SetIconDic(icons);
             var detailAccess = new ConnectContainer("album", ConnectContainer.Category.ASSETBUNDLE);
-            SingletonBehaviour<NetManager>.Instance.AccessRequest(detailAccess, (detailbundle, detailArg) =>
+            SingletonBehaviour<NetManager>.Instance.AccessRequest(detailAccess, (loadedDetailBundle, detailArg) =>
             {
                 if (null == detailBundle)
                 {
-                    detailBundle = (AssetBundle)detailbundle;
+                    detailBundle = (AssetBundle)loadedDetailBundle;
                 }
                 var details = detailBundle.LoadAllAssets<Sprite>();
                 SetDetailDic(details);
@@ -300,13 +300,13 @@ public class ResultManager : SingletonBehaviour<ResultManager>
         var dataDic = SingletonBehaviour<DataInfoManager>.Instance.EnemyList;
         if (null != dataDic)
         {
-            var elementObj = Resources.Load<ResultAlbumElement>(ResourceList.Item.Result.RESUT_ALBUM_ELEMENT);
-            if(null != elementObj)
+            var elementPrefab = Resources.Load<ResultAlbumElement>(ResourceList.Item.Result.RESUT_ALBUM_ELEMENT);
+            if(null != elementPrefab)
             {
                 foreach (var id in dataDic.Keys)
                 {
-                    var eInstance = Instantiate(elementObj, albumItemParent);
-                    eInstance.SetData(id, dataDic[id]);
+                    var element = Instantiate(elementPrefab, albumItemParent);
+                    element.SetData(id, dataDic[id]);
                 }
             }
         }
