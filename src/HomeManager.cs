@@ -117,11 +117,11 @@ public class HomeManager : SingletonBehaviour<HomeManager>
                 // Connect(true) shows the loading state and must be paired with Connect(false) on
                 // every path, or the screen stays blocked.
                 transitionManager.Connect(true);
-                Api.MarathonLogin((UserMarathonSave save, bool flag) =>
+                Api.MarathonLogin((UserMarathonSave save, bool hasSave) =>
                 {
-                    // A true flag means a marathon save exists, so the player chooses between
+                    // A true hasSave means a marathon save exists, so the player chooses between
                     // resuming and discarding it.
-                    if (flag)
+                    if (hasSave)
                     {
                         SingletonBehaviour<AudioManager>.Instance.PlaySE("se_button_3");
                         AppDebug.Log(save.ToString());
@@ -143,12 +143,12 @@ public class HomeManager : SingletonBehaviour<HomeManager>
                                           () =>
                                           {
                                               transitionManager.Connect(true);
-                                              Api.MarathonSaveDelete((int flg) =>
+                                              Api.MarathonSaveDelete((int success) =>
                                               {
                                                   // Only a result of 1 counts as success; any other
                                                   // value keeps the player on the home screen and
                                                   // shows an error.
-                                                  if (1 == flg)
+                                                  if (1 == success)
                                                   {
                                                       DataInfoManager dataInfoManager = SingletonBehaviour<DataInfoManager>.Instance;
                                                       // Save values are captured from the login callback,
@@ -180,9 +180,9 @@ public class HomeManager : SingletonBehaviour<HomeManager>
                                           () =>
                                           {
                                               transitionManager.Connect(true);
-                                              Api.MarathonSaveDelete((int flg) =>
+                                              Api.MarathonSaveDelete((int success) =>
                                               {
-                                                  if (1 == flg)
+                                                  if (1 == success)
                                                   {
                                                       SingletonBehaviour<AudioManager>.Instance.PlaySE("se_button_8");
                                                       transitionManager.mode = TransitionManager.Mode.Marathon;
