@@ -117,8 +117,8 @@ public class TransitionManager : SingletonBehaviour<TransitionManager>
 				fadeMat.EnableKeyword(fadeTimeKey);
                 if (fadeMat.GetFloat(fadeTimeKey) > 0)
                 {
-					var dfteime = fadeMat.GetFloat(fadeTimeKey);
-					var calc = dfteime - this.fadeTime;
+					var nowFadeTime = fadeMat.GetFloat(fadeTimeKey);
+					var calc = nowFadeTime - this.fadeTime;
 					if (calc <= 0f)
 					{
 						fadeMat.SetFloat(fadeTimeKey, 0);
@@ -154,15 +154,15 @@ public class TransitionManager : SingletonBehaviour<TransitionManager>
 				fadeMat.EnableKeyword(fadeTimeKey);
 				if (fadeMat.GetFloat(fadeTimeKey) < 1.0f)
 				{
-					var dfteime = fadeMat.GetFloat(fadeTimeKey);
-                        var calc = dfteime + this.fadeTime;
+					var nowFadeTime = fadeMat.GetFloat(fadeTimeKey);
+                        var calc = nowFadeTime + this.fadeTime;
 					if (calc >= 1.0f)
 					{
 						fadeMat.SetFloat(fadeTimeKey, 1f);
 						break;
 					}
 					// Tips and the next button are hidden once the fade passes 0.1.
-					if (dfteime > 0.1f)
+					if (nowFadeTime > 0.1f)
 					{
 						tips.SetActive(false);
 						nextButton.SetActive(false);
