@@ -81,12 +81,12 @@ public class Ranking : MonoBehaviour
     
     void SetNowScore()
     {
-        List<int> sl = SingletonBehaviour<DataInfoManager>.Instance.ScoreList;
-        for (int i = 0; i < sl.Count; i++)
+        List<int> scoreList = SingletonBehaviour<DataInfoManager>.Instance.ScoreList;
+        for (int i = 0; i < scoreList.Count; i++)
         {
             // nowScore is a field that is never reset, so calling this twice adds the list to the
             // earlier total.
-            nowScore += sl[i];
+            nowScore += scoreList[i];
             // The running total stops at the cap, which also prevents int overflow when summing a
             // long list.
             if (nowScore > 99999999)
