@@ -9,15 +9,15 @@ public class LightUpModal : MonoBehaviour
     {
         if (null != dic)
         {
-            foreach (var list in dic.Keys)
+            foreach (var type in dic.Keys)
             {
-                for (int i = 0; i < 3; i++)
+                for (int i = 0; i < (int)LIGHTTYPE.MAX; i++)
                 {
                     // The dictionary key's numeric value picks the matching element slot; keys
                     // outside 0 to 2 show nothing.
-                    if ((int)list == i)
+                    if ((int)type == i)
                     {
-                        elementList[i].SetData(dic[list]);
+                        elementList[i].SetData(dic[type]);
                         elementList[i].gameObject.SetActive(true);
                         break;
                     }
