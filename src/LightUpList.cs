@@ -28,7 +28,7 @@ public class LightUpList : MonoBehaviour
     {
         // Each of the three light types is paired with its GrowupList entry by index, so
         // lightUpList must hold at least three entries in LIGHTTYPE order.
-        for (int i = 0; i < 3; i++)
+        for (int i = 0; i < (int)LIGHTTYPE.MAX; i++)
         {
             if (null != lightUpList[i])
             {
@@ -197,7 +197,7 @@ public class LightUpList : MonoBehaviour
     {
         var list = new List<int>();
         // Counts are gathered in LIGHTTYPE order so list[i] lines up with lightUpList[i].
-        for (int i = 0; i < 3; i++)
+        for (int i = 0; i < (int)LIGHTTYPE.MAX; i++)
         {
             switch ((LIGHTTYPE)i)
             {
