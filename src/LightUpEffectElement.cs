@@ -84,9 +84,9 @@ public class LightUpEffectElement : MonoBehaviour {
 		// Adds 0.05 per fixed step, so a full level takes 20 steps.
 		gage.fillAmount += fillCount;
 		if (gage.fillAmount >= 1) {
-			AnimationEvent temp = Instantiate( levelUpImage, levelUpParent );
+			AnimationEvent levelUpEffect = Instantiate( levelUpImage, levelUpParent );
 			SingletonBehaviour<AudioManager>.Instance.PlaySE( "se_button_5" );
-			temp.StartAction( null, () => Destroy( temp.gameObject ) );
+			levelUpEffect.StartAction( null, () => Destroy( levelUpEffect.gameObject ) );
 
 			arrowAnim.Play( "anim_ArrowLevelUp" );
 
