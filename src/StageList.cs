@@ -94,11 +94,11 @@ public class StageList : MonoBehaviour
             },
             () =>
             {
-                var res = Resources.Load<OpenItemModal>("Prefabs/UI/Modal/OpenItemModal");
-                if (null != res)
+                var modalPrefab = Resources.Load<OpenItemModal>("Prefabs/UI/Modal/OpenItemModal");
+                if (null != modalPrefab)
                 {
-                    var obj = Instantiate(res, modalParent);
-                    obj.SetData(SingletonBehaviour<DataInfoManager>.Instance.OpenItem);
+                    var modal = Instantiate(modalPrefab, modalParent);
+                    modal.SetData(SingletonBehaviour<DataInfoManager>.Instance.OpenItem);
                 }
                        // Recording the new value stops the unlock animation from repeating on the
                        // next visit.
