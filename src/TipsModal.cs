@@ -12,7 +12,7 @@ public class TipsModal : MonoBehaviour
     /// </summary>
     [SerializeField] private Text message;
     private int currentTipsNum;
-    private const int TIPSPERSECOND = 10;
+    private const int SECONDSPERTIPS = 10;
     private float time;
     /// <summary>
     /// Tips準備
@@ -41,7 +41,7 @@ public class TipsModal : MonoBehaviour
         // FixedUpdate with Time.deltaTime advances by the fixed timestep, so the tip changes after
         // about 10 seconds.
         time += Time.deltaTime;
-        if(time > TIPSPERSECOND)
+        if(time > SECONDSPERTIPS)
         {
             ChangeTips();
         }
