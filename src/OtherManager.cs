@@ -103,10 +103,10 @@ public class OtherManager : MonoBehaviour
                         // Content stays hidden until the open callback has reset its position, so
                         // it never shows at a stale scroll offset.
                         modal.Content.gameObject.SetActive(false);
-                        modal.OpenModal("利用規約", (obj) =>
+                        modal.OpenModal("利用規約", (content) =>
                         {
-                            obj.gameObject.SetActive(true);
-                            obj.localPosition = Vector3.zero;
+                            content.gameObject.SetActive(true);
+                            content.localPosition = Vector3.zero;
                         }, null, true, ScrollType.Vertical);
                         modal.SetData(s, null, null, false);
                     }
