@@ -34,22 +34,22 @@ public class Page : MonoBehaviour
         }
     }
 
-	public void OnPush(PageList page)
+	public void OnPush(PageList pageList)
 	{
-		if(page.nowPage != num)
+		if(pageList.nowPage != num)
         {
 			SingletonBehaviour<AudioManager>.Instance.PlaySE("se_album_page");
-			List<Page> list = page.GetPageLists();
+			List<Page> list = pageList.GetPageLists();
 
-			if (page.nowPage > num)
+			if (pageList.nowPage > num)
             {
-				for(int i = num; i < page.nowPage; i++)
+				for(int i = num; i < pageList.nowPage; i++)
                 {
 					list[i].transform.DOScale(new Vector3(1.0f, 1.0f, 1.0f), 1.0f).OnComplete(() =>
                     {
                     });
                 }
-				page.nowPage = num;
+				pageList.nowPage = num;
 			}
 			else
             {
@@ -60,7 +60,7 @@ public class Page : MonoBehaviour
                     });
                 }
 
-				page.nowPage = num;
+				pageList.nowPage = num;
             }
         }
     }
