@@ -98,12 +98,12 @@ public class AlbumManager : SingletonBehaviour<AlbumManager>
             // below never assigns this.bundle, so GetSprite and the back button depend on it being
             // set elsewhere.
             SingletonBehaviour<NetManager>.Instance.AccessRequest(
-            connectedContainer, (bun, arg) =>
+            connectedContainer, (loadedBundle, arg) =>
             {
                 if (null == bundle)
                 {
                     // ロードしたアセットバンドルを取得する
-                    bundle = (AssetBundle)bun;
+                    bundle = (AssetBundle)loadedBundle;
                 }
                 // Sprites are stored by asset name, and duplicate names keep the first one.
                 SetDic(bundle.LoadAllAssets<Sprite>());
