@@ -86,26 +86,25 @@ public class HomeManager : SingletonBehaviour<HomeManager>
         // fpsを30に変更
         SingletonBehaviour<TerminalManager>.Instance.SetFps(30);
 
-        // Scene index 5 is the stage select entry; the index order is defined by
-        // TransitionManager, so renumbering scenes breaks these buttons.
+        // Shop
         transitionButtonList[0].onClick.AddListener(() =>
         {
             SingletonBehaviour<AudioManager>.Instance.PlaySE("se_button_8");
-            transitionManager.SceneTransition(5, false);
+            transitionManager.SceneTransition(SceneData.Shop, false);
         });
 
         // BOX
         transitionButtonList[1].onClick.AddListener(() =>
         {
             SingletonBehaviour<AudioManager>.Instance.PlaySE("se_button_8");
-            transitionManager.SceneTransition(6, false);
+            transitionManager.SceneTransition(SceneData.Album, false);
         });
 
-        // Shop
+        // Other
         transitionButtonList[2].onClick.AddListener(() =>
         {
             SingletonBehaviour<AudioManager>.Instance.PlaySE("se_button_8");
-            transitionManager.SceneTransition(9, false);
+            transitionManager.SceneTransition(SceneData.Other, false);
         });
 
         //マラソンが開放されている場合
@@ -118,11 +117,11 @@ public class HomeManager : SingletonBehaviour<HomeManager>
                 // Connect(true) shows the loading state and must be paired with Connect(false) on
                 // every path, or the screen stays blocked.
                 transitionManager.Connect(true);
-                Api.MarathonLogin((UserMarathonSave save, bool flag) =>
+                Api.MarathonLogin((UserMarathonSave save, bool hasSave) =>
                 {
-                    // A true flag means a marathon save exists, so the player chooses between
+                    // A true hasSave means a marathon save exists, so the player chooses between
                     // resuming and discarding it.
-                    if (flag)
+                    if (hasSave)
                     {
                         SingletonBehaviour<AudioManager>.Instance.PlaySE("se_button_3");
                         AppDebug.Log(save.ToString());
@@ -144,12 +143,12 @@ public class HomeManager : SingletonBehaviour<HomeManager>
                                           () =>
                                           {
                                               transitionManager.Connect(true);
-                                              Api.MarathonSaveDelete((int flg) =>
+                                              Api.MarathonSaveDelete((int success) =>
                                               {
                                                   // Only a result of 1 counts as success; any other
                                                   // value keeps the player on the home screen and
                                                   // shows an error.
-                                                  if (1 == flg)
+                                                  if (1 == success)
                                                   {
                                                       DataInfoManager dataInfoManager = SingletonBehaviour<DataInfoManager>.Instance;
                                                       // Save values are captured from the login callback,
@@ -159,7 +158,7 @@ public class HomeManager : SingletonBehaviour<HomeManager>
                                                       SingletonBehaviour<AudioManager>.Instance.PlaySE("se_button_8");
                                                       transitionManager.mode = TransitionManager.Mode.Marathon;
                                                       transitionManager.Connect(false);
-                                                      transitionManager.SceneTransition(7, false);
+                                                      transitionManager.SceneTransition(SceneData.Marathon, false);
                                                   }
                                                   else
                                                   {
@@ -181,14 +180,14 @@ public class HomeManager : SingletonBehaviour<HomeManager>
                                           () =>
                                           {
                                               transitionManager.Connect(true);
-                                              Api.MarathonSaveDelete((int flg) =>
+                                              Api.MarathonSaveDelete((int success) =>
                                               {
-                                                  if (1 == flg)
+                                                  if (1 == success)
                                                   {
                                                       SingletonBehaviour<AudioManager>.Instance.PlaySE("se_button_8");
                                                       transitionManager.mode = TransitionManager.Mode.Marathon;
                                                       transitionManager.Connect(false);
-                                                      transitionManager.SceneTransition(7, false);
+                                                      transitionManager.SceneTransition(SceneData.Marathon, false);
                                                   }
                                                   else
                                                   {
@@ -220,7 +219,7 @@ public class HomeManager : SingletonBehaviour<HomeManager>
                         SingletonBehaviour<AudioManager>.Instance.PlaySE("se_button_8");
                         transitionManager.mode = TransitionManager.Mode.Marathon;
                         transitionManager.Connect(false);
-                        transitionManager.SceneTransition(7, false);
+                        transitionManager.SceneTransition(SceneData.Marathon, false);
                     }
                     AppDebug.Log(SingletonBehaviour<NetManager>.Instance.userMarathonData.ToString());
                 });
@@ -546,7 +545,7 @@ public class HomeManager : SingletonBehaviour<HomeManager>
                                  SingletonBehaviour<DataInfoManager>.Instance.SetStageItemId(useItem.GetUseStageItem());
                                  SingletonBehaviour<AudioManager>.Instance.StopBGM();
                                  transitionManager.Connect(false);
-                                 SingletonBehaviour<TransitionManager>.Instance.SceneTransition(3, false);
+                                 SingletonBehaviour<TransitionManager>.Instance.SceneTransition(SceneData.Main, false);
                              }, () =>
                              {
                                  SingletonBehaviour<NetManager>.Instance.OpenErrorModal("エラー", "アイテム消費に失敗しました", null, false);
@@ -562,7 +561,7 @@ public class HomeManager : SingletonBehaviour<HomeManager>
                              SingletonBehaviour<DataInfoManager>.Instance.SetStageItemId(useItem.GetUseStageItem());
                              SingletonBehaviour<AudioManager>.Instance.StopBGM();
                              transitionManager.Connect(false);
-                             SingletonBehaviour<TransitionManager>.Instance.SceneTransition(3, false);
+                             SingletonBehaviour<TransitionManager>.Instance.SceneTransition(SceneData.Main, false);
                          }, () =>
                          {
                              SingletonBehaviour<NetManager>.Instance.OpenErrorModal("エラー", "アイテム消費に失敗しました", null, false);

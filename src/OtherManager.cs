@@ -36,9 +36,9 @@ public class OtherManager : MonoBehaviour
             backButton.onClick.AddListener(() =>
             {
                 SingletonBehaviour<AudioManager>.Instance.PlaySE("se_button_8");
-                // Mode 0 returns to the normal select scene; any other mode returns to the
+                // Stage mode returns to the normal select scene; any other mode returns to the
                 // amusement select scene.
-                if((int)SingletonBehaviour<TransitionManager>.Instance.mode == 0)
+                if(SingletonBehaviour<TransitionManager>.Instance.mode == TransitionManager.Mode.Stage)
                 {
                     SingletonBehaviour<TransitionManager>.Instance.SceneTransition((int)ResourceList.Scene.SELECT_SEQUENCE, false);
                 }
@@ -103,10 +103,10 @@ public class OtherManager : MonoBehaviour
                         // Content stays hidden until the open callback has reset its position, so
                         // it never shows at a stale scroll offset.
                         modal.Content.gameObject.SetActive(false);
-                        modal.OpenModal("利用規約", (obj) =>
+                        modal.OpenModal("利用規約", (content) =>
                         {
-                            obj.gameObject.SetActive(true);
-                            obj.localPosition = Vector3.zero;
+                            content.gameObject.SetActive(true);
+                            content.localPosition = Vector3.zero;
                         }, null, true, ScrollType.Vertical);
                         modal.SetData(s, null, null, false);
                     }

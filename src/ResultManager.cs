@@ -113,7 +113,7 @@ public class ResultManager : SingletonBehaviour<ResultManager>
             detailSpriteDic.Clear();
             detailSpriteDic = null;
             SingletonBehaviour<AudioManager>.Instance.PlaySE("se_button_8");
-            if((int)transitionManager.mode == 0)
+            if(transitionManager.mode == TransitionManager.Mode.Stage)
             {
                 transitionManager.SceneTransition((int)ResourceList.Scene.SELECT_SEQUENCE);
             }
@@ -132,21 +132,21 @@ public class ResultManager : SingletonBehaviour<ResultManager>
         var iconAccess = new ConnectContainer("icon", ConnectContainer.Category.ASSETBUNDLE);
         // The icon bundle loads first and the album bundle second; the Start state begins only
         // after both have loaded, the BGM is ready and the fade-in is done.
-        SingletonBehaviour<NetManager>.Instance.AccessRequest(iconAccess, (iconbundle, iconArg) =>
+        SingletonBehaviour<NetManager>.Instance.AccessRequest(iconAccess, (loadedIconBundle, iconArg) =>
         {
             // Keeps a bundle that is already held, so a repeated callback does not replace it.
             if(null == iconBundle)
             {
-                iconBundle = (AssetBundle)iconbundle;
+                iconBundle = (AssetBundle)loadedIconBundle;
             }
             var icons = iconBundle.LoadAllAssets<Sprite>();
             SetIconDic(icons);
             var detailAccess = new ConnectContainer("album", ConnectContainer.Category.ASSETBUNDLE);
-            SingletonBehaviour<NetManager>.Instance.AccessRequest(detailAccess, (detailbundle, detailArg) =>
+            SingletonBehaviour<NetManager>.Instance.AccessRequest(detailAccess, (loadedDetailBundle, detailArg) =>
             {
                 if (null == detailBundle)
                 {
-                    detailBundle = (AssetBundle)detailbundle;
+                    detailBundle = (AssetBundle)loadedDetailBundle;
                 }
                 var details = detailBundle.LoadAllAssets<Sprite>();
                 SetDetailDic(details);
@@ -183,7 +183,7 @@ public class ResultManager : SingletonBehaviour<ResultManager>
                     salary.gameObject.SetActive(true);
                     // Counts coin from 0 up to salaryNum over one second; e.g. 9780 displays as
                     // "9,780 G".
-                    DOTween.To(() => coin, a => coin = (int)a, salaryNum, 1.0f).
+                    DOTween.To(() => coin, a => coin = a, salaryNum, 1.0f).
                         OnUpdate(() => { salary.text = string.Format("{0:#,0} G", coin); }).
                         OnComplete(() =>
                         {
@@ -200,7 +200,7 @@ public class ResultManager : SingletonBehaviour<ResultManager>
                                     salaryUpImage.transform.localScale = new Vector3(1.0f, 1.0f, 1.0f);
                                     salary.color = new Color(1.0f, 0.8f, 0.6f, 1.0f);
                                     // Doubles the total; e.g. 9780 counts up to 19,560 G.
-                                    DOTween.To(() => coin, a => coin = (int)a, salaryNum * 2, 0.5f).
+                                    DOTween.To(() => coin, a => coin = a, salaryNum * 2, 0.5f).
                                         OnUpdate(() => { salary.text = string.Format("{0:#,0} G", coin); }).
                                         OnComplete(() =>
                                         {
@@ -300,13 +300,13 @@ public class ResultManager : SingletonBehaviour<ResultManager>
         var dataDic = SingletonBehaviour<DataInfoManager>.Instance.EnemyList;
         if (null != dataDic)
         {
-            var elementObj = Resources.Load<ResultAlbumElement>(ResourceList.Item.Result.RESUT_ALBUM_ELEMENT);
-            if(null != elementObj)
+            var elementPrefab = Resources.Load<ResultAlbumElement>(ResourceList.Item.Result.RESUT_ALBUM_ELEMENT);
+            if(null != elementPrefab)
             {
                 foreach (var id in dataDic.Keys)
                 {
-                    var eInstance = Instantiate(elementObj, albumItemParent);
-                    eInstance.SetData(id, dataDic[id]);
+                    var element = Instantiate(elementPrefab, albumItemParent);
+                    element.SetData(id, dataDic[id]);
                 }
             }
         }
