@@ -110,7 +110,7 @@ public class AlbumManager : SingletonBehaviour<AlbumManager>
                 AppDebug.Log("bundle load");
 
                 // Autostart is on here, so the BGM begins as soon as its clip is ready.
-                SingletonBehaviour<AudioManager>.Instance.PlayBGM("bgm_outGame_album", 0.7f, null, true);
+                SingletonBehaviour<AudioManager>.Instance.PlayBGM("bgm_outGame_album", AudioManager.BGM_FADE_SPEED_RATE_HIGH, null, true);
                 // The connecting indicator stays up for the whole server request and is cleared in
                 // the callback.
                 SingletonBehaviour<TransitionManager>.Instance.Connect(true);
@@ -143,7 +143,7 @@ public class AlbumManager : SingletonBehaviour<AlbumManager>
                     SingletonBehaviour<TransitionManager>.Instance.Connect(true);
                     // This call passes no autoStart argument, so it defaults to true, the same as
                     // the call above.
-                    SingletonBehaviour<AudioManager>.Instance.PlayBGM("bgm_outGame_album", 0.7f, () =>
+                    SingletonBehaviour<AudioManager>.Instance.PlayBGM("bgm_outGame_album", AudioManager.BGM_FADE_SPEED_RATE_HIGH, () =>
                     {
                         SingletonBehaviour<TransitionManager>.Instance.Connect(false);
                         SingletonBehaviour<TransitionManager>.Instance.FadeOut(null);
@@ -188,7 +188,7 @@ public class AlbumManager : SingletonBehaviour<AlbumManager>
                 SingletonBehaviour<TransitionManager>.Instance.Connect(true);
                 // The screen fades in only after the BGM callback, so the album is revealed after
                 // the music is requested.
-                SingletonBehaviour<AudioManager>.Instance.PlayBGM("bgm_outGame_album", 0.7f, () =>
+                SingletonBehaviour<AudioManager>.Instance.PlayBGM("bgm_outGame_album", AudioManager.BGM_FADE_SPEED_RATE_HIGH, () =>
                 {
                     SingletonBehaviour<TransitionManager>.Instance.Connect(false);
                     SingletonBehaviour<TransitionManager>.Instance.FadeOut(null);

@@ -131,7 +131,7 @@ public class Faild : MonoBehaviour
 
                                             // Everything after this waits for PlayBGM's callback,
                                             // with Connect(true) and Connect(false) around it.
-                                            SingletonBehaviour<AudioManager>.Instance.PlayBGM("bgm_inGame_gameOver", 0.7f, () =>
+                                            SingletonBehaviour<AudioManager>.Instance.PlayBGM("bgm_inGame_gameOver", AudioManager.BGM_FADE_SPEED_RATE_HIGH, () =>
                                             {
                                                 SingletonBehaviour<TransitionManager>.Instance.Connect(false);
                                                 // Outside the marathon the retry modal opens by

@@ -189,7 +189,7 @@ public class GameManager :SingletonBehaviour<GameManager>
 
 
         int weather_id = SavableSingletonBase<StagesData>.Instance.GetStageData(stageId, difficultyId).weather;
-        SingletonBehaviour<AudioManager>.Instance.FadeOutBGM(0.1f);
+        SingletonBehaviour<AudioManager>.Instance.FadeOutBGM(AudioManager.BGM_FADE_SPEED_RATE_LOW);
 
         System.Action<object, object> callback = (bundle, arg) =>
         {
@@ -222,7 +222,7 @@ public class GameManager :SingletonBehaviour<GameManager>
                     string bgmName = weatherType == WEATHERTYPE.SUNNY ? "bgm_inGame" : "bgm_game_rain";
                     SingletonBehaviour<TransitionManager>.Instance.Connect(true);
                     SetEnemyCount();
-                    SingletonBehaviour<AudioManager>.Instance.PlayBGM(bgmName, 0.7f, () =>
+                    SingletonBehaviour<AudioManager>.Instance.PlayBGM(bgmName, AudioManager.BGM_FADE_SPEED_RATE_HIGH, () =>
                     {
                         SingletonBehaviour<NetManager>.Instance.UnloadAssetbundle();
                         assetBundle.Unload(false);

@@ -360,7 +360,7 @@ public class HomeManager : SingletonBehaviour<HomeManager>
             SingletonBehaviour<AudioManager>.Instance.PlaySE("se_outGame_keyDrop");
         });
         //BGM
-        SingletonBehaviour<AudioManager>.Instance.PlayBGM("bgm_outGame_home", 0.7f, () =>
+        SingletonBehaviour<AudioManager>.Instance.PlayBGM("bgm_outGame_home", AudioManager.BGM_FADE_SPEED_RATE_HIGH, () =>
         {
             transitionManager.FadeOut(() =>
             {

@@ -240,7 +240,7 @@ public class MarathonManager : MonoBehaviour
     {
         // The indicator covers BGM loading; the fade-out and the move to Idle wait for it.
         transitionManager.Connect(true);
-        SingletonBehaviour<AudioManager>.Instance.PlayBGM("bgm_outGame_marathon", 0.7f, () => {
+        SingletonBehaviour<AudioManager>.Instance.PlayBGM("bgm_outGame_marathon", AudioManager.BGM_FADE_SPEED_RATE_HIGH, () => {
             transitionManager.Connect(false);
             transitionManager.FadeOut(() => {
                 SetCurrentState(MarathonState.Idle);

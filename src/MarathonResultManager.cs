@@ -142,7 +142,7 @@ public class MarathonResultManager : MonoBehaviour
 
             // The indicator covers BGM loading, and Start waits for the fade-out.
             SingletonBehaviour<TransitionManager>.Instance.Connect(true);
-            SingletonBehaviour<AudioManager>.Instance.PlayBGM("bgm_outGame_result", 0.7f,  ()=> {
+            SingletonBehaviour<AudioManager>.Instance.PlayBGM("bgm_outGame_result", AudioManager.BGM_FADE_SPEED_RATE_HIGH,  ()=> {
                 SingletonBehaviour<TransitionManager>.Instance.Connect(false);
                 SingletonBehaviour<TransitionManager>.Instance.FadeOut(() => {
                     SetCurrentState(MarathonResultState.Start);

@@ -30,7 +30,7 @@ public class OtherManager : MonoBehaviour
         SingletonBehaviour<TransitionManager>.Instance.Connect(true);
         // Connect(true) shows the loading state until the BGM callback runs; the screen fades in
         // only at the end of that callback.
-        SingletonBehaviour<AudioManager>.Instance.PlayBGM("bgm_outGame_other", 0.7f, () =>
+        SingletonBehaviour<AudioManager>.Instance.PlayBGM("bgm_outGame_other", AudioManager.BGM_FADE_SPEED_RATE_HIGH, () =>
         {
             SingletonBehaviour<TransitionManager>.Instance.Connect(false);
             backButton.onClick.AddListener(() =>

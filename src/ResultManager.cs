@@ -151,7 +151,7 @@ public class ResultManager : SingletonBehaviour<ResultManager>
                 var details = detailBundle.LoadAllAssets<Sprite>();
                 SetDetailDic(details);
                 transitionManager.Connect(true);
-                SingletonBehaviour<AudioManager>.Instance.PlayBGM("bgm_outGame_result", 0.7f,
+                SingletonBehaviour<AudioManager>.Instance.PlayBGM("bgm_outGame_result", AudioManager.BGM_FADE_SPEED_RATE_HIGH,
                     () =>
                     {
                         transitionManager.Connect(false);
@@ -167,7 +167,7 @@ public class ResultManager : SingletonBehaviour<ResultManager>
 
     void StartAction()
     {
-        SingletonBehaviour<AudioManager>.Instance.PlayBGM("bgm_outGame_result", 0.7f, null, true);
+        SingletonBehaviour<AudioManager>.Instance.PlayBGM("bgm_outGame_result", AudioManager.BGM_FADE_SPEED_RATE_HIGH, null, true);
         
         // Order: complete banner, salary count-up, optional double bonus, rank reveal, album
         // items, Finish.

@@ -48,7 +48,7 @@ public class ShopManager : SingletonBehaviour<ShopManager>
     SingletonBehaviour<TerminalManager>.Instance.SetFps(30);
 
     transitionManager = SingletonBehaviour<TransitionManager>.Instance;
-    SingletonBehaviour<AudioManager>.Instance.PlayBGM("bgm_outGame_shop", 0.7f, null, true);
+    SingletonBehaviour<AudioManager>.Instance.PlayBGM("bgm_outGame_shop", AudioManager.BGM_FADE_SPEED_RATE_HIGH, null, true);
 
     transitionManager.Connect(true);
     // Shows the connecting overlay until the shop data arrives; it is hidden and the fade-out

@@ -103,7 +103,7 @@ public class TitleManager : SingletonBehaviour<TitleManager>
 		transitionManager.Connect(true);
 		// Everything that follows is set up only after the title BGM is ready, so the buttons have
 		// no listeners until then.
-		SingletonBehaviour<AudioManager>.Instance.PlayBGM("bgm_outGame_title", 0.7f, () =>
+		SingletonBehaviour<AudioManager>.Instance.PlayBGM("bgm_outGame_title", AudioManager.BGM_FADE_SPEED_RATE_HIGH, () =>
         {
 			transitionManager.Connect(false);
 
