@@ -56,7 +56,7 @@ public class AlbumManager : SingletonBehaviour<AlbumManager>
             if (SingletonBehaviour<TransitionManager>.Instance.mode == TransitionManager.Mode.Stage)
             {
                 SingletonBehaviour<TransitionManager>.Instance.SceneTransition(
-                (int)Define.SceneNameToInt.Home, false, () =>
+                SceneData.Home, false, () =>
                 {
                     // Unloading with true also destroys the loaded sprites, so this runs only
                     // after the scene transition completes.
@@ -66,7 +66,7 @@ public class AlbumManager : SingletonBehaviour<AlbumManager>
             else
             {
                 SingletonBehaviour<TransitionManager>.Instance.SceneTransition(
-                (int)Define.SceneNameToInt.HomeSurvival, false, () =>
+                SceneData.Marathon, false, () =>
                 {
                     bundle.Unload(true);
                 });

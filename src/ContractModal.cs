@@ -40,17 +40,16 @@ public class ContractModal : ModalController {
 						TransitionManager.Instance.Connect(true);
 						createCallback();
 						// The login callback's flag decides the next scene: finished tutorial goes
-						// to Room or StageSelect by the current mode, otherwise the tutorial Game
-						// scene.
+						// home whatever the mode, otherwise the tutorial scene.
 						Api.Login((bool tutorialDone) => {
 							Api.GetMaster(() => {
 								AudioManager.Instance.GetAudio(null);
 								if (tutorialDone) {
 									TransitionManager.Instance.Connect(false);
-									if (TransitionManager.Instance.mode == TransitionManager.Mode.Room) {
-										TransitionManager.Instance.SceneTransition((int)DirectoryManager.SCENE_ID.Room, false);
+									if (TransitionManager.Instance.mode == TransitionManager.Mode.Stage) {
+										TransitionManager.Instance.SceneTransition(SceneData.Home, false);
 									} else {
-										TransitionManager.Instance.SceneTransition((int)DirectoryManager.SCENE_ID.StageSelect, false);
+										TransitionManager.Instance.SceneTransition(SceneData.Home, false);
 									}
 								}
 								else {
@@ -62,7 +61,7 @@ public class ContractModal : ModalController {
 									DataInfoManager.Instance.IsNewUser = false;
 									TransitionManager.Instance.mode = TransitionManager.Mode.Tutorial;
 									TransitionManager.Instance.Connect(false);
-									TransitionManager.Instance.SceneTransition((int)DirectoryManager.SCENE_ID.Game, false);
+									TransitionManager.Instance.SceneTransition(SceneData.Tutorial, false);
 								}
 							}, true);
 						}, () => {

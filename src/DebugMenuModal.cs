@@ -150,7 +150,7 @@ public class DebugMenuModal : ModalController {
 				ConfirmationModal item = Instantiate(prefabModal, parent);
 				item.OpenModal("デバッグ機能", null, () => {
 					TransitionManager.Instance.Connect(false);
-					TransitionManager.Instance.SceneTransition((int)DirectoryManager.SCENE_ID.Field, true);
+					TransitionManager.Instance.SceneTransition(SceneData.Home, true);
 				});
 				item.SetData("ステージ全開放", null, null, false);
 			}
@@ -168,7 +168,7 @@ public class DebugMenuModal : ModalController {
 				ConfirmationModal item = Instantiate(prefabModal, parent);
 				item.OpenModal("デバッグ機能", null, () => {
 					TransitionManager.Instance.Connect(false);
-					TransitionManager.Instance.SceneTransition((int)DirectoryManager.SCENE_ID.Field, true);
+					TransitionManager.Instance.SceneTransition(SceneData.Home, true);
 				});
 				item.SetData("ステージロック", null, null, false);
 			}

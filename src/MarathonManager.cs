@@ -50,17 +50,17 @@ public class MarathonManager : MonoBehaviour
 
         transitionButtonList[0].onClick.AddListener(() => {
             SingletonBehaviour<AudioManager>.Instance.PlaySE("se_button_8");
-            transitionManager.SceneTransition((int)TransitionManager.Scene.HOME);
+            transitionManager.SceneTransition(SceneData.Other);
         });
 
         transitionButtonList[1].onClick.AddListener(() => {
             SingletonBehaviour<AudioManager>.Instance.PlaySE("se_button_8");
-            transitionManager.SceneTransition((int)TransitionManager.Scene.SELECT);
+            transitionManager.SceneTransition(SceneData.Album);
         });
 
         transitionButtonList[2].onClick.AddListener(() => {
             SingletonBehaviour<AudioManager>.Instance.PlaySE("se_button_8");
-            transitionManager.SceneTransition((int)TransitionManager.Scene.SHOP);
+            transitionManager.SceneTransition(SceneData.Shop);
         });
 
         // Starts a new run; the score summed here decides whether there is progress worth offering
@@ -81,7 +81,7 @@ public class MarathonManager : MonoBehaviour
                 dataInfoManager.MarathonRest();
                 SingletonBehaviour<AudioManager>.Instance.PlaySE("se_button_8");
                 transitionManager.mode = TransitionManager.Mode.Stage;
-                transitionManager.SceneTransition((int)TransitionManager.Scene.STAGE);
+                transitionManager.SceneTransition(SceneData.Home);
             }
             else {
                 SingletonBehaviour<AudioManager>.Instance.PlaySE("se_button_3");
@@ -106,7 +106,7 @@ public class MarathonManager : MonoBehaviour
                                     dataInfoManager.MarathonRest();
                                     SingletonBehaviour<AudioManager>.Instance.PlaySE("se_button_8");
                                     transitionManager.mode = TransitionManager.Mode.Stage;
-                                    transitionManager.SceneTransition((int)TransitionManager.Scene.STAGE);
+                                    transitionManager.SceneTransition(SceneData.Home);
                                 } else {
                                     var errorModalObj = Resources.Load<ConfirmationModal>("Prefabs/UI/Modal/ConfirmationModal");
                                     if (null != errorModalObj) {
@@ -126,7 +126,7 @@ public class MarathonManager : MonoBehaviour
                             dataInfoManager.MarathonRest();
                             SingletonBehaviour<AudioManager>.Instance.PlaySE("se_button_8");
                             transitionManager.mode = TransitionManager.Mode.Stage;
-                            transitionManager.SceneTransition((int)TransitionManager.Scene.STAGE);
+                            transitionManager.SceneTransition(SceneData.Home);
                         });
                 }
             }
@@ -299,7 +299,7 @@ public class MarathonManager : MonoBehaviour
                                 SingletonBehaviour<AudioManager>.Instance.StopBGM();
 
                                 transitionManager.Connect(false);
-                                SingletonBehaviour<TransitionManager>.Instance.SceneTransition((int)TransitionManager.Scene.INGAME);
+                                SingletonBehaviour<TransitionManager>.Instance.SceneTransition(SceneData.Main);
                             }, () => {
                                 SingletonBehaviour<NetManager>.Instance.OpenErrorModal("エラー", "アイテム消費に失敗しました", null, false);
                             });
@@ -313,7 +313,7 @@ public class MarathonManager : MonoBehaviour
                             SingletonBehaviour<AudioManager>.Instance.StopBGM();
 
                             transitionManager.Connect(false);
-                            SingletonBehaviour<TransitionManager>.Instance.SceneTransition((int)TransitionManager.Scene.INGAME);
+                            SingletonBehaviour<TransitionManager>.Instance.SceneTransition(SceneData.Main);
                         }, () => {
                             SingletonBehaviour<NetManager>.Instance.OpenErrorModal("エラー", "アイテム消費に失敗しました", null, false);
                         });

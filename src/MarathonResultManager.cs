@@ -125,7 +125,7 @@ public class MarathonResultManager : MonoBehaviour
         tapButton.onClick.AddListener(() => {
             SingletonBehaviour<AudioManager>.Instance.PlaySE("se_button_8");
             dataInfoManager.MarathonRest();
-            SingletonBehaviour<TransitionManager>.Instance.SceneTransition((int)TransitionManager.Scene.MARATHON);
+            SingletonBehaviour<TransitionManager>.Instance.SceneTransition(SceneData.Marathon);
         });
 
         skipButton.onClick.AddListener(() => {

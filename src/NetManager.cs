@@ -339,7 +339,7 @@ public class NetManager : SingletonBehaviour<NetManager>
 
 		var responseText = www.downloadHandler.text;
 		OpenErrorModal("通信エラー", www.downloadHandler.text, () => {
-			 SingletonBehaviour<TransitionManager>.Instance.SceneTransition((int)TransitionManager.Scene.TITLE);
+			 SingletonBehaviour<TransitionManager>.Instance.SceneTransition(SceneData.Title);
 			 container.ErrorResponse(responseText);
 		});
 	}
@@ -356,7 +356,7 @@ public class NetManager : SingletonBehaviour<NetManager>
 
 		Debug.LogError("HTTP通信(FailureResponse):" + www.error);
 		OpenErrorModal("通信エラー", "サーバーに接続できません \n タイトルに戻ります", () => {
-			SingletonBehaviour<TransitionManager>.Instance.SceneTransition((int)TransitionManager.Scene.TITLE);
+			SingletonBehaviour<TransitionManager>.Instance.SceneTransition(SceneData.Title);
 		});
 	}
 
@@ -387,7 +387,7 @@ public class NetManager : SingletonBehaviour<NetManager>
 					Exit();
 					// With autoLoad on, errorCB runs after a title transition has already started.
 					if (autoLoad) {
-						SingletonBehaviour<TransitionManager>.Instance.SceneTransition((int)TransitionManager.Scene.TITLE);
+						SingletonBehaviour<TransitionManager>.Instance.SceneTransition(SceneData.Title);
 					}
 
 					if (errorCB != null) {

@@ -40,11 +40,11 @@ public class OtherManager : MonoBehaviour
                 // amusement select scene.
                 if(SingletonBehaviour<TransitionManager>.Instance.mode == TransitionManager.Mode.Stage)
                 {
-                    SingletonBehaviour<TransitionManager>.Instance.SceneTransition((int)ResourceList.Scene.SELECT_SEQUENCE, false);
+                    SingletonBehaviour<TransitionManager>.Instance.SceneTransition(SceneData.Home, false);
                 }
                 else
                 {
-                    SingletonBehaviour<TransitionManager>.Instance.SceneTransition((int)ResourceList.Scene.AMUSEMENT_SELECT_SEQUENCE, false);
+                    SingletonBehaviour<TransitionManager>.Instance.SceneTransition(SceneData.Marathon, false);
                 }                
             });
             // buttonList order matters: 0 settings, 1 how-to-play, 2 title, 3 terms, 4 user
@@ -87,7 +87,7 @@ public class OtherManager : MonoBehaviour
             buttonList[2].onClick.AddListener(() =>
             {
                 SingletonBehaviour<AudioManager>.Instance.PlaySE("se_button_8");
-                SingletonBehaviour<TransitionManager>.Instance.SceneTransition((int)ResourceList.Scene.TITLE_SEQUENCE);
+                SingletonBehaviour<TransitionManager>.Instance.SceneTransition(SceneData.Title);
             });
             buttonList[3].onClick.AddListener(() =>
             {

@@ -68,6 +68,6 @@ public class PauseManager : MonoBehaviour
 
     public void HomeTransition()
     {
-        SingletonBehaviour<TransitionManager>.Instance.SceneTransition((int)ResourceList.Scene.SELECT_SEQUENCE);
+        SingletonBehaviour<TransitionManager>.Instance.SceneTransition(SceneData.Home);
     }
 }

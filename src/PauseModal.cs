@@ -42,7 +42,7 @@ public class PauseModal : ModalController {
             modal.SetData("動画を見ることで\nアイテムを消費せずに\nリトライできます。\n動画を見ますか？", () => {
 				SingletonBehaviour<AudioManager>.Instance.StopBGM();
 				OpenAds.ShowAds(() => {
-					SingletonBehaviour<TransitionManager>.Instance.SceneTransition((int)SceneList.GameMain, false);
+					SingletonBehaviour<TransitionManager>.Instance.SceneTransition(SceneData.Main, false);
 				});
 			}, () => {
                 modal.OnPushOK();
@@ -51,7 +51,7 @@ public class PauseModal : ModalController {
 			// If the confirmation prefab fails to load, retry happens at once without the ad.
 			AppDebug.LogError("ADSエラー");
             // 失敗したらいつも通りリトライ
-            SingletonBehaviour<TransitionManager>.Instance.SceneTransition((int)SceneList.GameMain, false); 
+            SingletonBehaviour<TransitionManager>.Instance.SceneTransition(SceneData.Main, false); 
 		}
     }
 
@@ -91,14 +91,14 @@ public class PauseModal : ModalController {
                 SingletonBehaviour<GameManager>.Instance.DicClear();
                 SingletonBehaviour<AudioManager>.Instance.PlaySE("se_button_8");
                 // Only the main mode resets the double-score flag and returns home; any other mode
-                // goes to the event scene.
-                if ((int)SingletonBehaviour<TransitionManager>.Instance.mode == (int)GameMode.MainScene) {
+                // goes to the marathon lobby.
+                if (SingletonBehaviour<TransitionManager>.Instance.mode == TransitionManager.Mode.Stage) {
                     SingletonBehaviour<DataInfoManager>.Instance.IsDoubleScore = false;
                     // 本編モードならば
-                    SingletonBehaviour<TransitionManager>.Instance.SceneTransition((int)GameScene.SceneHome, false);
+                    SingletonBehaviour<TransitionManager>.Instance.SceneTransition(SceneData.Home, false);
                 } else {
                     // イベントならば
-                    SingletonBehaviour<TransitionManager>.Instance.SceneTransition((int)SceneList.HardEvent, false);
+                    SingletonBehaviour<TransitionManager>.Instance.SceneTransition(SceneData.Marathon, false);
                 }
             }, () => {
                 SingletonBehaviour<AudioManager>.Instance.PlaySE("se_button_6");

@@ -162,14 +162,6 @@ public class ResourceList
 		}
 	}
 
-	/// <summary>SceneData's build indexes under the names the screens use.</summary>
-	public enum Scene
-	{
-		TITLE_SEQUENCE = SceneData.Title,
-		SELECT_SEQUENCE = SceneData.Home,
-		AMUSEMENT_SELECT_SEQUENCE = SceneData.Marathon,
-	}
-
 	public class FieldMaterial
 	{
 		private const string FIELD = MATERIALS + "Field/";

@@ -115,11 +115,11 @@ public class ResultManager : SingletonBehaviour<ResultManager>
             SingletonBehaviour<AudioManager>.Instance.PlaySE("se_button_8");
             if(transitionManager.mode == TransitionManager.Mode.Stage)
             {
-                transitionManager.SceneTransition((int)ResourceList.Scene.SELECT_SEQUENCE);
+                transitionManager.SceneTransition(SceneData.Home);
             }
             else
             {
-                transitionManager.SceneTransition((int)ResourceList.Scene.AMUSEMENT_SELECT_SEQUENCE);
+                transitionManager.SceneTransition(SceneData.Marathon);
             }            
         });
         skipButton.onClick.AddListener(()=> { OnScreenTap(); });

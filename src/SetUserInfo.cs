@@ -49,7 +49,7 @@ public class SetUserInfo : MonoBehaviour {
 		callback?.Invoke();
 
 		// 王国モードによっての表示の変化
-		if (Mode.Story == TransitionManager.Instance.mode) {
+		if (Mode.Stage == TransitionManager.Instance.mode) {
 			label.text = "ステージモード警備中！";
 		} else {
 			label.text = "マラソンモード警備中！";

@@ -28,22 +28,6 @@ public class TransitionManager : SingletonBehaviour<TransitionManager>
         Stage,
         Marathon,
         Tutorial,
-        Room = Stage,
-        Story = Stage,
-    }
-
-    /// <summary>SceneData's build indexes under the names the screens use.</summary>
-    public enum Scene
-    {
-        TITLE = SceneData.Title,
-        // The lobby's first button: the home screen is reached through STAGE, which sets Stage
-        // mode; Other, like Shop and Album, returns to the lobby outside Stage mode.
-        HOME = SceneData.Other,
-        SELECT = SceneData.Album,
-        SHOP = SceneData.Shop,
-        STAGE = SceneData.Home,
-        INGAME = SceneData.Main,
-        MARATHON = SceneData.Marathon,
     }
 
     int nextSceneNum;
