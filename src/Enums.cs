@@ -31,10 +31,10 @@ public enum TutorialStep { Default, Step02, Step03, Step04 }
 /// Tutorial columns, sent to the server as (int) and read from master tutorial_type. 0 is no
 /// tutorial, as HowToPlayModal's name list starts with "null"; Num is the count.
 /// </summary>
-public enum Tutorial_Type { MAIN = 1, HOME, SHOP, ALBUM, MARATHON, Marathon = MARATHON, Num }
+public enum Tutorial_Type { MAIN = 1, HOME, SHOP, ALBUM, MARATHON, Num }
 
-/// <summary>Weather in StageWeather's weight order; SUNNY is the same first value.</summary>
-public enum WEATHERTYPE { SUN, RAIN, STORM, THUNDER, SUNNY = SUN }
+/// <summary>Weather in StageWeather's weight order.</summary>
+public enum WEATHERTYPE { SUN, RAIN, STORM, THUNDER }
 
 public enum AlbumCharaPattern { Default, Width, Height }
 

@@ -29,7 +29,7 @@ public class GameManager :SingletonBehaviour<GameManager>
 
     [SerializeField]
     private WeatherController weatherController;
-    private WEATHERTYPE weatherType = WEATHERTYPE.SUNNY;
+    private WEATHERTYPE weatherType = WEATHERTYPE.SUN;
 
     public MapField Map
     {
@@ -219,7 +219,7 @@ public class GameManager :SingletonBehaviour<GameManager>
                     // twice would call SuccessAction twice on annihilation.
                     SingletonBehaviour<EnemyManager>.Instance.onAnnihilation += SuccessAction;
 
-                    string bgmName = weatherType == WEATHERTYPE.SUNNY ? "bgm_inGame" : "bgm_game_rain";
+                    string bgmName = weatherType == WEATHERTYPE.SUN ? "bgm_inGame" : "bgm_game_rain";
                     SingletonBehaviour<TransitionManager>.Instance.Connect(true);
                     SetEnemyCount();
                     SingletonBehaviour<AudioManager>.Instance.PlayBGM(bgmName, AudioManager.BGM_FADE_SPEED_RATE_HIGH, () =>
@@ -285,7 +285,7 @@ public class GameManager :SingletonBehaviour<GameManager>
 
                     SingletonBehaviour<EnemyManager>.Instance.onAnnihilation += SuccessAction;
 
-                    string bgmName = weatherType == WEATHERTYPE.SUNNY ? "bgm_inGame" : "bgm_game_rain";
+                    string bgmName = weatherType == WEATHERTYPE.SUN ? "bgm_inGame" : "bgm_game_rain";
                     SingletonBehaviour<TransitionManager>.Instance.Connect(true);
                     SetEnemyCount();
                     SingletonBehaviour<AudioManager>.Instance.PlayBGM(bgmName, 1f, () =>

@@ -30,7 +30,7 @@ public class HowToPlayModal : ModalController {
         for (int i = 1; i < (int)Tutorial_Type.Num; i++) {
             // The marathon guide is listed only once marathon is unlocked; needs userdata to be
             // loaded.
-            if(i == (int)Tutorial_Type.Marathon && !NetManager.Instance.userdata.open_marathon) { continue; }
+            if(i == (int)Tutorial_Type.MARATHON && !NetManager.Instance.userdata.open_marathon) { continue; }
             HowToPlayElement prefab = Resources.Load<HowToPlayElement>("Prefabs/Item/Other/HowToPlayElement");
             if (prefab!=null) {
                  var element = Instantiate(prefab, ui_parent);
