@@ -230,7 +230,7 @@ public class GameTests
 		EndStartAnimation(game);
 		Assert.False(Timer().enabled);
 
-		// The box step's slides show the exhibits (issue 8's tutorial trigger); then it is captured.
+		// The box step's slides show the exhibits; then it is captured.
 		exhibit.gameObject.SetActive(true);
 		Capture();
 		game.RunUntil(() => GameFixture.Find(slides) != null, "the clear slides");
