@@ -7,7 +7,7 @@ using UnityEngine.UI;
 public class Timer : MonoBehaviour
 {
     // カウント用変数
-    private float frameCnt = 0;
+    private float timeCnt = 0;
 
     // 最適化用変数
     private float optimizedLimitTime;
@@ -92,8 +92,8 @@ public class Timer : MonoBehaviour
             SingletonBehaviour<GameManager>.Instance.FaildAction();
             return;
         }
-        // A second passes once frameCnt reaches 1; the time past it is kept for the next second.
-        if (frameCnt >= 1)//1秒経過時
+        // A second passes once timeCnt reaches 1; the time past it is kept for the next second.
+        if (timeCnt >= 1)//1秒経過時
         {
             //針
             needle.localEulerAngles = new Vector3(0, 0, 180 - elapsedTime * 180 * optimizedLimitTime);//針
@@ -111,7 +111,7 @@ public class Timer : MonoBehaviour
             }
 
             elapsedTime++;
-            frameCnt += Time.deltaTime - 1;
+            timeCnt += Time.deltaTime - 1;
 
             // カウントダウン
             if (GetRemainingTime() < numberImageList.Length + 1)
@@ -126,7 +126,7 @@ public class Timer : MonoBehaviour
 
         else
         {
-            frameCnt += Time.deltaTime;  // 経過秒を計測する
+            timeCnt += Time.deltaTime;  // 経過秒を計測する
         }
     }
 
