@@ -230,7 +230,7 @@ public class Player : CharacterBase {
 
         // A RideItemId of -1 adds no speed bonus; any other id is looked up in ItemsData and its
         // value is added to Speed.
-        if (SingletonBehaviour<DataInfoManager>.Instance.RideItemId != -1) {
+        if (SingletonBehaviour<DataInfoManager>.Instance.RideItemId != (int) ItemId.None) {
             int rideItemId = SingletonBehaviour<DataInfoManager>.Instance.RideItemId;
 
             int itemSpeed = SavableSingletonBase<ItemsData>.Instance.GetItemdata(rideItemId).value;
