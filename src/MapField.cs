@@ -224,18 +224,18 @@ public class MapField : MonoBehaviour
                                                                 for (int i = 0; i < 2; i++)
                                                                 {
                                                                     item.SetChipData(pieceData,
-                                                                        obj =>
+                                                                        wall =>
                                                                         {
-                                                                            obj.GetComponent<MapChip>().SetMaterial(wallMatList[stageData.map[y, x] / 1000]);
+                                                                            wall.GetComponent<MapChip>().SetMaterial(wallMatList[stageData.map[y, x] / 1000]);
 
                                                                             if (0 == i)
                                                                             {
-                                                                                obj.gameObject.transform.Rotate(180.0f, 0.0f, 0.0f);
-                                                                                obj.gameObject.transform.localPosition += new Vector3(0, chipLength / 2, -chipLength);
+                                                                                wall.gameObject.transform.Rotate(180.0f, 0.0f, 0.0f);
+                                                                                wall.gameObject.transform.localPosition += new Vector3(0, chipLength / 2, -chipLength);
                                                                             }
                                                                             else
                                                                             {
-                                                                                obj.gameObject.transform.localPosition += new Vector3(0, chipLength / 2, chipLength);
+                                                                                wall.gameObject.transform.localPosition += new Vector3(0, chipLength / 2, chipLength);
                                                                             }
                                                                         },
                                                                         () =>
