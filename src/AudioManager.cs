@@ -169,10 +169,10 @@ public class AudioManager : SingletonBehaviour<AudioManager>
     {
         ConnectContainer connectedContainer = new ConnectContainer("se", ConnectContainer.Category.ASSETBUNDLE);
         SingletonBehaviour<NetManager>.Instance.AccessRequest(
-        connectedContainer, (bun, argu) =>
+        connectedContainer, (loadedBundle, argu) =>
         {
-            AssetBundle request = bun as AssetBundle;
-            AudioClip[] clips = request.LoadAllAssets<AudioClip>();
+            AssetBundle bundle = loadedBundle as AssetBundle;
+            AudioClip[] clips = bundle.LoadAllAssets<AudioClip>();
             SetSeDic(clips);
             callback?.Invoke();
         });
@@ -205,18 +205,18 @@ public class AudioManager : SingletonBehaviour<AudioManager>
             {
                 ConnectContainer connectedContainer = new ConnectContainer("bgm", ConnectContainer.Category.ASSETBUNDLE);
                 SingletonBehaviour<NetManager>.Instance.AccessRequest(
-                connectedContainer, (bun, arg) =>
+                connectedContainer, (loadedBundle, arg) =>
                 {
-                    AssetBundle request = bun as AssetBundle;
-                    AppDebug.Log(request.ToString());
-                    AudioClip bgmClip = request.LoadAsset<AudioClip>(name);
+                    AssetBundle bundle = loadedBundle as AssetBundle;
+                    AppDebug.Log(bundle.ToString());
+                    AudioClip bgmClip = bundle.LoadAsset<AudioClip>(name);
                     // A missing clip is not added, and PlayBGM then logs that the name was not
                     // found.
                     if (null != bgmClip)
                     {
                         SetBGMDic(bgmClip);
                     }
-                    bgmBundle = request;
+                    bgmBundle = bundle;
                     nowBgmName = name;
                     callback?.Invoke();
                     AppDebug.Log("BundleFinishBGM : " + name);
