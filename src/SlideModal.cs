@@ -187,15 +187,15 @@ public class SlideModal : MonoBehaviour
 		maxPage = list.Count;
 
 		//画像
-		var ibase = Resources.Load<Image>(ResourceList.Ui.Modal.SLIDE_IMAGE);
-		if (null == ibase)
+		var imagePrefab = Resources.Load<Image>(ResourceList.Ui.Modal.SLIDE_IMAGE);
+		if (null == imagePrefab)
 		{
 			AppDebug.LogError("[Null]:SlideImage");
 			return;
 		}
 		//トグル
-		var tbase = Resources.Load<Toggle>(ResourceList.Ui.Modal.SLIDE_TOGGLE);
-		if (null == tbase)
+		var togglePrefab = Resources.Load<Toggle>(ResourceList.Ui.Modal.SLIDE_TOGGLE);
+		if (null == togglePrefab)
 		{
 			AppDebug.LogError("[Null]:SlideToggle");
 			return;
@@ -208,11 +208,11 @@ public class SlideModal : MonoBehaviour
         //作る
         for (int i = 0; i < list.Count; i++)
         {
-			Image im=Instantiate(ibase, imageParent);
+			Image im=Instantiate(imagePrefab, imageParent);
 			imageList.Add(im);
 			//imageの代入
 			im.sprite = list[i].GetSprite();
-			Toggle tg = Instantiate(tbase, toggleParent);
+			Toggle tg = Instantiate(togglePrefab, toggleParent);
 			toggleList.Add(tg);
             //テキストこれだけ違うからここで！
             textList.Add(list[i].message);
