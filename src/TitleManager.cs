@@ -124,9 +124,9 @@ public class TitleManager : SingletonBehaviour<TitleManager>
 						SavableSingletonBase<Master.EnemiesData>.MasterCacheDelete();
 						ResourceContainer.AllResourceCacheDelete();
 						PlayerPrefs.DeleteKey("version");
-						var modal2 = Instantiate (confirmationModalPrefab, this.uiParent);
-						modal2.OpenModal ("キャッシュ削除",null,null,useButton:true);
-						modal2.SetData("キャッシュを削除しました",()=>{
+						var noticeModal = Instantiate (confirmationModalPrefab, this.uiParent);
+						noticeModal.OpenModal ("キャッシュ削除",null,null,useButton:true);
+						noticeModal.SetData("キャッシュを削除しました",()=>{
 							// The OK button on the notice closes the first confirmation modal.
 							modal.OnPushOK();
 						},null,false);
