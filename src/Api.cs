@@ -511,9 +511,9 @@ public class Api
             AppDebug.Log(dataJson);
             dataJson = MiniJSON.Json.Serialize(dic["userLightData"]);
             AppDebug.Log(dataJson);
-            UserLightData list = JsonUtility.FromJson<UserLightData>(dataJson);
+            UserLightData userLightData = JsonUtility.FromJson<UserLightData>(dataJson);
 
-            AppDebug.Log(list.ToString());
+            AppDebug.Log(userLightData.ToString());
             // The tutorial flag defaults to true when the key is absent. MarathonRanking
             // defaults to false instead.
             var tutorial = true;
@@ -526,7 +526,7 @@ public class Api
             if (successCB != null)
             {
 
-                successCB(luList, list, tutorial);
+                successCB(luList, userLightData, tutorial);
             }
         },
         (act, arg) =>
