@@ -43,7 +43,7 @@ public class StageData
 
     private int[,] Map;
     
-    private char[] sp = new char[2] { ',', '\n' };
+    private char[] separators = new char[2] { ',', '\n' };
 
     /// <summary>
     /// Parsed from map_data on first access and cached. If parsing fails the result is null, so the
@@ -69,7 +69,7 @@ public class StageData
     /// </summary>
     private int[,] GetMapToInt()
     {
-        string[] strarray = map_data.Split(sp);
+        string[] strarray = map_data.Split(separators);
         int[,] array = new int[map_height, map_width];
         try
         {
