@@ -19,7 +19,7 @@ public class SplashManager : MonoBehaviour {
     /// </summary>
     void FixedUpdate()
     {
-		// This guard stops SceneTransition(1) from being called again on later physics steps.
+		// This guard stops SceneTransition(SceneData.Title) from being called again on later physics steps.
 		if (isTransition) {return;}
 		
 		if (showInterval <= timeCount) {
