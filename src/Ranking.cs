@@ -56,7 +56,7 @@ public class Ranking : MonoBehaviour
             rankText.text = rank.ToString();
             // Scores are capped at 99,999,999 and shown with thousands separators, for example
             // 1234567 becomes "1,234,567".
-            scoreText.text = $"{(score > 99999999 ? 99999999 : score):#,0}";
+            scoreText.text = $"{(score > DataInfoManager.SCORE_MAX ? DataInfoManager.SCORE_MAX : score):#,0}";
         }
         
         RankingElement listPrefab = Resources.Load<RankingElement>("Prefabs/Item/Marathon/RankingElement");
@@ -89,9 +89,9 @@ public class Ranking : MonoBehaviour
             nowScore += scoreList[i];
             // The running total stops at the cap, which also prevents int overflow when summing a
             // long list.
-            if (nowScore > 99999999)
+            if (nowScore > DataInfoManager.SCORE_MAX)
             {
-                nowScore = 99999999;
+                nowScore = DataInfoManager.SCORE_MAX;
                 break;
             }
         }

@@ -17,7 +17,7 @@ public class RankingElement : MonoBehaviour
     {
         name.text = data.username;
         score = data.score;
-        scoreText.text = $"{(score > 99999999 ? 99999999 : score):#,0}";
+        scoreText.text = $"{(score > DataInfoManager.SCORE_MAX ? DataInfoManager.SCORE_MAX : score):#,0}";
 
         // The rank is zero-based; the top entries show an image from the list and the rest show
         // the text rank + 1, so index 3 displays "4".
